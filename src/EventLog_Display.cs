@@ -10,6 +10,7 @@ using System.Windows.Forms;
 /// </summary>
 public class frmEventLog_Display : System.Windows.Forms.Form
 {
+	public enum log_cols { channel_txt = 0, time = 3, date, param1, param2, param3, param4, param5, param6 }
 //	constant
 	private const int AI_MAX = 43;
 	private const int DI_MAX = 32;

@@ -8,6 +8,7 @@ namespace Calveria
 {
     public class frmAlarmLog_Display : System.Windows.Forms.Form
     {
+        public enum log_cols { channel_txt, type, hi_lo, time, date, param1, param2, param3, param4, param5, param6 }
         public frmAlarmLog_Display()
         {
             InitializeComponent();

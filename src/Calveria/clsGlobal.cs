@@ -821,7 +821,8 @@ namespace Calveria
             H_100 = 9,
             PM_SC_STS = 10,
             PM_SC_HTS = 11,
-            _max_panel_type = 11
+            _max_panel_type = 11,
+            PDP_800 = 12
         };
 
         public enum H_100_ANALOG_CH : ushort
@@ -867,7 +868,8 @@ namespace Calveria
             START_OF_O2_ZC_AI_SENSOR_CHECK = 22,
             END_OF_O2_ZC_AI_SENSOR_CHECK = 22,
             END_OF_DERIVED = 22,
-            END_OF_AI = 22
+            END_OF_AI = 22,
+            channel_0 = 0, channel_1 = 1, channel_2 = 2, channel_9 = 9, channel_10 = 10, channel_11 = 11, channel_12 = 12, channel_14 = 14, channel_15 = 15, channel_16 = 16, channel_18 = 18, channel_19 = 19, channel_20 = 20, channel_21 = 21
         };
 
         public enum Output_Assign_t : byte
@@ -1129,7 +1131,13 @@ namespace Calveria
             DOUT_119 = 194,
             END_OF_DO = 194,
             INTE_00 = 195,
-            NULL_CHANNEL = 65535
+            NULL_CHANNEL = 65535,
+            channel_0 = 0, channel_1 = 1, channel_2 = 2, channel_17 = 17, channel_22 = 22, channel_23 = 23, channel_24 = 24, channel_30 = 30, channel_31 = 31, channel_32 = 32, channel_34 = 34, channel_36 = 36, channel_38 = 38, channel_40 = 40
+        };
+
+        public enum DON : ushort
+        {
+            Output05 = USER_OUTPUT_CHANNEL_ID - (ushort)channel_t.START_OF_DO
         };
 
         public static void init_channel_number()

@@ -12,6 +12,8 @@ namespace Calveria
 	/// </summary>
 	  public class clsTools
 	    {
+        public enum TREND_MODE : byte { SLOW_SPEED = 0, MEDIUM_SPEED = 1, HI_SPEED = 2 }
+        public enum TRIGG_TYPE : byte { STARTUP = 1, STOP_END = 2 }
         public int com_chk = 0;
         public const ushort SCALE_D = 1024;
 
@@ -240,7 +242,7 @@ namespace Calveria
         public void set_sub_timer()
         {
             uint sm;
-            sm = (clsGlobal.INHIBIT_MODEM_THROUGH_SYSTEM_CONTROLLER) ? MainForm._current_sub_slave : 0;
+            sm = (clsGlobal.INHIBIT_MODEM_THROUGH_SYSTEM_CONTROLLER) ? MainForm._current_sub_slave : 0u;
             ushort inhibit_time_ = (ushort)(((sm << 12) | (clsGlobal.vtag("_Modem_Inhibit") / 2)) & 0x0ffff);
             clsGlobal.Modbus_comm.S_Set(clsGlobal.curSID, clsGlobal.Modem_Inhibit_time, inhibit_time_);
             Thread.Sleep(200);

@@ -174,8 +174,8 @@ namespace Calveria
 		private void user_port_init()
 		{
 			//load settings from config
-			string strPropertySerialPort = clsAppSettings.Serial_Port;
-			string strPropertyModemPort = clsAppSettings.Modem_Port;
+			byte strPropertySerialPort = clsAppSettings.Serial_Port;
+			byte strPropertyModemPort = clsAppSettings.Modem_Port;
 			string strPropertySerialBaudrate = clsAppSettings.Serial_Speed;
 			string strPropertyModemBaudrate = clsAppSettings.Modem_Speed;
 			byte byPropertyConnectionType = clsAppSettings.Connect_Type;

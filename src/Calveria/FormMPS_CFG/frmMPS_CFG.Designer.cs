@@ -1,0 +1,9 @@
+namespace Calveria
+{
+	public partial class frmMPS_CFG
+	{
+		private void InitializeComponent()
+		{
+		}
+	}
+}
