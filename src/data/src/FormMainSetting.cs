@@ -7,7 +7,7 @@ namespace Calveria
 {
     public partial class frmMPS_CFG : Form
     {
-        private void Check_setting()
+        private bool Check_setting()
         {
             if (txtMaxkvar.Text != "")
             {
@@ -26,18 +26,19 @@ namespace Calveria
                 if (!Check_slave_ID(int.Parse(txtSlaveID.Text)))
                 {
                     MessageBox.Show("Duplicate Slave ID", "Warning", MessageBoxButtons.OK, MessageBoxIcon.Exclamation);
-                    return;
+                    return false;
                 }
             }
             else
             {
                 MessageBox.Show("SlaveID not set", "Warning", MessageBoxButtons.OK, MessageBoxIcon.Exclamation);
             } 
+            return true;
         }
 
         private void btnAdd_Click(object sender, EventArgs e)
         {
-            this.Check_setting();
+            if (!this.Check_setting()) return;
 
             int item_count;
 
