@@ -358,6 +358,7 @@ namespace Calveria
             this.label12.Text = "Priority";
             this.txtPriority.Location = new Point(340, 70);
             this.txtPriority.Size = new Size(60, 20);
+            this.txtPriority.Text = "0";
             this.btnAdd.Location = new Point(460, 12);
             this.btnAdd.Size = new Size(80, 24);
             this.btnAdd.Text = "Add";
