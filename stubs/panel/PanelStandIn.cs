@@ -61,7 +61,7 @@ namespace CalveriaPanel
 
 		private static bool Mapped(uint addr)
 		{
-			return addr < 0x2000 || (addr >= 0x040000 && addr < 0x044000)
+			return addr < 0x2000 || (addr >= 0x040000 && addr < 0x048000)
 				|| (addr >= 0x070000 && addr < 0x073800) || (addr >= 0x0FFFFF00 && addr <= 0x0FFFFFFF);
 		}
 
