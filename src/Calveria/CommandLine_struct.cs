@@ -55,16 +55,12 @@ namespace Calveria
             opt_Transfer = false;
             opt_FileList = new ArrayList();
 
-            old_ConfigName = "";
-            old_Path = "";
-            old_SerialNumber = "";
-
             int i = 0;
             while (i < args.Length)
             {
                 if (args[i].Trim().ToCharArray()[0] == '-') // option
                 {
-                    if (args.Length < i + 2) { Console.WriteLine("Incomplete option, \"" + args[i] + "\"."); i += 1; continue; }
+                    if (args[i].Trim() != "-t" && args.Length < i + 2) { Console.WriteLine("Incomplete option, \"" + args[i] + "\"."); i += 1; continue; }
                     switch (args[i].Trim())
                     {
                         case "-p": opt_Path = args[i + 1].Trim(); i += 2; break;

@@ -244,12 +244,18 @@ namespace Calveria.Tests
 		public static MainForm Connect(PanelStandIn panel)
 		{
 			MainForm main = StartProgram(panel);
+			ConnectSite();
+			return main;
+		}
+
+		/// <summary>Connects the running program through its site window (serial, blank password).</summary>
+		public static void ConnectSite()
+		{
 			frmSite site = Find<frmSite>();
 			On<frmPassword>(p => { p.DialogResult = DialogResult.OK; p.Close(); });
 			Call(site, "btnConnect_Click", site, EventArgs.Empty);
 			WaitFor(() => clsGlobal._connect > 0 && Find<frmSite>() == null, 20000);
 			Pump(500);
-			return main;
 		}
 
 		private static void Reset()
