@@ -22,20 +22,14 @@ namespace Calveria.Tests
 			return p;
 		}
 
-		// opens the panel's view as the connect does once the panel answered
+		// starts the program and connects to the panel, which opens its view
 		static Form Open(PanelStandIn panel, short type)
 		{
 			MainForm main = Ui.StartProgram(panel);
 			main.WindowState = FormWindowState.Normal;		// without a window manager a maximized window has no height
 			main.Bounds = new System.Drawing.Rectangle(0, 0, 1200, 900);
-			Ui.Find<frmSite>().Close();
-			clsGlobal.Modbus_comm.init_port(1);
-			clsGlobal._connect = 1;
-			clsGlobal.log_text_done = 1;
-			clsGlobal.alarm_reset_enable = true;
-			clsGlobal.panelType = type;
-			clsGlobal.init_channel_number();
-			main.DisplayPanelForm(type);
+			Ui.ConnectSite();
+			Assert.Equal(type, clsGlobal.panelType);
 			Form view = (Form)Ui.Find<frmMPS>() ?? Ui.Find<frmMPS_IC>();
 			Assert.True(Ui.WaitFor(() => Ui.Field<Button>(view, "btnConfig").Enabled, 15000));
 			return view;
