@@ -105,7 +105,14 @@ namespace AxMSCommLib
 				NetworkStream s = stream;
 				if (s == null)
 					throw new InvalidOperationException("Port is closed");
-				s.Write(data, 0, data.Length);
+				try
+				{
+					s.Write(data, 0, data.Length);
+				}
+				catch (System.IO.IOException)
+				{
+					// the far end has gone: a serial line sends into the void, as here
+				}
 			}
 		}
 

@@ -161,13 +161,13 @@ namespace Calveria.Tests
 		}
 
 		[Fact]
-		public void SilentPanelClosesViewWithLostCommunicationAndDisconnects()
+		public void StoppedPanelClosesViewWithLostCommunicationAndDisconnects()
 		{
 			using (PanelStandIn panel = Ui.StartPanel(0))
 				Ui.Run(() =>
 				{
 					Open(panel, 0);
-					panel.SlaveID = 99;
+					panel.Dispose();
 					Assert.True(Ui.WaitFor(() => Ui.Find<frmFPanelForm>() == null, 60000));
 					Ui.Pump(300);
 					Assert.Contains(Ui.Messages, m => m.Contains("Lost Communication"));
