@@ -82,6 +82,7 @@ namespace Calveria.Tests
 				{
 					MainForm main = Ui.Connect(panel);
 					Assert.False(Ui.Field<MenuItem>(main, "menuEEPROM").Visible);
+					Ui.Call(main, "Release_res");	// pauses the genset view as menuEEPROM_Click does
 					frmEEPromDump dump = new frmEEPromDump();
 					dump.Show();
 					Ui.Field<TextBox>(dump, "txtFileName").Text = file;

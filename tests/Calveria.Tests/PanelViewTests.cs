@@ -8,18 +8,9 @@ namespace Calveria.Tests
 {
 	public class PanelViewTests
 	{
-		// connected state as the site window leaves it, then the view MainForm opens for the panel type
-		private static frmFPanelForm Open(PanelStandIn panel, short type)
+		private static frmFPanelForm Open(PanelStandIn panel)
 		{
-			MainForm main = Ui.StartProgram(panel);
-			Ui.Find<frmSite>().Close();
-			clsGlobal.panelType = type;
-			Assert.Equal(1, clsGlobal.Modbus_comm.init_port(1));
-			clsGlobal._connect = 1;
-			clsGlobal.log_text_done = 1;
-			clsGlobal.alarm_reset_enable = true;
-			clsGlobal.init_channel_number();
-			main.DisplayPanelForm(type);
+			Ui.Connect(panel);
 			return Ui.Find<frmFPanelForm>();
 		}
 
@@ -43,8 +34,8 @@ namespace Calveria.Tests
 					panel.Write(0, clsGlobal.vtag("_Engine_Front_Panel_LEDs") + 1, new byte[] { 0x40 | 0x04 });
 					SetAnalog(panel, 2, 45);
 					SetAnalog(panel, 30, 480);
-					frmFPanelForm view = Open(panel, 0);
-					clsGlobal.AnalogNonCachedArray[2].Units = "PSI   ";
+					panel.WriteText(0, clsGlobal.vtag("AI_Chan_Prom_start") + 2 * 32 + 22, "PSI", 6);
+					frmFPanelForm view = Open(panel);
 					Assert.Equal(FormWindowState.Maximized, view.WindowState);
 					Assert.True(Ui.WaitFor(() => Value(view, 0) == "480", 10000));
 					Assert.Equal("45 PSI", Value(view, 8));
@@ -64,7 +55,7 @@ namespace Calveria.Tests
 				{
 					SetAnalog(panel, 14, 240);
 					SetAnalog(panel, 9, 1380);
-					frmFPanelForm view = Open(panel, 9);
+					frmFPanelForm view = Open(panel);
 					Assert.Equal("H-100", view.Text.Trim());
 					Assert.True(Ui.WaitFor(() => Value(view, 0) == "240", 10000));
 					Assert.Equal("13.80", Value(view, 9));
@@ -79,7 +70,7 @@ namespace Calveria.Tests
 				{
 					panel.Write(0, clsGlobal.vtag("_BiFuel_Prom") + 8, new byte[] { 1 });
 					SetAnalog(panel, 30, 415);
-					frmFPanelForm view = Open(panel, 6);
+					frmFPanelForm view = Open(panel);
 					Assert.IsType<frmBiFuel>(view);
 					Assert.Equal(1, (int)clsGlobal.w_reg[4].active_statue);
 					Assert.Contains("Engine Type: " + clsGlobal.engine_type_str(1), Ui.AllText(view));
@@ -94,7 +85,7 @@ namespace Calveria.Tests
 				Ui.Run(() =>
 				{
 					panel.WriteText(0, clsGlobal.vtag("_Page_Alarms_start") + 64, "LOW OIL PRESSURE", 64);
-					frmFPanelForm view = Open(panel, 0);
+					frmFPanelForm view = Open(panel);
 					object[] alarms = null;
 					Ui.On<frmActiveAlarm>(f => { alarms = new object[2]; Ui.Field<ListBox>(f, "lstAlarm").Items.CopyTo(alarms, 0); f.Close(); });
 					Ui.Call(view, "PM_alarm_Click", view, EventArgs.Empty);
@@ -115,7 +106,7 @@ namespace Calveria.Tests
 			using (PanelStandIn panel = Ui.StartPanel(0))
 				Ui.Run(() =>
 				{
-					frmFPanelForm view = Open(panel, 0);
+					frmFPanelForm view = Open(panel);
 					Ui.Field<Button>(view, "btnAlarm_reset").PerformClick();
 					Ui.Pump(200);
 					Assert.Contains(Ui.Messages, m => m.Contains("different security password"));
@@ -129,7 +120,7 @@ namespace Calveria.Tests
 			using (PanelStandIn panel = Ui.StartPanel(0))
 				Ui.Run(() =>
 				{
-					frmFPanelForm view = Open(panel, 0);
+					frmFPanelForm view = Open(panel);
 					Ui.On<frmRTC_edit>(f =>
 					{
 						Ui.Field<DateTimePicker>(f, "dtpDate").Value = new DateTime(2025, 7, 4);
@@ -148,7 +139,7 @@ namespace Calveria.Tests
 			using (PanelStandIn panel = Ui.StartPanel(0))
 				Ui.Run(() =>
 				{
-					frmFPanelForm view = Open(panel, 0);
+					frmFPanelForm view = Open(panel);
 					Timer poll = Ui.Field<Timer>(view, "PM_time");
 					bool paused = false;
 					Ui.On<frmEngine>(f => { paused = !poll.Enabled && clsGlobal.w_reg[1].active_statue == 0; f.Close(); });
@@ -166,7 +157,7 @@ namespace Calveria.Tests
 			using (PanelStandIn panel = Ui.StartPanel(0))
 				Ui.Run(() =>
 				{
-					Open(panel, 0);
+					Open(panel);
 					panel.Dispose();
 					Assert.True(Ui.WaitFor(() => Ui.Find<frmFPanelForm>() == null, 60000));
 					Ui.Pump(300);
