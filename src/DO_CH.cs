@@ -202,7 +202,7 @@ namespace Calveria
         {
             clsGlobal.Modbus_comm.clsComm.OnComm -= new System.EventHandler(this.clsComm_OnComm_NCA);
             byte[] buff_recv = (byte[])clsGlobal.Modbus_comm.clsComm.Input;
-            write_one();
+            write_all();
         }
         private String GetString(byte position, byte str_len)
         {
