@@ -253,7 +253,7 @@ namespace Calveria
 			// btnRefresh
 			// 
 			btnRefresh.Font = new Font("Microsoft Sans Serif", 8.25F, FontStyle.Bold, GraphicsUnit.Point, 0);
-			btnRefresh.Location = new Point(22, 317);
+			btnRefresh.Location = new Point(22, 289);
 			btnRefresh.Name = "btnRefresh";
 			btnRefresh.Size = new Size(96, 36);
 			btnRefresh.TabIndex = 87;
@@ -337,7 +337,7 @@ namespace Calveria
 			{
 				UpdateRam(cur_chno);
 				frmFileTransfer transfer = new frmFileTransfer();
-				transfer.save_part_file(clsGlobal.offline_file_serial_no, clsGlobal.offline_file_description, frmFileTransfer.save_part_file_id.DigitalInput);
+				transfer.save_part_file(clsGlobal.offline_file_serial_no, clsGlobal.offline_file_description, frmFileTransfer.save_part_file_id.DigitalOutput);
 				transfer.Dispose();
 			}
 		}
