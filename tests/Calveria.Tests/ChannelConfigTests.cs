@@ -58,11 +58,10 @@ namespace Calveria.Tests
 			return text;
 		}
 
-		static MainForm Connect(PanelStandIn panel, byte level)
+		static void Connect(PanelStandIn panel, byte level)
 		{
-			MainForm main = Ui.Connect(panel);
+			Ui.Connect(panel);
 			clsGlobal.secu_level = level;
-			return main;
 		}
 
 		[Fact]
@@ -93,8 +92,9 @@ namespace Calveria.Tests
 					});
 					Assert.Equal("Oil Press 2", text);
 					Assert.Equal("-150", limit);
-					Assert.Contains("Channel 3:  Oil Press 2", Report(r => r.ReportSectionFlags.AIConfig = 3));
-					Assert.Contains("Setpoint GT 1: -150", Report(r => r.ReportSectionFlags.AIConfig = 3));
+					string report = Report(r => r.ReportSectionFlags.AIConfig = 3);
+					Assert.Contains("Channel 3:  Oil Press 2", report);
+					Assert.Contains("Setpoint GT 1: -150", report);
 				});
 		}
 

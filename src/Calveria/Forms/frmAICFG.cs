@@ -92,7 +92,7 @@ namespace Calveria
 			{
 				btnApply.Enabled = false;
 			}
-			has_CANbus = clsGlobal.HasCANbus() && clsGlobal.CANbus != null;
+			has_CANbus = clsGlobal.HasCANbus();
 			cmbSource.Enabled = has_CANbus;
 		}
 
@@ -568,10 +568,15 @@ namespace Calveria
 
 		private void frmAICFG_Load(object sender, EventArgs e)
 		{
-			if (clsGlobal._connect > 0 && clsGlobal.log_text_done == 0)
+			if (clsGlobal._connect > 0)
 			{
-				Read_panel();
-				return;
+				// the CAN sources are written back with every Apply, so take the panel's first
+				frmPortCFG.ReadGlobalCANbusConfigFromPanel();
+				if (clsGlobal.log_text_done == 0)
+				{
+					Read_panel();
+					return;
+				}
 			}
 			updateDisplayScreen(0);
 		}
@@ -580,6 +585,7 @@ namespace Calveria
 		{
 			if (clsGlobal._connect > 0)
 			{
+				frmPortCFG.ReadGlobalCANbusConfigFromPanel();
 				Read_panel();
 			}
 		}
@@ -663,7 +669,7 @@ namespace Calveria
 				output_str += "Channel " + (i + 1) + ":  " + ("" + clsGlobal.AnalogNonCachedArray[i].DisplayText).Trim() + " (" + ("" + clsGlobal.AnalogNonCachedArray[i].Units).Trim() + ")\r\n";
 				output_str += "  Function: " + Item(clsGlobal.AI_function_str, a.Function) + ",  Analog Assign: " + Item(clsGlobal.AI_AnalogAssign_str, (a.AnalogAssign == 255) ? 8 : a.AnalogAssign - 24) + "\r\n";
 				output_str += "  " + Modes_string(a.OpetionModes);
-				if (clsGlobal.HasCANbus() && clsGlobal.CANbus != null)
+				if (clsGlobal.HasCANbus())
 				{
 					output_str += ",  CAN Source: " + CANbusConfig.ParamToString(clsGlobal.CANbus.Parameters[i]);
 				}
