@@ -28,7 +28,7 @@ namespace Calveria
 			this.index = index;
 			this.notify = notify;
 			this.Text = name;
-			this.BackColor = System.Drawing.Color.FromArgb(224, 224, 224);
+			this.BackColor = Color.FromArgb(224, 224, 224);
 			this.Cursor = Cursors.Hand;
 			this.SetStyle(ControlStyles.AllPaintingInWmPaint | ControlStyles.OptimizedDoubleBuffer | ControlStyles.ResizeRedraw, true);
 		}
