@@ -11,14 +11,7 @@ namespace Calveria.Tests
 		static PanelStandIn Online(ushort type)
 		{
 			PanelStandIn p = Ui.StartPanel(type);
-			Ui.StartProgram(p);
-			Ui.Find<frmSite>().Close();
-			clsGlobal.panelType = (short)type;
-			clsGlobal.Modbus_comm.init_port(1);
-			clsGlobal._connect = 1;
-			clsGlobal.log_text_done = 1;
-			clsGlobal.init_channel_number();
-			clsGlobal.DCPVersionInfo = "Generator Controller Release 3.2A ";
+			Ui.Connect(p);
 			return p;
 		}
 
@@ -80,6 +73,39 @@ namespace Calveria.Tests
 					{
 						Assert.Equal("150", Ui.Field<TextBox>(f, "txtRegKP").Text);
 						Assert.Equal("480", Ui.Field<TextBox>(f, "txtTargetVolts").Text);
+					});
+				}
+			});
+		}
+
+		[Fact]
+		public void GovernorAppliesGainAndActuatorType()
+		{
+			Ui.Run(() =>
+			{
+				using (PanelStandIn p = Online(0))
+				{
+					p.WriteWord(0, 0x0434c0, 300);
+					p.WriteWord(0, 0x0434ce, 6000);
+					p.WriteWord(0, 0x0434ea, 9);
+					clsGlobal.secu_level = 1;
+					Drive<frmGovernor>("menuGovCFG", f =>
+					{
+						Assert.Equal("300", Ui.Field<TextBox>(f, "txtStandbyKP").Text);
+						Assert.Equal("9", Ui.Field<TextBox>(f, "txtSoftStartTimer").Text);
+						Set(f, "txtStandbyKP", "320");
+						Ui.Field<ComboBox>(f, "combActuator").SelectedIndex = 2;
+						Apply(f);
+					});
+					Assert.Empty(Ui.Messages);
+					Assert.Equal(320, p.ReadWord(0, 0x0434c0));
+					Assert.Equal(2, p.ReadWord(0, 0x0434d2));
+					Assert.Equal(6000, p.ReadWord(0, 0x0434ce));
+					Assert.Equal(9, p.ReadWord(0, 0x0434ea));
+					Drive<frmGovernor>("menuGovCFG", f =>
+					{
+						Assert.Equal("320", Ui.Field<TextBox>(f, "txtStandbyKP").Text);
+						Assert.Equal(frmGovernor.actuator[2], Ui.Field<ComboBox>(f, "combActuator").Text);
 					});
 				}
 			});
