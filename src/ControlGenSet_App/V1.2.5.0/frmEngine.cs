@@ -872,7 +872,7 @@ namespace Calveria
             byte[] buff = new byte[100];
             do
             {
-                clsGlobal.Modbus_comm.verReadWrite(clsGlobal.curSID, num2, 0x20, 2, this.set_data);
+                clsGlobal.Modbus_comm.verReadWrite(clsGlobal.curSID, num2, 0x18, 2, this.set_data);
                 Thread.Sleep(400);
                 buff = (byte[]) clsGlobal.Modbus_comm.clsComm.Input;
                 num = (short) (num + 1);
