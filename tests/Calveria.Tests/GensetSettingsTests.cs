@@ -64,6 +64,7 @@ namespace Calveria.Tests
 						Ui.Field<CheckBox>(f, "chkMultiVoltage").Checked = true;
 						Apply(f);
 					});
+					Assert.Empty(Ui.Messages);
 					Assert.Equal(150, p.ReadWord(0, 0x043540));
 					Assert.Equal(480, p.ReadWord(0, 0x043546));
 					Assert.Equal(0x1E05, p.ReadWord(0, 0x043564));

@@ -231,10 +231,13 @@ namespace Calveria
 			this.txtStandbyKP.Text = clsGlobal.gov.Standby_KP.ToString();
 			this.txtStandbyKI.Text = clsGlobal.gov.Standby_KI.ToString();
 			this.txtStandbyKD.Text = clsGlobal.gov.Standby_KD.ToString();
-			this.txtSyncKP.Text = clsGlobal.gov.Synchronizing_KP.ToString();
-			this.txtSyncKI.Text = clsGlobal.gov.Synchronizing_KI.ToString();
-			this.txtSyncKD.Text = clsGlobal.gov.Synchronizing_KD.ToString();
-			this.txtSyncGain.Text = clsGlobal.gov.Synchronizing_gain.ToString();
+			if (clsGlobal.gov.HasSynchronizing())
+			{
+				this.txtSyncKP.Text = clsGlobal.gov.Synchronizing_KP.ToString();
+				this.txtSyncKI.Text = clsGlobal.gov.Synchronizing_KI.ToString();
+				this.txtSyncKD.Text = clsGlobal.gov.Synchronizing_KD.ToString();
+				this.txtSyncGain.Text = clsGlobal.gov.Synchronizing_gain.ToString();
+			}
 			this.txtQuietKP.Text = clsGlobal.gov.LowSpeedExercise_KP.ToString();
 			this.txtQuietKI.Text = clsGlobal.gov.LowSpeedExercise_KI.ToString();
 			this.txtQuietKD.Text = clsGlobal.gov.LowSpeedExercise_KD.ToString();
@@ -253,7 +256,10 @@ namespace Calveria
 			this.txtSoftStartTimer.Text = clsGlobal.gov.Soft_start_timer.ToString();
 			this.txtSensorSource.Text = clsGlobal.gov.SensorSource.ToString();
 			this.txtPowerKP.Text = clsGlobal.gov.Power_KP.ToString();
-			this.txtDesync.Text = clsGlobal.gov.Desync_Hz.ToString("0.00");
+			if (clsGlobal.gov.HasDesyncParameter())
+			{
+				this.txtDesync.Text = clsGlobal.gov.Desync_Hz.ToString("0.00");
+			}
 		}
 
 		// Returns 1 if there is a user error
