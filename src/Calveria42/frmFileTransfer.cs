@@ -458,6 +458,7 @@ namespace Calveria
 		public static clsConfig_file DeserializeConfig(string file_name, clsConfig_file aConfig)
 		{
 			string fname;
+			int n = clsGlobal.CommandLine.FileList.Count;
 			for( int i = -1 ; i < clsGlobal.CommandLine.FileList.Count ; ++i )
 			{
 				// The first include file is the top level file being openned...
@@ -494,6 +495,7 @@ namespace Calveria
 					clsGlobal.Tools.Display_err( e.ToString() , "Configurations" );
 				}
 			}
+			clsGlobal.CommandLine.FileList.RemoveRange(n, clsGlobal.CommandLine.FileList.Count - n);
 
 			return aConfig;
 		}
@@ -1195,6 +1197,7 @@ namespace Calveria
 			aConfig.gov_config.LowSpeedExercise_StartPosition = clsGlobal.gov.LowSpeedExercise_StartPosition;
 			aConfig.gov_config.Windup_Parameter = clsGlobal.gov.GovArray_Windup_Parameter;
 			aConfig.gov_config.Desync_Hz = clsGlobal.gov.Desync_Hz;
+			aConfig.gov_config.SensorSource = clsGlobal.gov.SensorSource;
 		}
 
 		/*! \brief This routine stores the dialout number configuration to file.
@@ -1958,7 +1961,7 @@ namespace Calveria
 		private void write_finish()
 		{
 			progFtoP.Value = 100;
-			if( bCancel[ 0 ] == 0 )
+			if( bCancel[ 1 ] == 0 )
 			{
 				labWrite_Statues.Text = "Download Analog Channel Data";
 				progPtoF.Value = 0;
@@ -1993,7 +1996,7 @@ namespace Calveria
 		{
 			clsGlobal.Tools.setting_timer( 0 );
 			progFtoP.Value = 100;
-			if( bCancel[ 0 ] == 0 )
+			if( bCancel[ 1 ] == 0 )
 			{
 				labWrite_Statues.Text = "Download Digital Output Data";
 				progPtoF.Value = 0;	
@@ -2569,6 +2572,7 @@ namespace Calveria
 				Config.Air_Fuel = new Air_Fuel_config();
 			}
 			clsGlobal.AirFuel.enable = Config.Air_Fuel.enable;
+			clsGlobal.AirFuel.PulseWidth = Config.Air_Fuel.PulseWidth;
 			clsGlobal.AirFuel.KpUp = Config.Air_Fuel.KpUp;
 			clsGlobal.AirFuel.KpDown = Config.Air_Fuel.KpDown;
 			clsGlobal.AirFuel.step = Config.Air_Fuel.step;

@@ -968,9 +968,11 @@ namespace Calveria
 				//allow file transfer to be started from the command line
 				if(clsGlobal.CommandLine.Transfer)
 				{
+					Release_res();
 					frmFileTransfer trans_form = new frmFileTransfer();
 					trans_form.ShowDialog();
 					trans_form.Dispose();
+					back_res();
 					return;
 				}
 			}

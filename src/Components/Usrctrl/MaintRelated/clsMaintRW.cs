@@ -359,8 +359,8 @@ namespace Calveria
         {
             time_out.Stop();
             clsGlobal.Modbus_comm.clsComm.OnComm -= on_write_lifeUsed_2;
-            write_all_ok();
             byte[] data_recv = (byte[])clsGlobal.Modbus_comm.clsComm.Input;
+            write_all_ok();
             time_out.Elapsed -= time_out_Elapsed;  // critical
         }
     }

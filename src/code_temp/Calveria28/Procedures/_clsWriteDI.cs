@@ -52,8 +52,8 @@ namespace Calveria
             write_all_DI = d2;
 
             DI_Crit_size = (int)clsGlobal.vtag("DI_Chan_Crit_size");
-            max_CA_pac = clsGlobal.DI_CHANNEL_MAX / DI_Crit_size;
-            last_CA_len = clsGlobal.DI_CHANNEL_MAX % DI_Crit_size;
+            max_CA_pac = (clsGlobal.DI_CHANNEL_MAX - 1) / DI_Crit_size;
+            last_CA_len = (clsGlobal.DI_CHANNEL_MAX - 1) % DI_Crit_size + 1;
 
             isH = clsGlobal.isHPanel();
             if (isH)
