@@ -176,17 +176,21 @@ namespace CalveriaPanel
 			DateTime last = DateTime.Now;
 			int n;
 			while (running && (n = s.Read(chunk, 0, chunk.Length)) > 0)
-			{
-				if ((DateTime.Now - last).TotalMilliseconds > 100)
-					buf.Clear();	// a silent gap ends any partial frame
-				last = DateTime.Now;
-				for (int i = 0; i < n; i++)
-					buf.Add(chunk[i]);
-				byte[] reply;
-				while (TakeFrame(buf, out reply))
-					if (reply != null)
-						s.Write(reply, 0, reply.Length);
-			}
+				Feed(s, buf, chunk, n, ref last);
+		}
+
+		// adds received bytes to the frame buffer and answers every whole frame in it
+		protected void Feed(NetworkStream s, List<byte> buf, byte[] chunk, int n, ref DateTime last)
+		{
+			if ((DateTime.Now - last).TotalMilliseconds > 100)
+				buf.Clear();	// a silent gap ends any partial frame
+			last = DateTime.Now;
+			for (int i = 0; i < n; i++)
+				buf.Add(chunk[i]);
+			byte[] reply;
+			while (TakeFrame(buf, out reply))
+				if (reply != null)
+					s.Write(reply, 0, reply.Length);
 		}
 
 		private static int FrameLength(List<byte> b)
@@ -329,6 +333,118 @@ namespace CalveriaPanel
 				default:
 					return Exception(fc, 1);
 			}
+		}
+	}
+	/// <summary>
+	/// The panel behind a Hayes modem (--modem). In command mode AT commands are answered OK, ATD with
+	/// CONNECT and the speed (or DialReply, e.g. BUSY) and ATA with CONNECT; an init string with S0=n
+	/// (n > 0) sets auto-answer, so that Ring() rings and then connects. Online it is the Modbus panel
+	/// until +++ returns it to command mode, where ATH hangs up.
+	/// </summary>
+	public class ModemStandIn : PanelStandIn
+	{
+		public string Speed = "33600";
+		public string DialReply;
+		public readonly List<string> Commands = new List<string>();
+		public volatile bool Online;
+		private volatile bool autoAnswer;
+		private NetworkStream line;
+
+		public ModemStandIn(int port, byte slaveId, ushort panelType, string version, byte gens)
+			: base(port, slaveId, panelType, version, gens)
+		{
+		}
+
+		/// <summary>An incoming call: RING, then CONNECT when auto-answer is set.</summary>
+		public void Ring()
+		{
+			Say("RING");
+			if (autoAnswer)
+			{
+				Thread.Sleep(300);
+				Online = true;
+				Say("CONNECT " + Speed);
+			}
+		}
+
+		private void Say(string text)
+		{
+			NetworkStream s = line;
+			byte[] b = Encoding.ASCII.GetBytes("\r\n" + text + "\r\n");
+			if (s != null)
+				lock (s)
+					s.Write(b, 0, b.Length);
+		}
+
+		protected override void Serve(object state)
+		{
+			TcpClient c = (TcpClient)state;
+			NetworkStream s = c.GetStream();
+			line = s;
+			Online = false;
+			try
+			{
+				List<byte> buf = new List<byte>();
+				StringBuilder cmd = new StringBuilder();
+				byte[] chunk = new byte[1024];
+				DateTime last = DateTime.Now;
+				int n;
+				while ((n = s.Read(chunk, 0, chunk.Length)) > 0)
+				{
+					string text = Encoding.ASCII.GetString(chunk, 0, n);
+					if (Online && text.StartsWith("+++"))
+					{
+						Online = false;
+						Say("OK");
+					}
+					else if (Online)
+					{
+						Feed(s, buf, chunk, n, ref last);
+						continue;
+					}
+					foreach (char ch in text)
+					{
+						if (ch != '\r')
+						{
+							cmd.Append(ch);
+							continue;
+						}
+						Command(cmd.ToString().ToUpper());
+						cmd.Length = 0;
+					}
+				}
+			}
+			catch (Exception)
+			{
+			}
+			finally
+			{
+				if (line == s)
+					Online = false;
+				c.Close();
+			}
+		}
+
+		private void Command(string line)
+		{
+			int at = line.IndexOf("AT");
+			if (at < 0)
+				return;
+			string cmd = line.Substring(at).Trim();
+			lock (Commands)
+				Commands.Add(cmd);
+			int s0 = cmd.IndexOf("S0=");
+			if (s0 >= 0)
+				autoAnswer = cmd.Length > s0 + 3 && cmd[s0 + 3] != '0';
+			if (cmd.StartsWith("ATH"))
+				Online = false;
+			if (cmd.StartsWith("ATD") || cmd == "ATA")
+			{
+				Online = cmd == "ATA" || DialReply == null;
+				Say(Online ? "CONNECT " + Speed : DialReply);
+			}
+			else
+				Say("OK");
 		}
 	}
 }

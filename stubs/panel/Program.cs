@@ -1,5 +1,6 @@
 // Console start of the panel stand-in (see PanelStandIn.cs).
-// Usage: panel [--port 5021] [--sid 1] [--type 0] [--gens 2] [--version "Generator Controller Release 3.2A "]
+// Usage: panel [--port 5021] [--sid 1] [--type 0] [--gens 2] [--version "Generator Controller Release 3.2A "] [--modem]
+// With --modem the panel sits behind a Hayes modem (ModemStandIn); type "ring" and Enter to call in.
 namespace CalveriaPanel
 {
 	using System;
@@ -13,19 +14,25 @@ namespace CalveriaPanel
 			byte sid = 1, gens = 2;
 			ushort type = 0;
 			string version = "Generator Controller Release 3.2A ";
-			for (int i = 0; i + 1 < args.Length; i += 2)
+			bool modem = false;
+			for (int i = 0; i < args.Length; i++)
 			{
 				switch (args[i])
 				{
-					case "--port": port = int.Parse(args[i + 1]); break;
-					case "--sid": sid = byte.Parse(args[i + 1]); break;
-					case "--type": type = ushort.Parse(args[i + 1]); break;
-					case "--gens": gens = byte.Parse(args[i + 1]); break;
-					case "--version": version = args[i + 1]; break;
+					case "--port": port = int.Parse(args[++i]); break;
+					case "--sid": sid = byte.Parse(args[++i]); break;
+					case "--type": type = ushort.Parse(args[++i]); break;
+					case "--gens": gens = byte.Parse(args[++i]); break;
+					case "--version": version = args[++i]; break;
+					case "--modem": modem = true; break;
 				}
 			}
-			PanelStandIn panel = new PanelStandIn(port, sid, type, version, gens);
-			Console.WriteLine("Panel stand-in: type " + type + ", slave ID " + sid + ", on 127.0.0.1:" + panel.Port);
+			PanelStandIn panel = modem ? new ModemStandIn(port, sid, type, version, gens) : new PanelStandIn(port, sid, type, version, gens);
+			Console.WriteLine("Panel stand-in" + (modem ? " behind a modem" : "") + ": type " + type + ", slave ID " + sid + ", on 127.0.0.1:" + panel.Port);
+			string input;
+			while (modem && (input = Console.ReadLine()) != null)
+				if (input.Trim() == "ring")
+					((ModemStandIn)panel).Ring();
 			Thread.Sleep(Timeout.Infinite);
 		}
 	}
