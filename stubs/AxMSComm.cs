@@ -145,6 +145,9 @@ namespace AxMSCommLib
 
 		private void Raise()
 		{
+			lock (sync)
+				if (buffer.Count < rThreshold)
+					return;	// the bytes were taken before the event came: none wait any more
 			EventHandler h = OnComm;
 			if (h != null)
 				h(this, EventArgs.Empty);
