@@ -1,3 +1,4 @@
+using System;
 using System.Windows.Forms;
 using Calveria;
 using CalveriaPanel;
@@ -7,35 +8,18 @@ namespace Calveria.Tests
 {
 	public class DiagnosticsTests
 	{
-		static void T(string s){System.IO.File.AppendAllText("/tmp/h9trace",System.DateTime.Now.ToString("HH:mm:ss.fff ")+s+"\n");}
-
-		internal static PanelStandIn Online(PanelStandIn panel)
+		internal static PanelStandIn Panel(ushort type, string release = "3.2A ")
 		{
-			Ui.StartProgram(panel);
-			clsGlobal.panelType = (byte)panel.ReadWord(0, PanelStandIn.REG_PANEL_TYPE);
-			clsGlobal.DCPVersionInfo = panel.ReadText(0, PanelStandIn.PRODUCT_VERSION, 64);
-			clsGlobal.curSID = 1;
-			clsGlobal.Modbus_comm.init_port(1);
-			clsGlobal._connect = 1;
-			clsGlobal.log_text_done = 1;
-			clsGlobal.init_channel_number();
-			Ui.On<frmStartup_loading>(f => f.Close());
-			Ui.Find<frmSite>().Close();
-			Ui.Pump(200);
-			return panel;
-		}
-
-		internal static PanelStandIn Online(ushort type, string release = "3.2A ")
-		{
-			return Online(new PanelStandIn(0, 1, type, "Generator Controller Release " + release, 2));
+			return new PanelStandIn(0, 1, type, "Generator Controller Release " + release, 2);
 		}
 
 		[Fact]
 		public void AnalogInputsShowProcessedThenRawValues()
 		{
+			using (PanelStandIn panel = Panel(0))
 			Ui.Run(() =>
 			{
-				PanelStandIn panel = Online(0);
+				Ui.Connect(panel);
 				panel.Write(0, clsGlobal.vtag("AI_Result_start") + 4, new byte[] { 0, 0, 0x30, 0x39 });
 				panel.WriteWord(0, clsGlobal.vtag("_Raw_A2D_Data_start") + 26, 777);
 				string processed = null, raw = null;
@@ -58,9 +42,10 @@ namespace Calveria.Tests
 		[Fact]
 		public void DigitalInputsOnH100ShowProcessedAndRawStates()
 		{
+			using (PanelStandIn panel = Panel(9))
 			Ui.Run(() =>
 			{
-				PanelStandIn panel = Online(9);
+				Ui.Connect(panel);
 				panel.Write(0, clsGlobal.vtag("DI_Results"), new byte[] { 0x80 });
 				panel.Write(0, clsGlobal.vtag("DI_Raw_Bits"), new byte[] { 0x40 });
 				string seen = null;
@@ -80,14 +65,17 @@ namespace Calveria.Tests
 		[Fact]
 		public void DigitalOutputFunctionsFollowThePanel()
 		{
+			using (PanelStandIn panel = Panel(0))
 			Ui.Run(() =>
 			{
-				PanelStandIn panel = Online(0);
+				panel.WriteText(0, clsGlobal.vtag("DO_Chan_Prom_start") + 2 * 32 + 2, "FUEL RELAY", 20);
+				Ui.Connect(panel);
 				uint addr = clsGlobal.vtag("DO_Results");
 				panel.Write(0, addr, new byte[] { 0x80, 0, 0, 0x01 });
-				string first = null, later = null;
+				string first = null, later = null, name = null;
 				Ui.On<frmDORes1>(f =>
 				{
+					name = Ui.Field<Label[]>(f, "text_name")[2].Text.Trim();
 					Label[] state = Ui.Field<Label[]>(f, "lab_color");
 					Ui.WaitFor(() => state[0].Text == "ON", 3000);
 					first = state[0].Text + state[1].Text + state[31].Text;
@@ -97,17 +85,43 @@ namespace Calveria.Tests
 					f.Close();
 				});
 				Ui.Menu("menuDORes");
+				Assert.Equal("3. FUEL RELAY", name);
 				Assert.Equal("ONOFFON", first);
 				Assert.Equal("OFFON", later);
 			});
 		}
 
 		[Fact]
-		public void DigitalOutputChannelsShowRawAndHuioBits()
+		public void DigitalOutputFunctionsReadTheirOwnTextsWhenLoadingWasCancelled()
 		{
+			using (PanelStandIn panel = Panel(0))
 			Ui.Run(() =>
 			{
-				PanelStandIn panel = Online(9, "3.3A ");
+				panel.WriteText(0, clsGlobal.vtag("DO_Chan_Prom_start") + 119 * 32 + 2, "LAST OUTPUT", 20);
+				for (int i = 0; i < 3; i++)	// the loading at connect, again by the genset view, and by the menu
+					Ui.On<frmStartup_loading>(f => Ui.Call(f, "btnCancel_Click", f, EventArgs.Empty));
+				Ui.Connect(panel);
+				string name = null;
+				Ui.On<frmDORes1>(f =>
+				{
+					Label[] text = Ui.Field<Label[]>(f, "text_name");
+					Ui.WaitFor(() => Ui.Field<Button>(f, "btnClose").Enabled, 30000);
+					name = text[119].Text.Trim();
+					f.Close();
+				});
+				Ui.Menu("menuDORes");
+				Assert.Equal(0, clsGlobal.log_text_done);
+				Assert.Equal("120. LAST OUTPUT", name);
+			});
+		}
+
+		[Fact]
+		public void DigitalOutputChannelsShowRawAndHuioBits()
+		{
+			using (PanelStandIn panel = Panel(9, "3.3A "))
+			Ui.Run(() =>
+			{
+				Ui.Connect(panel);
 				panel.Write(0, clsGlobal.vtag("DO_Raw_Bits"), new byte[] { 0x80, 0x40 });
 				panel.Write(0, clsGlobal.vtag("_HUIO") + 4, new byte[] { 0x00, 0x01 });
 				string seen = null;
