@@ -10,7 +10,7 @@ namespace Calveria
 		/// End points of the arrow from label a to label b: 1 (and 0) right side of a to left side of b,
 		/// 2 bottom of a to top of b, 3 left side of a to right side of b, 4 top of a to bottom of b.
 		/// </summary>
-		private void line_pt(Label a, Label b, int dir, out Point start, out Point end)
+		internal static void line_pt(Label a, Label b, int dir, out Point start, out Point end)
 		{
 			switch (dir)
 			{
