@@ -24,6 +24,7 @@ namespace AxMSCommLib
 		private TcpClient client;
 		private NetworkStream stream;
 		private bool raised;
+		private bool queued;
 		private short rThreshold;
 
 		public short CommPort = 1;
@@ -143,9 +144,10 @@ namespace AxMSCommLib
 		{
 			lock (sync)
 			{
-				if (raised || rThreshold <= 0 || buffer.Count < rThreshold || !IsHandleCreated)
+				if (raised || queued || rThreshold <= 0 || buffer.Count < rThreshold || !IsHandleCreated)
 					return;
 				raised = true;
+				queued = true;	// one event at a time waits to be raised
 			}
 			BeginInvoke(new MethodInvoker(Raise));
 		}
@@ -153,11 +155,11 @@ namespace AxMSCommLib
 		private void Raise()
 		{
 			lock (sync)
-				if (buffer.Count < rThreshold)
-					return;	// the bytes were taken before the event came: none wait any more
+				queued = false;
 			EventHandler h = OnComm;
 			if (h != null)
 				h(this, EventArgs.Empty);
+			Check();
 		}
 	}
 }
