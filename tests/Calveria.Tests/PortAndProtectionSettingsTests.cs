@@ -15,6 +15,8 @@ namespace Calveria.Tests
 		{
 			PanelStandIn panel = new PanelStandIn(0, 1, type, "Generator Controller Release " + release, 1);
 			Ui.StartProgram(panel);
+			Ui.Find<frmSite>().Close();
+			Ui.Pump(100);
 			clsGlobal.panelType = (short)type;
 			clsGlobal.curSID = 1;
 			clsGlobal.DCPVersionInfo = "Generator Controller Release " + release;
