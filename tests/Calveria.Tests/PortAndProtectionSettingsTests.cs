@@ -14,16 +14,9 @@ namespace Calveria.Tests
 		private static PanelStandIn Open(ushort type, string release, byte level)
 		{
 			PanelStandIn panel = new PanelStandIn(0, 1, type, "Generator Controller Release " + release, 1);
-			Ui.StartProgram(panel);
-			Ui.Find<frmSite>().Close();
-			Ui.Pump(100);
-			clsGlobal.panelType = (short)type;
-			clsGlobal.curSID = 1;
-			clsGlobal.DCPVersionInfo = "Generator Controller Release " + release;
-			clsGlobal.Modbus_comm.init_port(1);
-			clsGlobal._connect = 1;
-			clsGlobal.log_text_done = 1;
-			clsGlobal.init_channel_number();
+			clsGlobal.DCPVersionInfo = "";
+			Ui.Connect(panel);
+			Assert.Equal(1, clsGlobal._connect);
 			clsGlobal.secu_level = level;
 			return panel;
 		}
