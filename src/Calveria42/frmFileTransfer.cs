@@ -2569,6 +2569,7 @@ namespace Calveria
 				Config.Air_Fuel = new Air_Fuel_config();
 			}
 			clsGlobal.AirFuel.enable = Config.Air_Fuel.enable;
+			clsGlobal.AirFuel.PulseWidth = Config.Air_Fuel.PulseWidth;
 			clsGlobal.AirFuel.KpUp = Config.Air_Fuel.KpUp;
 			clsGlobal.AirFuel.KpDown = Config.Air_Fuel.KpDown;
 			clsGlobal.AirFuel.step = Config.Air_Fuel.step;

@@ -24,8 +24,11 @@ namespace Calveria.Tests
 		/// <summary>Opens the dialog by its menu item and runs the action on it once it is shown, then closes it.</summary>
 		private static void Dialog<T>(string menu, Action<T> action) where T : Form
 		{
-			Ui.On<T>(f => f.BeginInvoke(new Action(() => { try { action(f); } finally { f.Close(); } })));
+			Exception err = null;
+			Ui.On<T>(f => f.BeginInvoke(new Action(() => { try { action(f); } catch (Exception e) { err = e; } f.Close(); })));
 			Ui.Menu(menu);
+			if (err != null)
+				throw new Exception("In " + typeof(T).Name, err);
 		}
 
 		private static T Ctl<T>(Form f, string name)
@@ -106,6 +109,30 @@ namespace Calveria.Tests
 					Assert.Equal(0x0109, panel.ReadWord(0, HUIO));
 				}
 			});
+		}
+
+		[Fact]
+		public void HuioSetupOfflineSavesToTheOfflineFile()
+		{
+			string file = System.IO.Path.GetTempFileName();
+			Ui.Run(() =>
+			{
+				Ui.StartProgram(null);
+				MainForm._set_offline = 1;
+				clsGlobal.offline_file_name = file;
+				clsGlobal.panelType = 9;
+				clsGlobal.DCPVersionInfo = "";
+				clsGlobal.HUIO.Enable = 4;
+				Dialog<frmHUIO_setup>("menuHUIOSEtup", f =>
+				{
+					CheckBox[] chk = Ctl<CheckBox[]>(f, "chkHUIO");
+					Assert.True(chk[2].Checked);
+					chk[0].Checked = true;
+					Ctl<Button>(f, "btnApply").PerformClick();
+				});
+			});
+			Assert.Equal(5, frmFileTransfer.DeserializeConfig(file).HUIO.Enable);
+			System.IO.File.Delete(file);
 		}
 
 		[Fact]

@@ -14,7 +14,6 @@ namespace Calveria
 		private System.Windows.Forms.Button btnHelp;
 		private System.Windows.Forms.Button btnClose;
 		private System.Windows.Forms.Button btnApply;
-		private System.Windows.Forms.Label lblHeader;
 		private System.Windows.Forms.Label[] lblPort;
 		private System.Windows.Forms.TextBox[] txtType;
 		private System.Windows.Forms.ComboBox[] combBaud;
@@ -37,7 +36,6 @@ namespace Calveria
 			this.btnHelp = new System.Windows.Forms.Button();
 			this.btnClose = new System.Windows.Forms.Button();
 			this.btnApply = new System.Windows.Forms.Button();
-			this.lblHeader = new System.Windows.Forms.Label();
 			this.lblPort = new System.Windows.Forms.Label[port_count];
 			this.txtType = new System.Windows.Forms.TextBox[port_count];
 			this.combBaud = new System.Windows.Forms.ComboBox[port_count];
@@ -47,12 +45,18 @@ namespace Calveria
 			this.txtCANFlags = new System.Windows.Forms.TextBox();
 			this.SuspendLayout();
 			// 
-			// lblHeader
+			// column headers
 			// 
-			this.lblHeader.Location = new System.Drawing.Point(16, 12);
-			this.lblHeader.Name = "lblHeader";
-			this.lblHeader.Size = new System.Drawing.Size(584, 20);
-			this.lblHeader.Text = "Port        Function     Baud rate          Parity                                       Modbus ID";
+			string[] heads = { "Port", "Function", "Baud rate", "Parity", "Modbus ID" };
+			int[] xs = { 16, 80, 160, 272, 512 };
+			for(int k=0;k<heads.Length;k++)
+			{
+				System.Windows.Forms.Label head = new System.Windows.Forms.Label();
+				head.Location = new System.Drawing.Point(xs[k], 12);
+				head.Size = new System.Drawing.Size((k < heads.Length - 1) ? xs[k + 1] - xs[k] - 4 : 96, 20);
+				head.Text = heads[k];
+				this.Controls.Add(head);
+			}
 			// 
 			// one row per panel port: function, baud rate, parity, Modbus ID
 			// 
@@ -119,7 +123,6 @@ namespace Calveria
 			// 
 			this.AutoScaleBaseSize = new System.Drawing.Size(5, 13);
 			this.ClientSize = new System.Drawing.Size(608, 264);
-			this.Controls.Add(this.lblHeader);
 			this.Controls.Add(this.lblCAN);
 			this.Controls.Add(this.txtCANFlags);
 			this.Controls.Add(this.btnApply);
