@@ -128,5 +128,26 @@ namespace Calveria.Tests
 				Assert.DoesNotContain(Ui.Messages, m => m.Contains("bootloader"));
 			});
 		}
+			[Fact]
+		public void HelpIndexAndAFormsHelpButtonOpenTheirPages()
+		{
+			string dir = Path.Combine(Path.GetTempPath(), "viewer" + Guid.NewGuid().ToString("N").Substring(0, 8));
+			Directory.CreateDirectory(dir);
+			string opened = Path.Combine(dir, "opened.txt");
+			File.WriteAllText(Path.Combine(dir, "viewer"), "#!/bin/sh\necho \"$1\" >> " + opened + "\n");
+			System.Diagnostics.Process.Start("chmod", "+x " + Path.Combine(dir, "viewer")).WaitForExit();
+			Environment.SetEnvironmentVariable("MONO_HELP_VIEWER", Path.Combine(dir, "viewer"));
+			Ui.Run(() =>
+			{
+				Ui.StartProgram(null);
+				Ui.Menu("menuHelpIndex");
+				Ui.Field<Button>(Ui.Find<frmSite>(), "btnHelp").PerformClick();
+				Ui.WaitFor(() => File.Exists(opened) && File.ReadAllLines(opened).Length == 2, 5000);
+			});
+			string[] pages = File.ReadAllLines(opened);
+			Assert.EndsWith("help/index.html", pages[0]);
+			Assert.EndsWith("help/User_Site_Table.html", pages[1]);
+			Assert.All(pages, p => Assert.Contains("<h1>", File.ReadAllText(p)));
+		}
 	}
 }

@@ -224,7 +224,9 @@ namespace Calveria.Tests
 			Environment.SetEnvironmentVariable("COM1", panel == null ? null : "127.0.0.1:" + panel.Port);
 			Reset();
 			clsGlobal.main_form = new MainForm();
+			// the test host's folder lacks the trailing '/' that the program's own folder has
 			clsGlobal.AppexePath = AppDomain.CurrentDomain.BaseDirectory.TrimEnd('/') + "/";
+			Field<HelpProvider>(clsGlobal.main_form, "helpProvider1").HelpNamespace = clsGlobal.AppexePath + "help/index.html";
 			Call(clsGlobal.main_form, "user_port_init");
 			clsPort.current_serial_port = 1;
 			clsGlobal.Connect_type = 1;
