@@ -517,7 +517,7 @@ public class frmEventLog_Display : System.Windows.Forms.Form
 			index+=3;
 			try
 			{
-				DateTime myTime  = new DateTime(ram_buff[index+5], ram_buff[index+3], ram_buff[index+4], ram_buff[index], ram_buff[index+1], ram_buff[index+2]) ;
+				DateTime myTime  = new DateTime(2000 + ram_buff[index+5], ram_buff[index+3], ram_buff[index+4], ram_buff[index], ram_buff[index+1], ram_buff[index+2]) ;
 
 				clsGlobal.event_log_ram[i].Time = myTime.ToShortTimeString();
 				clsGlobal.event_log_ram[i].Date = myTime.ToShortDateString();

@@ -651,7 +651,7 @@ namespace Calveria
                 start += 1;
                 try
                 {
-                    DateTime tempDateTime = (new DateTime(ram_buff[start + 5], ram_buff[start + 3], ram_buff[start + 4], ram_buff[start], ram_buff[start + 1], ram_buff[start + 2]));
+                    DateTime tempDateTime = (new DateTime(2000 + ram_buff[start + 5], ram_buff[start + 3], ram_buff[start + 4], ram_buff[start], ram_buff[start + 1], ram_buff[start + 2]));
                     clsGlobal.alarm_log_ram[i].Time = tempDateTime.ToShortTimeString();
                     clsGlobal.alarm_log_ram[i].Date = tempDateTime.ToShortDateString();
                 }

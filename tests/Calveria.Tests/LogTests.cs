@@ -79,6 +79,7 @@ namespace Calveria.Tests
 					Assert.Equal("Warning", newest.SubItems[1].Text);
 					Assert.Equal("Low", newest.SubItems[2].Text);
 					Assert.Contains("11:15", newest.SubItems[3].Text);
+					Assert.Equal(new DateTime(2024, 5, 6).ToShortDateString(), newest.SubItems[4].Text);
 					Assert.Equal("-3", newest.SubItems[6].Text);
 					Assert.Equal("Coolant Temp", older.Text);
 					Assert.Equal("Shutdown", older.SubItems[1].Text);
@@ -144,6 +145,67 @@ namespace Calveria.Tests
 			});
 		}
 
+		// answers the next file dialog (Mono's common dialog form) with the given file name
+		internal static void AnswerFileDialog(string path)
+		{
+			Timer t = new Timer();
+			t.Interval = 100;
+			t.Tick += delegate
+			{
+				foreach (Form g in Application.OpenForms)
+					if (g.GetType().FullName == "System.Windows.Forms.CommonDialog+DialogForm" && g.Visible)
+					{
+						t.Dispose();
+						Button ok = null;
+						foreach (Control c in g.Controls)
+						{
+							if (c.GetType() == typeof(ComboBox))
+								c.Text = path;	// the last combo box is the file name
+							if (c is Button && (c.Text == "Save" || c.Text == "Open"))
+								ok = (Button)c;
+						}
+						ok.PerformClick();
+						return;
+					}
+			};
+			t.Start();
+		}
+
+		[Fact]
+		public void ReportHoldsSettingsAndLogsAndIsSaved()
+		{
+			using (PanelStandIn panel = SeededPanel())
+			Ui.Run(() =>
+			{
+				panel.WriteText(0, 0x041FC0 + 30 * 32 + 2, "Horn", 20);	// DO 30, the user output
+				panel.WriteWord(0, clsGlobal.vtag("User_Output_Function"), 1);
+				Ui.Connect(panel);
+				ViewLog<frmAlarmLog_Display>("menu_Alarmlog", list => { });
+				ViewLog<frmEventLog_Display>("menu_Eventlog", list => { });
+				string path = Path.Combine(Path.GetTempPath(), "calveria-report-" + Guid.NewGuid() + ".txt");
+				string text = null;
+				Ui.On<frmReports>(f =>
+				{
+					foreach (string box in new[] { "chkConfiguration", "chkDisplayPanel", "chkAlarmLog", "chkEventLog" })
+						Ui.Field<CheckBox>(f, box).Checked = true;
+					text = Ui.Field<TextBox>(f, "txtReport").Text;
+					AnswerFileDialog(path);
+					Ui.Field<Button>(f, "btnSave").PerformClick();
+					f.Close();
+				});
+				Ui.Menu("menuReports");
+				foreach (string part in new[] { "PM-GC Report:", "User Output (\"Horn\"): ON", "Governor Settings:", "Engine Settings:", "Exercise Configuration:" })
+					Assert.Contains(part, text);
+				string alarm = text.Substring(text.IndexOf("Alarm Log:")), events = text.Substring(text.IndexOf("Event Log:"));
+				Assert.Matches(@"Oil Temp\s+Oil Pressure", alarm);
+				Assert.Matches(@" 1 Oil Pressure\s+Warning\s+Low", alarm);
+				Assert.Matches(@"Coolant Temp\s+NULL CHANNEL", events);
+				Assert.Matches(@" 2 Coolant Temp .*181\s+45", events);
+				Assert.Equal(text, File.ReadAllText(path));
+				File.Delete(path);
+			});
+		}
+
 		[Fact]
 		public void LogEntryBytesDecode()
 		{
@@ -162,8 +224,8 @@ namespace Calveria.Tests
 				Assert.Equal(0x0102, e.channelID);
 				Assert.Equal(1, e.gt);
 				Assert.Equal(2, e.alarm);
-				Assert.Equal(new DateTime(24, 5, 6, 23, 59, 0).ToShortTimeString(), e.Time);
-				Assert.Equal(new DateTime(24, 5, 6).ToShortDateString(), e.Date);
+				Assert.Equal(new DateTime(2024, 5, 6, 23, 59, 0).ToShortTimeString(), e.Time);
+				Assert.Equal(new DateTime(2024, 5, 6).ToShortDateString(), e.Date);
 				Assert.Equal(new short[] { -1, 32767, 0, 0, 0, 0 }, e.param);
 				Assert.Equal(-1, clsGlobal.alarm_log_ram[1].channelID);
 				Assert.Equal(0, clsGlobal.alarm_log_ram[1].gt);

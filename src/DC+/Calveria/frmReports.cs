@@ -1071,7 +1071,7 @@ namespace Calveria
 					columns = eventColumns;
 					wlist = frmEventLog_Display.Log;
 					rowlength = 20;
-					parameterNames = clsGlobal.curAlarmLog_par;
+					parameterNames = clsGlobal.curEventLog_par;
 					break;
 			}
 			rpt = configName + " Log:\r\n";
