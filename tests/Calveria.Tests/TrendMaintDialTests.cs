@@ -1,0 +1,105 @@
+using System;
+using System.IO;
+using System.Windows.Forms;
+using Calveria;
+using CalveriaPanel;
+using Xunit;
+
+namespace Calveria.Tests
+{
+	public class TrendMaintDialTests
+	{
+		const uint MAINT_TYPE = 0x040bc0, MAINT_LIFE = 0x043980, DIAL_NUMBERS = 0x043280;
+
+		static void WriteLong(PanelStandIn panel, uint addr, uint v)
+		{
+			panel.Write(0, addr, new byte[] { (byte)(v >> 24), (byte)(v >> 16), (byte)(v >> 8), (byte)v });
+		}
+
+		static uint ReadLong(PanelStandIn panel, uint addr)
+		{
+			byte[] d = panel.Read(0, addr, 4);
+			return (uint)(d[0] << 24 | d[1] << 16 | d[2] << 8 | d[3]);
+		}
+
+		[Fact]
+		public void MaintenanceLifeIsStoredAndShownAgain()
+		{
+			using (PanelStandIn panel = Ui.StartPanel(0))
+			Ui.Run(() =>
+			{
+				panel.Write(0, MAINT_TYPE, new byte[] { 1, 0, 2, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 7 });
+				WriteLong(panel, MAINT_LIFE, 500);	// item 1, criterion 1: 500 run hours
+				WriteLong(panel, MAINT_LIFE + 17 * 4, 17);	// last life, in the second page
+				WriteLong(panel, MAINT_LIFE + 18 * 4, 120);	// first "install at"
+				WriteLong(panel, MAINT_LIFE + 20 * 4, 1704067200);	// item 2 date criterion installed 2024-01-01
+				WriteLong(panel, MAINT_LIFE + 35 * 4, 35);	// last "install at", in the third page
+				Ui.Connect(panel);
+				Ui.On<frmMaint>(f =>
+				{
+					TextBox[] life = Ui.Field<TextBox[]>(f, "txt_life");
+					Ui.WaitFor(() => Ui.Field<Button>(f, "btnApply").Enabled, 10000);
+					Assert.Equal("500", life[0].Text);
+					Assert.Equal("Run hours", Ui.Field<ComboBox[]>(f, "comb_type")[0].Text);
+					Assert.Equal(new DateTime(2024, 1, 1).ToShortDateString(), Ui.Field<TextBox[]>(f, "txt_init")[2].Text);
+					life[0].Text = "750";
+					Ui.Field<Button>(f, "btnApply").PerformClick();
+					Ui.WaitFor(() => Ui.Field<Button>(f, "btnApply").Enabled, 10000);
+					f.Close();
+				});
+				Ui.Menu("menuMaint");
+				Assert.Equal(new uint[] { 17, 120, 35 }, new uint[] { clsGlobal.m_life[17], clsGlobal.m_init[0], clsGlobal.m_init[17] });
+				Assert.Equal(0, clsGlobal.m_type[17]);	// an unknown type reads as "not used"
+				Assert.Equal(750u, ReadLong(panel, MAINT_LIFE));
+				Assert.Equal(1704067200u, ReadLong(panel, MAINT_LIFE + 20 * 4));
+				clsGlobal.m_life[0] = 0;
+				string shown = null;
+				Ui.On<frmMaint>(f =>
+				{
+					Ui.WaitFor(() => Ui.Field<Button>(f, "btnApply").Enabled, 10000);
+					shown = Ui.Field<TextBox[]>(f, "txt_life")[0].Text;
+					f.Close();
+				});
+				Ui.Menu("menuMaint");
+				Assert.Equal("750", shown);
+			});
+		}
+
+		[Fact]
+		public void DialOutNumberIsStoredAndShownAgain()
+		{
+			using (PanelStandIn panel = Ui.StartPanel(0))
+			Ui.Run(() =>
+			{
+				panel.WriteText(0, DIAL_NUMBERS, "5551234", 32);
+				panel.WriteText(0, DIAL_NUMBERS + 9 * 32, "9,5550010", 32);
+				Ui.Connect(panel);
+				Ui.On<frmDialout_setting>(f =>
+				{
+					TextBox[] no = Ui.Field<TextBox[]>(f, "txt_no");
+					Ui.WaitFor(() => Ui.Field<Button>(f, "btnApply").Enabled, 10000);
+					Assert.Equal("5551234", no[0].Text);
+					Assert.Equal("9,5550010", no[9].Text);
+					no[0].Text = "*70,5550001";
+					Ui.Field<Button>(f, "btnApply").PerformClick();
+					Ui.WaitFor(() => Ui.Field<Button>(f, "btnApply").Enabled, 10000);
+					f.Close();
+				});
+				Ui.Menu("menuDialout");
+				Assert.Equal("*70,5550001", panel.ReadText(0, DIAL_NUMBERS, 32));
+				Assert.Equal("9,5550010", panel.ReadText(0, DIAL_NUMBERS + 9 * 32, 32));
+				Assert.Equal("*70,5550001", clsGlobal.dialout_number[0]);
+				string shown = null;
+				clsGlobal.dialout_number[0] = "";
+				Ui.On<frmDialout_setting>(f =>
+				{
+					Ui.WaitFor(() => Ui.Field<Button>(f, "btnApply").Enabled, 10000);
+					shown = Ui.Field<TextBox[]>(f, "txt_no")[0].Text;
+					f.Close();
+				});
+				Ui.Menu("menuDialout");
+				Assert.Equal("*70,5550001", shown);
+			});
+		}
+	}
+}
