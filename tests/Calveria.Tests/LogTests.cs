@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Linq;
 using System.Windows.Forms;
 using Calveria;
 using CalveriaPanel;
@@ -145,30 +146,39 @@ namespace Calveria.Tests
 			});
 		}
 
-		// answers the next file dialog (Mono's common dialog form) with the given file name
-		internal static void AnswerFileDialog(string path)
+		// runs the action once on the first visible form that matches, also while another handler's dialog is open
+		internal static void When(Func<Form, bool> match, Action<Form> action)
 		{
 			Timer t = new Timer();
 			t.Interval = 100;
 			t.Tick += delegate
 			{
-				foreach (Form g in Application.OpenForms)
-					if (g.GetType().FullName == "System.Windows.Forms.CommonDialog+DialogForm" && g.Visible)
+				foreach (Form g in new System.Collections.Generic.List<Form>(Application.OpenForms.Cast<Form>()))
+					if (g.Visible && match(g))
 					{
 						t.Dispose();
-						Button ok = null;
-						foreach (Control c in g.Controls)
-						{
-							if (c.GetType() == typeof(ComboBox))
-								c.Text = path;	// the last combo box is the file name
-							if (c is Button && (c.Text == "Save" || c.Text == "Open"))
-								ok = (Button)c;
-						}
-						ok.PerformClick();
+						action(g);
 						return;
 					}
 			};
 			t.Start();
+		}
+
+		// answers the next file dialog (Mono's common dialog form) with the given file name
+		internal static void AnswerFileDialog(string path)
+		{
+			When(g => g.GetType().FullName == "System.Windows.Forms.CommonDialog+DialogForm", g =>
+			{
+				Button ok = null;
+				foreach (Control c in g.Controls)
+				{
+					if (c.GetType() == typeof(ComboBox))
+						c.Text = path;	// the last combo box is the file name
+					if (c is Button && (c.Text == "Save" || c.Text == "Open"))
+						ok = (Button)c;
+				}
+				ok.PerformClick();
+			});
 		}
 
 		[Fact]

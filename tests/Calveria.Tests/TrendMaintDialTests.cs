@@ -22,6 +22,75 @@ namespace Calveria.Tests
 			return (uint)(d[0] << 24 | d[1] << 16 | d[2] << 8 | d[3]);
 		}
 
+		const uint TREND_CFG = 0x040b80, TREND_LOG = 0x0736c0;
+
+		// names AI channels 0-2 and puts a slow-speed trend log of 30 frames of channels 0 and 2 in the panel
+		static PanelStandIn TrendPanel()
+		{
+			PanelStandIn panel = Ui.StartPanel(0);
+			string[] names = { "Oil Temp", "Coolant Temp", "Oil Pressure" };
+			for (int i = 0; i < names.Length; i++)
+				panel.WriteText(0, 0x041640 + (uint)i * 32 + 2, names[i], 20);
+			byte[] none = new byte[12];
+			for (int i = 0; i < none.Length; i++) none[i] = 0xFF;
+			panel.Write(0, TREND_CFG + 6, none);	// no channels set up yet
+			WriteLong(panel, TREND_LOG + 3, 1704067200);	// start 2024-01-01 00:00
+			panel.WriteWord(0, TREND_LOG + 15, 1000);	// log size
+			panel.Write(0, TREND_LOG + 17, new byte[] { 2, 0, 0, 0, 30, 0, 60, 0, 0, 0, 2, 0xFF, 0xFF });	// 2 channels, 30 frames, next 60, IDs 0 and 2
+			for (int k = 0; k < 30; k++)
+			{
+				panel.WriteWord(0, TREND_LOG + 64 + (uint)k * 4, (ushort)(100 + k));
+				panel.WriteWord(0, TREND_LOG + 66 + (uint)k * 4, (ushort)(200 - k));
+			}
+			return panel;
+		}
+
+		[Fact]
+		public void LocalTrendingSettingsAreStoredAndTheLogIsGraphedAndSaved()
+		{
+			using (PanelStandIn panel = TrendPanel())
+			Ui.Run(() =>
+			{
+				Ui.Connect(panel);
+				string csv = Path.Combine(Path.GetTempPath(), "calveria-trend-" + Guid.NewGuid() + ".csv");
+				string[] labels = new string[2];
+				uint graphed = 0;
+				Ui.On<frmTrending_CFG>(f =>
+				{
+					ComboBox[] ch = Ui.Field<ComboBox[]>(f, "comb_ch");
+					ch[0].SelectedItem = "Oil Temp";
+					ch[1].SelectedItem = "Oil Pressure";
+					Ui.Field<ComboBox>(f, "comb_speed").SelectedItem = "Slow";
+					Ui.Field<TextBox>(f, "txtInterval").Text = "10";
+					Ui.Field<Button>(f, "btnApply").PerformClick();
+					LogTests.When(g => g is frmTrending_local, g =>
+					{
+						frmTrending_local v = (frmTrending_local)g;
+						Ui.WaitFor(() => !Ui.Field<bool>(v, "_first_load"), 10000);
+						labels[0] = v.trend_CH[0].Text;
+						labels[1] = v.trend_CH[1].Text;
+						graphed = Ui.Field<uint>(v, "read_len");
+						LogTests.AnswerFileDialog(csv);
+						Ui.Field<Button>(v, "btnSave").PerformClick();
+						v.Close();
+					});
+					Ui.Field<Button>(f, "btnView").PerformClick();
+					f.Close();
+				});
+				Ui.Menu("menuTrendingCFG");
+				Assert.Equal(10, panel.ReadWord(0, TREND_CFG));
+				Assert.Equal(new byte[] { 0, 0, 0, 2, 0xFF, 0xFF }, panel.Read(0, TREND_CFG + 6, 6));
+				Assert.Equal(new[] { "Oil Temp", "Oil Pressure" }, labels);
+				Assert.Equal(30u, graphed);
+				string[] lines = File.ReadAllLines(csv);
+				File.Delete(csv);
+				Assert.StartsWith(new DateTime(2024, 1, 1).ToString(), lines[1]);
+				Assert.Equal("Oil Temp,Oil Pressure,", lines[3]);
+				Assert.Equal("100,200,", lines[4]);
+				Assert.Equal("129,171,", lines[33]);
+			});
+		}
+
 		[Fact]
 		public void MaintenanceLifeIsStoredAndShownAgain()
 		{
