@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Linq;
 using System.Windows.Forms;
 using Calveria;
 using CalveriaPanel;
@@ -88,6 +89,62 @@ namespace Calveria.Tests
 				Assert.Equal("Oil Temp,Oil Pressure,", lines[3]);
 				Assert.Equal("100,200,", lines[4]);
 				Assert.Equal("129,171,", lines[33]);
+			});
+		}
+
+		static void SetAI(PanelStandIn panel, int ch, int v)
+		{
+			WriteLong(panel, clsGlobal.vtag("AI_Result_start") + (uint)ch * 4, (uint)v);
+		}
+
+		// picks Oil Temp and Oil Pressure in the remote trending view, sets the mode and interval, presses Start
+		static void StartRemote(frmRemote_Trending_View f, string mode, bool fast, string interval)
+		{
+			ComboBox[] ch = f.comb_ID;
+			for (int i = 0; i < ch.Length; i++)
+				ch[i].Text = i == 0 ? "Oil Temp" : i == 1 ? "Oil Pressure" : "NULL CHANNEL";
+			Ui.Field<CheckBox>(f, "chkFast").Checked = fast;
+			Ui.Field<RadioButton>(f, mode).Checked = true;
+			Ui.Field<ComboBox>(f, "comb_time_unit").Text = "sec";
+			Ui.Field<TextBox>(f, "txt_inteval").Text = interval;
+			Ui.Field<Button>(f, "btnStart").PerformClick();
+		}
+
+		[Fact]
+		public void RemoteTrendingFollowsThePanelAndAppendsRowsToTheFile()
+		{
+			using (PanelStandIn panel = TrendPanel())
+			Ui.Run(() =>
+			{
+				Ui.Connect(panel);
+				string csv = Path.Combine(Path.GetTempPath(), "calveria-remote-" + Guid.NewGuid() + ".csv");
+				Ui.On<frmRemote_Trending_View>(f =>
+				{
+					SetAI(panel, 0, 150);
+					SetAI(panel, 2, 40);
+					StartRemote(f, "rd_Realtime", false, "0.5");
+					Assert.True(Ui.WaitFor(() => clsGlobal.trending_item[0].res_v == 150 && clsGlobal.trending_item[1].res_v == 40, 5000));
+					SetAI(panel, 0, 175);
+					Assert.True(Ui.WaitFor(() => clsGlobal.trending_item[0].res_v == 175, 5000));
+					System.Collections.ArrayList dots = Ui.Field<System.Collections.ArrayList>(f, "trend_dot_array");
+					Assert.Equal(new[] { 175, 40 }, ((int[])dots[dots.Count - 1]).Take(2));
+					Ui.Field<Button>(f, "btnStart").PerformClick();
+
+					Ui.Field<TextBox>(f, "txtFileName").Text = csv;
+					StartRemote(f, "rd_file", true, "0.2");
+					Ui.Pump(1000);
+					SetAI(panel, 2, 41);
+					Ui.Pump(1000);
+					Ui.Field<Button>(f, "btnStart").PerformClick();
+					f.Close();
+				});
+				Ui.Menu("menuRemoteTrending");
+				string[] lines = File.ReadAllLines(csv);
+				File.Delete(csv);
+				Assert.Equal("Oil Temp,Oil Pressure,Interval Timer,Start Time", lines[0]);
+				Assert.StartsWith("175,40,200ms,", lines[1]);
+				Assert.Equal("175,41,", lines[lines.Length - 1]);
+				Assert.True(lines.Length > 6);
 			});
 		}
 
