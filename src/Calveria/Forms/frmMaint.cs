@@ -15,7 +15,7 @@ namespace Calveria
 		private System.Windows.Forms.ComboBox[] comb_type;
 		private System.Windows.Forms.TextBox[] txt_init;
 		private System.Windows.Forms.TextBox[] txt_life;
-		private System.Windows.Forms.Label lab_head;
+		private System.Windows.Forms.Label[] lab_head;
 		private System.Windows.Forms.Button btnApply;
 		private System.Windows.Forms.Button btnRefresh;
 		private System.Windows.Forms.Button btnHelp;
@@ -33,7 +33,7 @@ namespace Calveria
 		{
 			int items = clsGlobal.maint_name.Length;
 			this.helpProvider1 = new System.Windows.Forms.HelpProvider();
-			this.lab_head = new System.Windows.Forms.Label();
+			this.lab_head = new System.Windows.Forms.Label[3];
 			this.btnApply = new System.Windows.Forms.Button();
 			this.btnRefresh = new System.Windows.Forms.Button();
 			this.btnHelp = new System.Windows.Forms.Button();
@@ -69,12 +69,15 @@ namespace Calveria
 				this.Controls.Add(this.txt_init[j]);
 				this.Controls.Add(this.txt_life[j]);
 			}
-			// 
-			// lab_head
-			// 
-			this.lab_head.Location = new System.Drawing.Point(176, 8);
-			this.lab_head.Size = new System.Drawing.Size(304, 16);
-			this.lab_head.Text = "Type                     Install at              End of life";
+			string[] head = { "Type", "Install at", "End of life" };
+			for (int k = 0; k < head.Length; k++)
+			{
+				this.lab_head[k] = new System.Windows.Forms.Label();
+				this.lab_head[k].Location = new System.Drawing.Point(176 + k * 104, 8);
+				this.lab_head[k].Size = new System.Drawing.Size(96, 16);
+				this.lab_head[k].Text = head[k];
+				this.Controls.Add(this.lab_head[k]);
+			}
 			// 
 			// btnApply
 			// 
@@ -117,7 +120,6 @@ namespace Calveria
 			this.AutoScaleBaseSize = new System.Drawing.Size(5, 13);
 			this.CancelButton = this.btnClose;
 			this.ClientSize = new System.Drawing.Size(488, 84 + items * 52);
-			this.Controls.Add(this.lab_head);
 			this.Controls.Add(this.btnApply);
 			this.Controls.Add(this.btnRefresh);
 			this.Controls.Add(this.btnHelp);
