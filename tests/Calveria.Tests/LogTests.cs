@@ -217,6 +217,25 @@ namespace Calveria.Tests
 		}
 
 		[Fact]
+		public void ChannelIdsCountAnalogThenDigitalInputsThenOutputs()
+		{
+			Ui.Run(() =>
+			{
+				Ui.StartProgram(null);
+				clsGlobal.init_channel_number();
+				clsGlobal.AnalogNonCachedArray[42].DisplayText = "RPM 3";
+				clsGlobal.DINonCachedArray[0].DisplayText = "Low Fuel";
+				clsGlobal.DONonCachedArray[0].DisplayText = "Horn";
+				Assert.Equal("RPM 3", frmLogsetting.Get_Ch_Text(42));
+				Assert.Equal("Low Fuel", frmLogsetting.Get_Ch_Text(43));
+				Assert.Equal("Horn", frmLogsetting.Get_Ch_Text(75));
+				Assert.Equal(75, clsGlobal.ChStr_to_ChID("Horn"));
+				Assert.Equal(clsGlobal.NULL_CHANNEL_STR, frmLogsetting.Get_Ch_Text(-1));
+				Assert.Equal(clsGlobal.NULL_CHANNEL_STR, frmLogsetting.Get_Ch_Text(195));
+			});
+		}
+
+		[Fact]
 		public void LogEntryBytesDecode()
 		{
 			Ui.Run(() =>

@@ -149,6 +149,51 @@ namespace Calveria.Tests
 		}
 
 		[Fact]
+		public void HighSpeedScalingKindFollowsTheChannel()
+		{
+			clsGlobal.panelType = 0;
+			Assert.Equal(new[] { 0, 0, 1, 2, 3, 4, -1, -1 }, new ushort[] { 38, 39, 33, 22, 26, 18, 17, 0xFFFF }.Select(c => frmTrending_CFG.Get_CH_Type(c)));
+			clsGlobal.panelType = (short)clsGlobal.panelTypeEnum.H_100;
+			Assert.Equal(new[] { 0, 1, 2, -1 }, new ushort[] { 20, 14, 10, 9 }.Select(c => frmTrending_CFG.Get_CH_Type(c)));
+			clsGlobal.panelType = 0;
+		}
+
+		[Fact]
+		public void OutOfRangeSettingsAreRefusedAndNotWritten()
+		{
+			using (PanelStandIn panel = TrendPanel())
+			Ui.Run(() =>
+			{
+				WriteLong(panel, MAINT_LIFE, 500);
+				panel.WriteWord(0, TREND_CFG, 10);
+				Ui.Connect(panel);
+				string shown = "";
+				Action answer = () => LogTests.When(g => g.GetType().Name == "MessageBoxForm", g => { shown += Ui.AllText(g); g.Close(); });
+				Ui.On<frmMaint>(f =>
+				{
+					Ui.WaitFor(() => Ui.Field<Button>(f, "btnApply").Enabled, 10000);
+					Ui.Field<TextBox[]>(f, "txt_life")[0].Text = "soon";
+					answer();
+					Ui.Field<Button>(f, "btnApply").PerformClick();
+					f.Close();
+				});
+				Ui.Menu("menuMaint");
+				Ui.On<frmTrending_CFG>(f =>
+				{
+					Ui.Field<TextBox>(f, "txtInterval").Text = "0";
+					answer();
+					Ui.Field<Button>(f, "btnApply").PerformClick();
+					f.Close();
+				});
+				Ui.Menu("menuTrendingCFG");
+				Assert.Contains("'Oil Life' Out of range", shown);
+				Assert.Contains("'Interval' Out of range", shown);
+				Assert.Equal(500u, ReadLong(panel, MAINT_LIFE));
+				Assert.Equal(10, panel.ReadWord(0, TREND_CFG));
+			});
+		}
+
+		[Fact]
 		public void MaintenanceLifeIsStoredAndShownAgain()
 		{
 			using (PanelStandIn panel = Ui.StartPanel(0))
