@@ -145,6 +145,28 @@ namespace Calveria.Tests
 				Assert.StartsWith("175,40,200ms,", lines[1]);
 				Assert.Equal("175,41,", lines[lines.Length - 1]);
 				Assert.True(lines.Length > 6);
+
+				// plain File mode goes on logging the display panel's values after the view is closed, until Stop
+				Ui.On<frmRemote_Trending_View>(f =>
+				{
+					Ui.Field<TextBox>(f, "txtFileName").Text = csv;
+					StartRemote(f, "rd_file", false, "1");
+					f.Close();
+				});
+				Ui.Menu("menuRemoteTrending");
+				Ui.Pump(4000);
+				Ui.On<frmRemote_Trending_View>(f =>
+				{
+					Assert.Equal("Stop", Ui.Field<Button>(f, "btnStart").Text);
+					Ui.Field<Button>(f, "btnStart").PerformClick();
+					f.Close();
+				});
+				Ui.Menu("menuRemoteTrending");
+				lines = File.ReadAllLines(csv);
+				File.Delete(csv);
+				Assert.StartsWith("Oil Temp,Oil Pressure,NULL CHANNEL,", lines[0]);
+				Assert.Equal("175,41,,,,,,,", lines[lines.Length - 1]);
+				Assert.True(lines.Length > 2);
 			});
 		}
 
