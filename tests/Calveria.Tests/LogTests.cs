@@ -182,7 +182,7 @@ namespace Calveria.Tests
 		}
 
 		[Fact]
-		public void ReportHoldsSettingsAndLogsAndIsSaved()
+		public void ReportHoldsSettingsAndLogsAndIsSavedAndPrinted()
 		{
 			using (PanelStandIn panel = SeededPanel())
 			Ui.Run(() =>
@@ -201,9 +201,13 @@ namespace Calveria.Tests
 					text = Ui.Field<TextBox>(f, "txtReport").Text;
 					AnswerFileDialog(path);
 					Ui.Field<Button>(f, "btnSave").PerformClick();
+					Ui.Field<Button>(f, "btnPrint").PerformClick();
 					f.Close();
 				});
+				string pdfs = Path.Combine(Environment.GetEnvironmentVariable("HOME"), "PDF");	// the PDF printer's output
+				DateTime asked = DateTime.Now.AddSeconds(-1);
 				Ui.Menu("menuReports");
+				Assert.True(Ui.WaitFor(() => Directory.Exists(pdfs) && Array.Exists(Directory.GetFiles(pdfs), f => File.GetLastWriteTime(f) > asked), 20000));
 				foreach (string part in new[] { "PM-GC Report:", "User Output (\"Horn\"): ON", "Governor Settings:", "Engine Settings:", "Exercise Configuration:" })
 					Assert.Contains(part, text);
 				string alarm = text.Substring(text.IndexOf("Alarm Log:")), events = text.Substring(text.IndexOf("Event Log:"));
