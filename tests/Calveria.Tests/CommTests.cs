@@ -90,27 +90,28 @@ namespace Calveria.Tests
 				Ui.Connect(panel);
 				string text = null;
 				int page = 0;
+				System.Threading.Timer guard = null;
 				Ui.On<frmPortTest>(f =>
 				{
 					NumericUpDown port = Ui.Field<NumericUpDown>(f, "num_port");
 					port.Value = 2;
 					port.Value = 1;
-					Timer check = new Timer();	// the form reads on and on: watch it from the dialog's own loop
-					int ticks = 0;
+					Timer check = new Timer();	// ticks only while the window still answers as it reads on and on
 					check.Tick += delegate
 					{
 						text = Ui.AllText(f) + Ui.Field<CheckBox>(f, "chkTx").Checked + Ui.Field<CheckBox>(f, "chkRx").Checked + Ui.Field<CheckBox>(f, "chkErr").Checked;
-						if (text.EndsWith("TrueFalseTrue") && text.Contains("No errors") || ++ticks > 50)
+						if (text.EndsWith("TrueFalseTrue") && text.Contains("No errors"))
 						{
-							check.Stop();
 							page = panel.ReadWord(0, clsGlobal.vtag("_HID_Page"));
 							f.Close();
 						}
 					};
-					check.Interval = 200;
+					f.Closed += delegate { check.Stop(); };
 					check.Start();
+					guard = new System.Threading.Timer(delegate { try { f.BeginInvoke(new MethodInvoker(f.Close)); } catch (Exception) { } }, null, 15000, -1);
 				});
 				Ui.Menu("menu_COM_Diag");
+				guard.Dispose();
 				Assert.Contains("Modbus Slave", text);
 				Assert.Contains("9600 8N1", text);
 				Assert.EndsWith("TrueFalseTrue", text);
