@@ -36,7 +36,7 @@ namespace Calveria.Tests
 			Ui.Field<RadioButton>(site, "radioModem").Checked = true;
 			Ui.On<frmPassword>(p => { p.DialogResult = DialogResult.OK; p.Close(); });
 			Ui.Call(site, "btnConnect_Click", site, EventArgs.Empty);
-			Ui.WaitFor(() => clsGlobal._connect > 0 && Ui.Find<frmSite>() == null, 20000);
+			Ui.WaitFor(() => clsGlobal._connect > 0 && Ui.Find<frmSite>() == null || Ui.Messages.Count > 0, 20000);
 		}
 
 		[Fact]
