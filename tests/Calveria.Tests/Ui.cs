@@ -17,6 +17,7 @@ namespace Calveria.Tests
 	public static class Ui
 	{
 		private static Thread thread;
+		private static int generation;
 		private static readonly AutoResetEvent work = new AutoResetEvent(false);
 		private static readonly AutoResetEvent done = new AutoResetEvent(false);
 		private static Action body;
@@ -32,17 +33,21 @@ namespace Calveria.Tests
 				thread = new Thread(Loop);
 				thread.SetApartmentState(ApartmentState.STA);
 				thread.IsBackground = true;
-				thread.Start();
+				thread.Start(++generation);
 			}
 			body = test;
 			failure = null;
 			work.Set();
-			done.WaitOne();
+			if (!done.WaitOne(TimeSpan.FromMinutes(4)))
+			{
+				thread = null;	// the stuck body keeps its thread; the next test gets a new one
+				throw new TimeoutException("Test body did not finish");
+			}
 			if (failure != null)
 				throw new Exception("Test body failed", failure);
 		}
 
-		private static void Loop()
+		private static void Loop(object gen)
 		{
 			System.Windows.Forms.Timer watch = null;
 			while (true)
@@ -70,6 +75,8 @@ namespace Calveria.Tests
 				{
 					try { Cleanup(); } catch (Exception) { }
 				}
+				if ((int)gen != generation)
+					return;	// abandoned after a time-out
 				done.Set();
 			}
 		}

@@ -5,7 +5,7 @@ namespace Calveria
 
 	/// <summary>
 	/// Reads the panel's channel configuration (digital inputs, analog inputs, digital output functions,
-	/// digital output channel names) once after a connect, with progress, so the other forms can use it.
+	/// digital output channel names, log parameters) once after a connect, with progress, so the other forms can use it.
 	/// </summary>
 	public class frmStartup_loading : System.Windows.Forms.Form
 	{
@@ -71,6 +71,9 @@ namespace Calveria
 					break;
 				default:
 					watchdog.Stop();
+					frmLogsetting log_params = new frmLogsetting(frmLogsetting.LogTypes._neither);
+					log_params.ReadLogParams();
+					log_params.Dispose();
 					clsGlobal.log_text_done = 1;
 					MainForm.AI_DisplayText_read = MainForm.DI_DisplayText_read = MainForm.DO_DisplayText_read = 1;
 					Close();
