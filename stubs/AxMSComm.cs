@@ -24,6 +24,7 @@ namespace AxMSCommLib
 		private TcpClient client;
 		private NetworkStream stream;
 		private bool raised;
+		private bool queued;
 		private short rThreshold;
 
 		public short CommPort = 1;
@@ -143,18 +144,22 @@ namespace AxMSCommLib
 		{
 			lock (sync)
 			{
-				if (raised || rThreshold <= 0 || buffer.Count < rThreshold || !IsHandleCreated)
+				if (raised || queued || rThreshold <= 0 || buffer.Count < rThreshold || !IsHandleCreated)
 					return;
 				raised = true;
+				queued = true;	// one event at a time waits to be raised
 			}
 			BeginInvoke(new MethodInvoker(Raise));
 		}
 
 		private void Raise()
 		{
+			lock (sync)
+				queued = false;
 			EventHandler h = OnComm;
 			if (h != null)
 				h(this, EventArgs.Empty);
+			Check();
 		}
 	}
 }
