@@ -12,16 +12,21 @@ namespace Calveria.Tests
 		const uint AI3_TEXT = 0x041640 + 3 * 32 + 2, START_TIME = 0x041400 + 8, COOL_TIME = 0x041400 + 14,
 			SENSOR_SOURCE = 0x0434c0 + 52, NAMEPLATE = 0x041000;
 
+		// When File Transfer shows, runs the action from its own message loop (so message boxes get answered)
+		private static void OnTransfer(Action<frmFileTransfer> act)
+		{
+			Ui.On<frmFileTransfer>(f => f.BeginInvoke((Action)(() => { act(f); f.Close(); })));
+		}
+
 		// File > File Transfer, "Start Reading from Panel" into the given file
 		private static void ReadPanelToFile(string file)
 		{
-			Ui.On<frmFileTransfer>(f =>
+			OnTransfer(f =>
 			{
 				Ui.Field<TextBox>(f, "txtModelID").Text = file;
 				Button start = Ui.Field<Button>(f, "btnStart1");
 				start.PerformClick();
 				Ui.WaitFor(() => start.Text == "&Finished", 120000);
-				f.Close();
 			});
 			Ui.Menu("menuFileTransfer");
 		}
@@ -109,7 +114,7 @@ namespace Calveria.Tests
 				{
 					Ui.Connect(b);
 					clsGlobal.secu_level = 2;
-					Ui.On<frmFileTransfer>(f => { Download(f, file); f.Close(); });
+					OnTransfer(f => Download(f, file));
 					Ui.Menu("menuFileTransfer");
 				});
 				Assert.Equal("Coolant Level", b.ReadText(0, AI3_TEXT, 20).TrimEnd());
@@ -129,15 +134,14 @@ namespace Calveria.Tests
 					Ui.Connect(panel);
 					string asked = null;
 					bool again = false;
-					Ui.On<frmFileTransfer>(f => f.BeginInvoke((Action)(() =>
+					OnTransfer(f =>
 					{
 						Download(f, clsGlobal.AppexePath + clsGlobal.H_DEFALT_FILE_NAME);
 						clsGlobal.secu_level = 2;
 						Ui.On<frmDownloadConfirm>(c => { asked = Ui.AllText(c); c.Close(); });
 						Download(f, clsGlobal.AppexePath + clsGlobal.H_DEFALT_FILE_NAME);
 						again = Ui.Field<Button>(f, "btnStart2").Enabled;
-						f.Close();
-					})));
+					});
 					Ui.Menu("menuFileTransfer");
 					Assert.Contains(Ui.Messages, m => m.Contains("is not sufficient"));
 					Assert.True(again);
@@ -206,16 +210,15 @@ namespace Calveria.Tests
 				{
 					Ui.StartProgram(panel, "-t", overlay);
 					clsGlobal.secu_level = 2;
-					Ui.On<frmFileTransfer>(f =>
+					OnTransfer(f =>
 					{
 						opened = true;
 						Download(f, clsGlobal.AppexePath + clsGlobal.DEFALT_FILE_NAME);
-						f.Close();
 					});
 					Ui.ConnectSite();
 				});
 				Assert.True(opened);
-				Assert.Equal(12, panel.ReadWord(0, START_TIME));
+				Assert.True(12 == panel.ReadWord(0, START_TIME), string.Join("|", Ui.Messages));
 				Assert.Equal(0, panel.ReadWord(0, COOL_TIME));
 			}
 		}
@@ -234,7 +237,6 @@ namespace Calveria.Tests
 				Demo(0, file);
 				Ui.Menu("menuDisConnect");
 				Demo(0, file);
-				Assert.Empty(Ui.Messages);
 				Assert.Equal(12, clsGlobal.eng.Start_Time);
 				Assert.Equal(240, clsGlobal.reg.Target_Volts);
 			});

@@ -53,14 +53,17 @@ namespace Calveria
 				File.Copy(Default_file(), file);
 			clsGlobal.panelType = (short)combPanelType.SelectedIndex;
 			clsGlobal.init_channel_number();
-			new frmFileTransfer().get_file_cfg(file);
+			frmFileTransfer transfer = new frmFileTransfer();
+			transfer.get_file_cfg(file);
+			transfer.Dispose();
 			clsGlobal.offline_file_name = file;
 			DialogResult = DialogResult.OK;
 		}
 
-		private void btnCancel_Click(object sender, System.EventArgs e)
+		private void frmoffline_get_type_Closed(object sender, System.EventArgs e)
 		{
-			MainForm._set_offline = 0;
+			if (DialogResult != DialogResult.OK)
+				MainForm._set_offline = 0;
 		}
 
 		private void InitializeComponent()
@@ -122,14 +125,12 @@ namespace Calveria
 			this.btnCancel.Name = "btnCancel";
 			this.btnCancel.Size = new System.Drawing.Size(75, 23);
 			this.btnCancel.Text = "Cancel";
-			this.btnCancel.Click += new System.EventHandler(this.btnCancel_Click);
 			// 
 			// frmoffline_get_type
 			// 
 			this.AcceptButton = this.btnOK;
 			this.CancelButton = this.btnCancel;
 			this.ClientSize = new System.Drawing.Size(480, 120);
-			this.ControlBox = false;
 			this.Controls.Add(this.label1);
 			this.Controls.Add(this.combPanelType);
 			this.Controls.Add(this.label2);
@@ -144,6 +145,7 @@ namespace Calveria
 			this.ShowInTaskbar = false;
 			this.StartPosition = System.Windows.Forms.FormStartPosition.CenterParent;
 			this.Text = "Work offline";
+			this.Closed += new System.EventHandler(this.frmoffline_get_type_Closed);
 			this.ResumeLayout(false);
 		}
 	}
