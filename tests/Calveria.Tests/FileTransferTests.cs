@@ -44,7 +44,10 @@ namespace Calveria.Tests
 		// A copy of the shipped default configuration with the engine settings a user would give
 		private static string ConfigFile(ushort startTime)
 		{
-			clsConfig_file c = frmFileTransfer.DeserializeConfig(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, clsGlobal.DEFALT_FILE_NAME));
+			System.Xml.Serialization.XmlSerializer x = new System.Xml.Serialization.XmlSerializer(typeof(clsConfig_file));
+			clsConfig_file c;
+			using (StreamReader r = new StreamReader(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, clsGlobal.DEFALT_FILE_NAME)))
+				c = (clsConfig_file)x.Deserialize(r);
 			c.eng_config.Start_Time = startTime;
 			c.eng_config.Load_Accept_Frequency = 54;
 			c.eng_config.Load_Accept_Voltage = 216;
@@ -53,11 +56,11 @@ namespace Calveria.Tests
 			c.avr_config.lvlim = 200;
 			string file = Path.GetTempFileName() + ".xml";
 			using (StreamWriter w = new StreamWriter(file))
-				new System.Xml.Serialization.XmlSerializer(typeof(clsConfig_file)).Serialize(w, c);
+				x.Serialize(w, c);
 			return file;
 		}
 
-		// Connection > Demo: password left blank, then the panel type and the file
+		// Connection > Demo: the password dialog closed, then the panel type and the file
 		private static void Demo(int type, string file)
 		{
 			Ui.On<frmPassword>(p => p.Close());
