@@ -427,7 +427,7 @@ namespace Calveria
         }
         private static void Load_Current_Firmware_Descriptors()
         {
-            String Firmware_XML = clsGlobal.CommandLine.Path + "\\firmware\\Current_Firmware.xml";
+            String Firmware_XML = System.IO.Path.Combine(clsGlobal.CommandLine.Path, "firmware", "Current_Firmware.xml");
             try
             {
                 System.IO.FileStream Firmware_reader = new System.IO.FileStream(Firmware_XML, System.IO.FileMode.Open, System.IO.FileAccess.Read);

@@ -135,10 +135,10 @@ namespace Calveria
         {
             firmware = ""; config = "";
 
-            order_record_struct rec = GetLatestOrderBySerial(path, serial, path.Length>0?path + "\\orders":@"orders");
+            order_record_struct rec = GetLatestOrderBySerial(path, serial, path.Length>0?System.IO.Path.Combine(path, "orders"):@"orders");
             if (rec.SerialNumber.Length == 0) return false;
 
-            string templateDir = (path.Length>0?path + "\\template":@"template");
+            string templateDir = (path.Length>0?System.IO.Path.Combine(path, "template"):@"template");
             string[] templates;
             try { templates = Directory.GetFiles(templateDir, rec.TemplatePattern()); }
             catch { return false; }
@@ -148,7 +148,7 @@ namespace Calveria
             if (rec.TypeCode.Length == 0) { Array.Reverse(templates); }
             else { while (!MatchWildX(rec.TypeCode+".xml", clsGlobal.BaseName(templates[0]))) { if (templates.Length<2) return false; ArrayList new_list = new ArrayList(); new_list.AddRange(templates);  templates = new string[new_list.Count-1];  new_list.CopyTo(1, templates, 0, templates.Length); } }
 
-            config = templates[0];
+            config = System.IO.Path.GetFileName(templates[0]);
             if (config.StartsWith(templateDir+"\\") && config.Length > templateDir.Length+1) { config = config.Substring(templateDir.Length+1); }
 
             return true;

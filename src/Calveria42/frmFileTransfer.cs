@@ -536,12 +536,12 @@ namespace Calveria
 				txt_read_serial.Text = clsGlobal.CommandLine.SerialNumber;
 				txt_write_serial.Text = clsGlobal.CommandLine.SerialNumber;
 				if (clsGlobal.CommandLine.Path.Length > 0) {
-					txtModelID.Text = clsGlobal.CommandLine.Path + "\\product\\" + clsGlobal.CommandLine.SerialNumber + ".xml";
+					txtModelID.Text = Path.Combine(clsGlobal.CommandLine.Path, "product", clsGlobal.CommandLine.SerialNumber + ".xml");
 				}
 			}
 			if (clsGlobal.CommandLine.ConfigName.Length > 0) {
 				txtFile_Name.Text = (clsGlobal.CommandLine.Path.Length > 0) ? 
-					clsGlobal.CommandLine.Path + "\\template\\" + clsGlobal.CommandLine.ConfigName : 
+					Path.Combine(clsGlobal.CommandLine.Path, "template", clsGlobal.CommandLine.ConfigName) : 
 					clsGlobal.CommandLine.ConfigName;
 			}
 		}
@@ -1457,7 +1457,7 @@ namespace Calveria
 						MessageBoxButtons.YesNo, MessageBoxIcon.Question , 
 						MessageBoxDefaultButton.Button1 ) == DialogResult.Yes) 
 					{
-						Call_Firmware_Loader(clsGlobal.CommandLine.Path + "\\firmware\\" + modi_firmware_filename);
+						Call_Firmware_Loader(Path.Combine(clsGlobal.CommandLine.Path, "firmware", modi_firmware_filename));
 						Close();
 						return;
 					}

@@ -2,6 +2,7 @@ using System;
 using System.Data;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using System.Windows.Forms;
 using Calveria;
 using CalveriaPanel;
@@ -19,12 +20,11 @@ namespace Calveria.Tests
 			using (ModemStandIn modem = new ModemStandIn(0, 1, 0, "", 1))
 			Ui.Run(() =>
 			{
-				string path = clsAppSettings.AppSettings_FullPath, port = "" + clsAppSettings.Modem_Port, speed = clsAppSettings.Modem_Speed, init = clsAppSettings.Modem_SetString;
+				string port = "" + clsAppSettings.Modem_Port, speed = clsAppSettings.Modem_Speed, init = clsAppSettings.Modem_SetString;
 				try
 				{
 					Ui.StartProgram(panel);
 					Environment.SetEnvironmentVariable("COM3", "127.0.0.1:" + modem.Port);
-					clsAppSettings.AppSettings_FullPath = Path.GetTempFileName();
 					string ports = null;
 					Ui.On<clsPortListCFG>(f =>
 					{
@@ -40,7 +40,8 @@ namespace Calveria.Tests
 					file.ReadXml(clsAppSettings.AppSettings_FullPath);
 					Assert.Equal("3|19200|AT&FE0Q0V1S0=1", string.Join("|", file.Tables[0].Rows[0]["Modem_Port"], file.Tables[0].Rows[0]["Modem_Speed"], file.Tables[0].Rows[0]["Modem_SetString"]));
 					Ui.Menu("menuExit");
-					Ui.StartProgram(panel);	// the next start takes them
+					typeof(clsAppSettings).GetField("m_Initialized", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, false);
+					Ui.StartProgram(panel);	// the next start reads them from the file
 					Assert.Equal(3, clsPort.current_modem_port);
 					Assert.Equal(5, clsGlobal.modem_baud_rate);
 					Assert.Equal("AT&FE0Q0V1S0=1", clsGlobal.SET_STRING);
@@ -51,7 +52,6 @@ namespace Calveria.Tests
 					clsAppSettings.Modem_Port = byte.Parse(port);
 					clsAppSettings.Modem_Speed = speed;
 					clsAppSettings.Modem_SetString = init;
-					clsAppSettings.AppSettings_FullPath = path;
 				}
 			});
 		}

@@ -9,15 +9,14 @@ namespace Calveria.Tests
 {
 	public class FactoryTests
 	{
-		// the program joins folders with '\': on this machine "<path>\orders" is a folder of that name
 		private static string Factory(params string[] orders)
 		{
 			string path = Path.Combine(Path.GetTempPath(), "factory" + Guid.NewGuid().ToString("N").Substring(0, 8));
-			Directory.CreateDirectory(path + "\\orders");
-			Directory.CreateDirectory(path + "\\template");
-			File.WriteAllLines(path + "\\orders/orders.csv", orders);
-			File.WriteAllText(path + "\\template/G_2.4L_standby.xml", "<Configurations />");
-			File.WriteAllText(path + "\\template/D_4.5L_prime.xml", "<Configurations />");
+			Directory.CreateDirectory(path + "/orders");
+			Directory.CreateDirectory(path + "/template");
+			File.WriteAllLines(path + "/orders/orders.csv", orders);
+			File.WriteAllText(path + "/template/G_2.4L_standby.xml", "<Configurations />");
+			File.WriteAllText(path + "/template/D_4.5L_prime.xml", "<Configurations />");
 			return path;
 		}
 
@@ -27,18 +26,23 @@ namespace Calveria.Tests
 		}
 
 		[Fact]
-		public void SerialAndPathOpenFactoryFormWithTheTemplateAndSaveIt()
+		public void SerialAndPathOpenFactoryFormWithTheTemplateSaveItAndHandItToFileTransfer()
 		{
 			string path = Factory(Order("1234567", "GAS", "2.4", "2024-03-01"));
+			using (PanelStandIn panel = Ui.StartPanel(0))
 			Ui.Run(() =>
 			{
-				string config = null;
+				string config = null, file = null;
 				Ui.On<frmFactoryProgramming>(f => { config = Ui.Field<TextBox>(f, "txtConfig").Text; Ui.Field<Button>(f, "btnOK").PerformClick(); });
-				Ui.StartProgram(null, "-s", "1234567", "-p", path);
-				Assert.EndsWith("G_2.4L_standby.xml", config);
+				Ui.StartProgram(panel, "-s", "1234567", "-p", path);
+				Assert.Equal("G_2.4L_standby.xml", config);
 				Assert.Equal("1234567", clsAppSettings.Serial_Number);
 				Assert.Equal(path, clsAppSettings.Path);
-				Assert.EndsWith("G_2.4L_standby.xml", clsAppSettings.Config_Name);
+				Assert.Equal("G_2.4L_standby.xml", clsAppSettings.Config_Name);
+				Ui.ConnectSite();
+				Ui.On<frmFileTransfer>(f => { file = Ui.Field<TextBox>(f, "txtFile_Name").Text; f.Close(); });
+				Ui.Menu("menuFileTransfer");
+				Assert.True(File.Exists(file), file);
 			});
 		}
 
@@ -49,7 +53,7 @@ namespace Calveria.Tests
 				Order("778", "GAS", "2.4", "2025-01-01"));
 			CommandLine_struct line = new CommandLine_struct();
 			line.ParseArgs(new string[] { "-s", "777", "-p", path });
-			Assert.EndsWith("D_4.5L_prime.xml", line.ConfigName);
+			Assert.Equal("D_4.5L_prime.xml", line.ConfigName);
 		}
 
 		[Fact]

@@ -103,8 +103,8 @@ namespace Calveria.Tests
 		}
 
 		[Theory]
-		[InlineData(3, 0, typeof(frmFPanelForm))]
-		[InlineData(4, 6, typeof(frmBiFuel))]
+		[InlineData(3, 6, typeof(frmBiFuel))]
+		[InlineData(4, 0, typeof(frmFPanelForm))]
 		public void GeneratorClickOpensItsGensetView(short type, ushort subType, Type viewType)
 		{
 			Ui.Run(() =>
@@ -160,6 +160,7 @@ namespace Calveria.Tests
 						Ui.Field<TabControl>(cfg, "tabControl1").SelectedIndex = 1;
 						cmds.Items[0].Selected = true;
 						Fill(cfg, "txtKW", "250");
+						Ui.Field<GroupBox>(cfg, "groupBox6").Controls.Cast<CheckBox>().First(c => c.Text == "Sunday").Checked = true;
 						Press(cfg, "btnEdit_Com");
 						Press(cfg, "btnApply");
 						Done(cfg);
@@ -172,12 +173,15 @@ namespace Calveria.Tests
 						Fill(cfg, "txtATS_delay", "7");
 						Press(cfg, "btnApply_sys");
 						Done(cfg);
+						Press(cfg, "btnPrint_sys");
 					});
 					Assert.Equal(3, panel.Read(0, CRIT + 86, 1)[0]);
 					Assert.Equal(300, panel.ReadWord(0, CRIT + 4));
 					Assert.Equal(3, panel.Read(0, CRIT + 100, 1)[0]);
 					Assert.Equal("GAMMA", panel.ReadText(0, PROM + 32, 16));
 					Assert.Equal(250, panel.ReadWord(0, PROM + 160));
+					Assert.Equal(0x40, panel.Read(0, PROM + 172, 1)[0]);
+					Assert.EndsWith(" Su", frmReports.MPS_Commands_ReportString().Split('\n')[2].TrimEnd());
 					Assert.Equal(new byte[] { 12, 25 }, panel.Read(0, PROM + 480, 2));
 					Assert.Equal(new byte[] { 1, 1 }, panel.Read(0, PROM + 560, 2));
 					Assert.Equal(7, panel.ReadWord(0, CRIT + 78));
@@ -191,6 +195,38 @@ namespace Calveria.Tests
 						Assert.Equal("25", Ui.Field<ListView>(cfg, "lstHoliday").Items[0].SubItems[2].Text);
 						Assert.Equal("7", Ui.Field<TextBox>(cfg, "txtATS_delay").Text);
 					});
+				}
+			});
+		}
+
+		[Fact]
+		public void IcViewFollowsTheGeneratorCountOfTheDialog()
+		{
+			Ui.Run(() =>
+			{
+				using (PanelStandIn panel = Panel(4))
+				{
+					Form view = Open(panel, 4);
+					Dialog<frmMPS_CFG>(() => Ui.Call(view, "label1_Click", view, EventArgs.Empty), cfg =>
+					{
+						Done(cfg);
+						Fill(cfg, "txtName", "GAMMA"); Fill(cfg, "txtMaxKW", "300"); Fill(cfg, "txtMinKW", "50");
+						Fill(cfg, "txtMaxkvar", "100"); Fill(cfg, "txtSlaveID", "3");
+						Press(cfg, "btnAdd");
+						Press(cfg, "btnApply_gen");
+						Done(cfg);
+					});
+					Assert.Equal(3, view.Controls.OfType<userGen>().Count());
+					Dialog<frmMPS_CFG>(() => Ui.Call(view, "panel1_Click", view, EventArgs.Empty), cfg =>
+					{
+						Done(cfg);
+						Ui.Field<ListView>(cfg, "lstGen_CFG").Items[0].Selected = true;
+						Press(cfg, "btnDelete");
+						Press(cfg, "btnApply_gen");
+						Done(cfg);
+					});
+					Assert.Equal(2, panel.Read(0, CRIT + 86, 1)[0]);
+					Assert.Equal(2, view.Controls.OfType<userGen>().Count());
 				}
 			});
 		}

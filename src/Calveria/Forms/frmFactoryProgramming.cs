@@ -58,9 +58,9 @@ namespace Calveria
 		{
 			OpenFileDialog dlg = new OpenFileDialog();
 			dlg.Filter = "XML File(*.xml) | *.xml";
-			dlg.InitialDirectory = txtPath.Text + "\\template";
+			dlg.InitialDirectory = System.IO.Path.Combine(txtPath.Text, "template");
 			if (dlg.ShowDialog(this) == DialogResult.OK)
-				txtConfig.Text = dlg.FileName;
+				txtConfig.Text = System.IO.Path.GetFileName(dlg.FileName);
 		}
 
 		private void btnOK_Click(object sender, System.EventArgs e)

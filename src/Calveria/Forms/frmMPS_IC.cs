@@ -127,7 +127,7 @@ namespace Calveria
 		private int switch_box_Util_s_Y;
 		private int switch_box_Gen_s_Y;
 
-		public static byte _numberof_gen;
+		public static byte _numberof_gen { get { return frmMPS._numberof_gen; } set { frmMPS._numberof_gen = value; } }	// the count the configuration dialog keeps
 		private byte old_gen_no;
 		public const byte MAX_NUM_GENS = 10;
 		private const byte switch_R = 10;
@@ -1399,11 +1399,11 @@ namespace Calveria
                     {
                         g_panelType[index-1] = clsGlobal.Modbus_comm.recv_sub_panelType(index);
                         retry_count++;
-                    } while ((g_panelType[index - 1] == 0) && (retry_count < 3));
+                    } while ((g_panelType[index - 1] == 255) && (retry_count < 3));
 
                     retry_count = 0;
 
-                    if (g_panelType[index-1] != 0)
+                    if (g_panelType[index-1] != 255)
                     {
                         clsGlobal.log_text_done = 0;
                         clsGlobal.log_text_only = 0;

@@ -744,7 +744,7 @@ namespace Calveria
 				+ (clsGlobal.gen.UTIL_Phase_to_Neutral != 0 ? " (wye)" : " (delta)") + "\r\n";
 
 			rpt += "  Out of Service\r\n";
-			for (int g = 0; g < clsGlobal.vtag("PM_Gen_Status_Count"); ++g)
+			for (int g = 0; g < clsGlobal.vtag("PM_Gen_Status_count"); ++g)
 				rpt += "    " + (("Generator " + (g+1).ToString().PadLeft(2) + ": ").PadLeft(28))
 				+ ((clsPM_CFG_ALL.gen_sys_cfg.out_of_service & (1 << g)) != 0 ? "OUT of service" : "IN service")
 				+ "\r\n";

@@ -5,7 +5,7 @@ namespace Calveria
 {
     public class clsAppSettings
     {
-        public static string AppSettings_FullPath = Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData) + "\\CalveRia-DCP_AppSettings.xml";
+        public static string AppSettings_FullPath = System.IO.Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "CalveRia-DCP_AppSettings.xml");
         static bool m_Initialized = false, m_Changed = false;
         // Data
         private static byte m_Serial_Port;		// Serial Port
