@@ -563,7 +563,7 @@ namespace Calveria
             }
             recv_byte = (byte[])(clsGlobal.Modbus_comm.clsComm.Input);
 
-            clsGlobal.Modbus_comm.verReadWrite(clsGlobal.curSID, clsModbus.curraddr("Alarm_String_Index"), clsGlobal.log_extra_str_len, 1);
+            clsGlobal.Modbus_comm.verReadWrite(clsGlobal.curSID, clsModbus.curraddr("Alarm_String_of_Index"), clsGlobal.log_extra_str_len, 1);
 
             // 2004-07-20 increase the delay during dial up
             if (frmSite.bDialup)

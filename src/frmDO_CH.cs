@@ -65,6 +65,7 @@ namespace Calveria
 			// Required for Windows Form Designer support
 			//
 			InitializeComponent();
+			helpProvider1.HelpNamespace = clsGlobal.AppexePath + "help/Digital_Output_Channel.html";
 		}
 
 		/// <summary>

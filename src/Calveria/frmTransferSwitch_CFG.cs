@@ -1710,7 +1710,7 @@ namespace Calveria
                 var temp2 = new byte[num_rest];
                 Array.Copy(clsGlobal.Transfer_switch.transfer_switch_array, num_max*res_len, temp2, 0, num_rest);
                 
-                clsGlobal.Modbus_comm.verReadWrite(clsGlobal.curSID, (uint)(temp_addr + num_max * 64), res_len, 2, temp2);
+                clsGlobal.Modbus_comm.verReadWrite(clsGlobal.curSID, (uint)(temp_addr + num_max * 64), num_rest, 2, temp2);
                 System.Threading.Thread.Sleep(200);
 
                 Tx_Buffer = (byte[]) clsGlobal.Modbus_comm.clsComm.Input;

@@ -273,8 +273,9 @@ namespace Calveria
                 // get 8 channel results values
                 for (int i = 0; i < 8; i++)
                 {
+                    if (clsGlobal.selcted_CH_ID[i] == 0xff) continue;
                     offset = clsGlobal.selcted_CH_ID[i] * val_size + 3;
-                    clsGlobal.trending_item[i].res_v = (int)clsTools.Bytes_to_Word32(v_res_array[offset], v_res_array[offset + 1], v_res_array[offset + 2], v_res_array[offset + 3]);
+                    clsGlobal.Analog_data[clsGlobal.selcted_CH_ID[i]] = clsGlobal.trending_item[i].res_v = (int)clsTools.Bytes_to_Word32(v_res_array[offset], v_res_array[offset + 1], v_res_array[offset + 2], v_res_array[offset + 3]);
                     clsGlobal.trending_item[i].pt = null;
 
                 }

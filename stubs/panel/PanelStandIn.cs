@@ -31,6 +31,8 @@ namespace CalveriaPanel
 		public byte SlaveID;
 		public int Port { get { return ((IPEndPoint)listener.LocalEndpoint).Port; } }
 		public int FramesAnswered;
+		/// <summary>The firmware's own texts of internal channel IDs (195 on), e.g. alarms that no I/O channel raises.</summary>
+		public readonly Dictionary<int, string> InternalTexts = new Dictionary<int, string>();
 
 		public PanelStandIn(int port, byte slaveId, ushort panelType, string version, byte gens)
 		{
@@ -62,7 +64,7 @@ namespace CalveriaPanel
 		private static bool Mapped(uint addr)
 		{
 			return addr < 0x2000 || (addr >= 0x040000 && addr < 0x048000)
-				|| (addr >= 0x070000 && addr < 0x073800) || (addr >= 0x0FFFFF00 && addr <= 0x0FFFFFFF);
+				|| (addr >= 0x070000 && addr < 0x074000) || (addr >= 0x0FFFFF00 && addr <= 0x0FFFFFFF);
 		}
 
 		private byte[] Page(byte sub, uint addr)
@@ -127,7 +129,8 @@ namespace CalveriaPanel
 				return ReadText(sub, 0x041BC0 + (uint)(id - 43) * 32 + 2, 20);
 			if (id < 195)
 				return ReadText(sub, 0x041FC0 + (uint)(id - 75) * 32 + 2, 20);
-			return "";
+			string text;
+			return InternalTexts.TryGetValue(id, out text) ? text : "";
 		}
 
 		// ---- link ----

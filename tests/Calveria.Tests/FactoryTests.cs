@@ -146,11 +146,14 @@ namespace Calveria.Tests
 				Ui.StartProgram(null);
 				Ui.Menu("menuHelpIndex");
 				Ui.Field<Button>(Ui.Find<frmSite>(), "btnHelp").PerformClick();
-				Ui.WaitFor(() => File.Exists(opened) && File.ReadAllLines(opened).Length == 2, 5000);
+				frmDO_CH channels = new frmDO_CH();		// as the Digital Output Channel menu makes it
+				Ui.Call(channels, "btnHelp_Click", channels, EventArgs.Empty);
+				Ui.WaitFor(() => File.Exists(opened) && File.ReadAllLines(opened).Length == 3, 5000);
 			});
 			string[] pages = File.ReadAllLines(opened);
 			Assert.EndsWith("help/index.html", pages[0]);
 			Assert.EndsWith("help/User_Site_Table.html", pages[1]);
+			Assert.EndsWith("help/Digital_Output_Channel.html", pages[2]);
 			Assert.All(pages, p => Assert.Contains("<h1>", File.ReadAllText(p)));
 		}
 	}

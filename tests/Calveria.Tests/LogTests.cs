@@ -70,12 +70,16 @@ namespace Calveria.Tests
 			using (PanelStandIn panel = SeededPanel())
 			Ui.Run(() =>
 			{
+				panel.InternalTexts[336] = "Overspeed";		// an internal channel: its text comes from the panel
+				panel.WriteWord(0, ALARM_LOG, 3);
+				panel.Write(0, ALARM_LOG + 44, Entry(336, 0xC0, 12, 0));
 				Ui.Connect(panel);
 				ViewLog<frmAlarmLog_Display>("menu_Alarmlog", list =>
 				{
 					Assert.Equal("Oil Temp", list.Columns[5].Text);
 					Assert.Equal("Oil Pressure", list.Columns[6].Text);
-					ListViewItem newest = list.Items[0], older = list.Items[1];
+					Assert.Equal("Overspeed", list.Items[0].Text);
+					ListViewItem newest = list.Items[1], older = list.Items[2];
 					Assert.Equal("Oil Pressure", newest.Text);
 					Assert.Equal("Warning", newest.SubItems[1].Text);
 					Assert.Equal("Low", newest.SubItems[2].Text);
@@ -86,7 +90,7 @@ namespace Calveria.Tests
 					Assert.Equal("Shutdown", older.SubItems[1].Text);
 					Assert.Equal("High", older.SubItems[2].Text);
 					Assert.Equal("181", older.SubItems[5].Text);
-					Assert.Equal("Empty", list.Items[2].Text);
+					Assert.Equal("Empty", list.Items[3].Text);
 				});
 				Assert.Contains("Coolant Temp", frmAlarmLog_Display.ReportString);
 			});

@@ -51,6 +51,7 @@ namespace Calveria.Tests
 			using (PanelStandIn panel = Panel(0))
 			Ui.Run(() =>
 			{
+				panel.Write(0, Block + 96, new byte[] { 0x5A });	// past the 86-byte block of four switches
 				Ui.Connect(panel);
 				clsGlobal.secu_level = 1;
 				Open<frmTransferSwitch_CFG>("menu_TSwitch", f =>
@@ -69,6 +70,7 @@ namespace Calveria.Tests
 				Assert.Equal(0x01, panel.ReadWord(0, Block + 20 + 24));		// TDN, no external communication
 				Assert.Equal(0x10, panel.ReadWord(0, Block + 24));			// switch 1 kept
 				Assert.Equal(1, panel.ReadWord(0, Access + 0x40));			// the panel was told to go to switch 2
+				Assert.Equal(0x5A, panel.Read(0, Block + 96, 1)[0]);
 				Assert.Empty(Ui.Messages);
 			});
 		}

@@ -25,7 +25,7 @@ namespace Calveria.Tests
 
 		const uint TREND_CFG = 0x040b80, TREND_LOG = 0x0736c0;
 
-		// names AI channels 0-2 and puts a slow-speed trend log of 30 frames of channels 0 and 2 in the panel
+		// names AI channels 0-2 and puts a full slow-speed trend log (500 frames) of channels 0 and 2 in the panel
 		static PanelStandIn TrendPanel()
 		{
 			PanelStandIn panel = Ui.StartPanel(0);
@@ -37,11 +37,11 @@ namespace Calveria.Tests
 			panel.Write(0, TREND_CFG + 6, none);	// no channels set up yet
 			WriteLong(panel, TREND_LOG + 3, 1704067200);	// start 2024-01-01 00:00
 			panel.WriteWord(0, TREND_LOG + 15, 1000);	// log size
-			panel.Write(0, TREND_LOG + 17, new byte[] { 2, 0, 0, 0, 30, 0, 60, 0, 0, 0, 2, 0xFF, 0xFF });	// 2 channels, 30 frames, next 60, IDs 0 and 2
-			for (int k = 0; k < 30; k++)
+			panel.Write(0, TREND_LOG + 17, new byte[] { 2, 0, 0, 0x01, 0xF4, 0, 0, 0, 0, 0, 2, 0xFF, 0xFF });	// 2 channels, 500 frames, next 0, IDs 0 and 2
+			for (int k = 0; k < 500; k++)
 			{
 				panel.WriteWord(0, TREND_LOG + 64 + (uint)k * 4, (ushort)(100 + k));
-				panel.WriteWord(0, TREND_LOG + 66 + (uint)k * 4, (ushort)(200 - k));
+				panel.WriteWord(0, TREND_LOG + 66 + (uint)k * 4, (ushort)(1000 - k));
 			}
 			return panel;
 		}
@@ -82,13 +82,13 @@ namespace Calveria.Tests
 				Assert.Equal(10, panel.ReadWord(0, TREND_CFG));
 				Assert.Equal(new byte[] { 0, 0, 0, 2, 0xFF, 0xFF }, panel.Read(0, TREND_CFG + 6, 6));
 				Assert.Equal(new[] { "Oil Temp", "Oil Pressure" }, labels);
-				Assert.Equal(30u, graphed);
+				Assert.Equal(500u, graphed);
 				string[] lines = File.ReadAllLines(csv);
 				File.Delete(csv);
 				Assert.StartsWith(new DateTime(2024, 1, 1).ToString(), lines[1]);
 				Assert.Equal("Oil Temp,Oil Pressure,", lines[3]);
-				Assert.Equal("100,200,", lines[4]);
-				Assert.Equal("129,171,", lines[33]);
+				Assert.Equal("100,1000,", lines[4]);
+				Assert.Equal("599,501,", lines[503]);
 			});
 		}
 
@@ -146,7 +146,8 @@ namespace Calveria.Tests
 				Assert.Equal("175,41,", lines[lines.Length - 1]);
 				Assert.True(lines.Length > 6);
 
-				// plain File mode goes on logging the display panel's values after the view is closed, until Stop
+				// plain File mode goes on logging the panel's values after the view is closed, until Stop,
+				// and reads them itself once a settings Apply has left setting_status 3
 				Ui.On<frmRemote_Trending_View>(f =>
 				{
 					Ui.Field<TextBox>(f, "txtFileName").Text = csv;
@@ -154,6 +155,8 @@ namespace Calveria.Tests
 					f.Close();
 				});
 				Ui.Menu("menuRemoteTrending");
+				clsGlobal.setting_status = 3;
+				SetAI(panel, 0, 180);
 				Ui.Pump(4000);
 				Ui.On<frmRemote_Trending_View>(f =>
 				{
@@ -165,7 +168,7 @@ namespace Calveria.Tests
 				lines = File.ReadAllLines(csv);
 				File.Delete(csv);
 				Assert.StartsWith("Oil Temp,Oil Pressure,NULL CHANNEL,", lines[0]);
-				Assert.Equal("175,41,,,,,,,", lines[lines.Length - 1]);
+				Assert.Equal("180,41,,,,,,,", lines[lines.Length - 1]);
 				Assert.True(lines.Length > 2);
 			});
 		}
