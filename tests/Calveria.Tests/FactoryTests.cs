@@ -26,24 +26,34 @@ namespace Calveria.Tests
 		}
 
 		[Fact]
-		public void SerialAndPathOpenFactoryFormWithTheTemplateSaveItAndHandItToFileTransfer()
+		public void SerialAndPathOpenFactoryFormWithTheTemplateSaveItAndDownloadIt()
 		{
 			string path = Factory(Order("1234567", "GAS", "2.4", "2024-03-01"));
+			File.Copy(FileTransferTests.ConfigFile(27), path + "/template/G_2.4L_standby.xml", true);
 			using (PanelStandIn panel = Ui.StartPanel(0))
-			Ui.Run(() =>
 			{
-				string config = null, file = null;
-				Ui.On<frmFactoryProgramming>(f => { config = Ui.Field<TextBox>(f, "txtConfig").Text; Ui.Field<Button>(f, "btnOK").PerformClick(); });
-				Ui.StartProgram(panel, "-s", "1234567", "-p", path);
-				Assert.Equal("G_2.4L_standby.xml", config);
-				Assert.Equal("1234567", clsAppSettings.Serial_Number);
-				Assert.Equal(path, clsAppSettings.Path);
-				Assert.Equal("G_2.4L_standby.xml", clsAppSettings.Config_Name);
-				Ui.ConnectSite();
-				Ui.On<frmFileTransfer>(f => { file = Ui.Field<TextBox>(f, "txtFile_Name").Text; f.Close(); });
-				Ui.Menu("menuFileTransfer");
-				Assert.True(File.Exists(file), file);
-			});
+				Ui.Run(() =>
+				{
+					string config = null;
+					Ui.On<frmFactoryProgramming>(f => { config = Ui.Field<TextBox>(f, "txtConfig").Text; Ui.Field<Button>(f, "btnOK").PerformClick(); });
+					Ui.StartProgram(panel, "-s", "1234567", "-p", path);
+					Assert.Equal("G_2.4L_standby.xml", config);
+					Assert.Equal("1234567", clsAppSettings.Serial_Number);
+					Assert.Equal(path, clsAppSettings.Path);
+					Assert.Equal("G_2.4L_standby.xml", clsAppSettings.Config_Name);
+					Ui.ConnectSite();
+					clsGlobal.secu_level = 2;
+					FileTransferTests.OnTransfer(f =>
+					{
+						Button start = Ui.Field<Button>(f, "btnStart2");
+						start.PerformClick();
+						Ui.WaitFor(() => start.Enabled, 120000);
+					});
+					Ui.Menu("menuFileTransfer");
+				});
+				Assert.Equal(27, panel.ReadWord(0, FileTransferTests.START_TIME));
+				Assert.Equal("1234567", panel.ReadText(0, FileTransferTests.NAMEPLATE, 64));
+			}
 		}
 
 		[Fact]

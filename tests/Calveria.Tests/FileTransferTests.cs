@@ -9,11 +9,11 @@ namespace Calveria.Tests
 {
 	public class FileTransferTests
 	{
-		const uint AI3_TEXT = 0x041640 + 3 * 32 + 2, START_TIME = 0x041400 + 8, COOL_TIME = 0x041400 + 14,
+		internal const uint AI3_TEXT = 0x041640 + 3 * 32 + 2, START_TIME = 0x041400 + 8, COOL_TIME = 0x041400 + 14,
 			SENSOR_SOURCE = 0x0434c0 + 52, NAMEPLATE = 0x041000;
 
 		// When File Transfer shows, runs the action from its own message loop (so message boxes get answered)
-		private static void OnTransfer(Action<frmFileTransfer> act)
+		internal static void OnTransfer(Action<frmFileTransfer> act)
 		{
 			Ui.On<frmFileTransfer>(f => f.BeginInvoke((Action)(() => { act(f); f.Close(); })));
 		}
@@ -42,7 +42,7 @@ namespace Calveria.Tests
 		}
 
 		// A copy of the shipped default configuration with the engine settings a user would give
-		private static string ConfigFile(ushort startTime)
+		internal static string ConfigFile(ushort startTime)
 		{
 			System.Xml.Serialization.XmlSerializer x = new System.Xml.Serialization.XmlSerializer(typeof(clsConfig_file));
 			clsConfig_file c;
