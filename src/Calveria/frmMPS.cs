@@ -421,7 +421,7 @@ namespace Calveria
             // 
             this.label2.BackColor = System.Drawing.Color.Black;
             this.label2.BorderStyle = System.Windows.Forms.BorderStyle.Fixed3D;
-            this.label2.Font = new System.Drawing.Font("Microsoft Sans Serif", 14.25F, System.Drawing.FontStyle.Bold, System.Drawing.GraphicsUnit.Point, ((System.Byte)(0)));
+            this.label2.Font = new System.Drawing.Font("Microsoft Sans Serif", 12F, System.Drawing.FontStyle.Bold, System.Drawing.GraphicsUnit.Point, ((System.Byte)(0)));
             this.label2.ForeColor = System.Drawing.Color.White;
             this.label2.Location = new System.Drawing.Point(62, 74);
             this.label2.Name = "label2";
@@ -435,7 +435,7 @@ namespace Calveria
             this.labA1.Anchor = ((System.Windows.Forms.AnchorStyles)((System.Windows.Forms.AnchorStyles.Bottom | System.Windows.Forms.AnchorStyles.Left)));
             this.labA1.BackColor = System.Drawing.Color.Black;
             this.labA1.BorderStyle = System.Windows.Forms.BorderStyle.Fixed3D;
-            this.labA1.Font = new System.Drawing.Font("Microsoft Sans Serif", 14.25F, System.Drawing.FontStyle.Bold, System.Drawing.GraphicsUnit.Point, ((System.Byte)(0)));
+            this.labA1.Font = new System.Drawing.Font("Microsoft Sans Serif", 12F, System.Drawing.FontStyle.Bold, System.Drawing.GraphicsUnit.Point, ((System.Byte)(0)));
             this.labA1.ForeColor = System.Drawing.Color.White;
             this.labA1.Location = new System.Drawing.Point(5, 74);
             this.labA1.Name = "labA1";
@@ -448,7 +448,7 @@ namespace Calveria
             // 
             this.label6.BackColor = System.Drawing.Color.Black;
             this.label6.BorderStyle = System.Windows.Forms.BorderStyle.Fixed3D;
-            this.label6.Font = new System.Drawing.Font("Microsoft Sans Serif", 14.25F, System.Drawing.FontStyle.Bold, System.Drawing.GraphicsUnit.Point, ((System.Byte)(0)));
+            this.label6.Font = new System.Drawing.Font("Microsoft Sans Serif", 12F, System.Drawing.FontStyle.Bold, System.Drawing.GraphicsUnit.Point, ((System.Byte)(0)));
             this.label6.ForeColor = System.Drawing.Color.White;
             this.label6.Location = new System.Drawing.Point(62, 54);
             this.label6.Name = "label6";
@@ -462,7 +462,7 @@ namespace Calveria
             this.labV1.Anchor = ((System.Windows.Forms.AnchorStyles)((System.Windows.Forms.AnchorStyles.Bottom | System.Windows.Forms.AnchorStyles.Left)));
             this.labV1.BackColor = System.Drawing.Color.Black;
             this.labV1.BorderStyle = System.Windows.Forms.BorderStyle.Fixed3D;
-            this.labV1.Font = new System.Drawing.Font("Microsoft Sans Serif", 14.25F, System.Drawing.FontStyle.Bold, System.Drawing.GraphicsUnit.Point, ((System.Byte)(0)));
+            this.labV1.Font = new System.Drawing.Font("Microsoft Sans Serif", 12F, System.Drawing.FontStyle.Bold, System.Drawing.GraphicsUnit.Point, ((System.Byte)(0)));
             this.labV1.ForeColor = System.Drawing.Color.White;
             this.labV1.Location = new System.Drawing.Point(5, 54);
             this.labV1.Name = "labV1";
@@ -489,7 +489,7 @@ namespace Calveria
             this.labP2.Anchor = ((System.Windows.Forms.AnchorStyles)((System.Windows.Forms.AnchorStyles.Bottom | System.Windows.Forms.AnchorStyles.Left)));
             this.labP2.BackColor = System.Drawing.Color.Black;
             this.labP2.BorderStyle = System.Windows.Forms.BorderStyle.Fixed3D;
-            this.labP2.Font = new System.Drawing.Font("Microsoft Sans Serif", 14.25F, System.Drawing.FontStyle.Bold, System.Drawing.GraphicsUnit.Point, ((System.Byte)(0)));
+            this.labP2.Font = new System.Drawing.Font("Microsoft Sans Serif", 12F, System.Drawing.FontStyle.Bold, System.Drawing.GraphicsUnit.Point, ((System.Byte)(0)));
             this.labP2.ForeColor = System.Drawing.Color.White;
             this.labP2.Location = new System.Drawing.Point(5, 34);
             this.labP2.Name = "labP2";
@@ -516,7 +516,7 @@ namespace Calveria
             this.labP1.Anchor = ((System.Windows.Forms.AnchorStyles)((System.Windows.Forms.AnchorStyles.Bottom | System.Windows.Forms.AnchorStyles.Left)));
             this.labP1.BackColor = System.Drawing.Color.Black;
             this.labP1.BorderStyle = System.Windows.Forms.BorderStyle.Fixed3D;
-            this.labP1.Font = new System.Drawing.Font("Microsoft Sans Serif", 14.25F, System.Drawing.FontStyle.Bold, System.Drawing.GraphicsUnit.Point, ((System.Byte)(0)));
+            this.labP1.Font = new System.Drawing.Font("Microsoft Sans Serif", 12F, System.Drawing.FontStyle.Bold, System.Drawing.GraphicsUnit.Point, ((System.Byte)(0)));
             this.labP1.ForeColor = System.Drawing.Color.White;
             this.labP1.Location = new System.Drawing.Point(5, 14);
             this.labP1.Name = "labP1";
@@ -576,7 +576,7 @@ namespace Calveria
             this.labP2_util.Anchor = ((System.Windows.Forms.AnchorStyles)((System.Windows.Forms.AnchorStyles.Bottom | System.Windows.Forms.AnchorStyles.Left)));
             this.labP2_util.BackColor = System.Drawing.Color.Black;
             this.labP2_util.BorderStyle = System.Windows.Forms.BorderStyle.Fixed3D;
-            this.labP2_util.Font = new System.Drawing.Font("Microsoft Sans Serif", 14.25F, System.Drawing.FontStyle.Bold, System.Drawing.GraphicsUnit.Point, ((System.Byte)(0)));
+            this.labP2_util.Font = new System.Drawing.Font("Microsoft Sans Serif", 12F, System.Drawing.FontStyle.Bold, System.Drawing.GraphicsUnit.Point, ((System.Byte)(0)));
             this.labP2_util.ForeColor = System.Drawing.Color.White;
             this.labP2_util.Location = new System.Drawing.Point(13, 80);
             this.labP2_util.Name = "labP2_util";
@@ -634,7 +634,7 @@ namespace Calveria
             this.labP1_util.Anchor = ((System.Windows.Forms.AnchorStyles)((System.Windows.Forms.AnchorStyles.Bottom | System.Windows.Forms.AnchorStyles.Left)));
             this.labP1_util.BackColor = System.Drawing.Color.Black;
             this.labP1_util.BorderStyle = System.Windows.Forms.BorderStyle.Fixed3D;
-            this.labP1_util.Font = new System.Drawing.Font("Microsoft Sans Serif", 14.25F, System.Drawing.FontStyle.Bold, System.Drawing.GraphicsUnit.Point, ((System.Byte)(0)));
+            this.labP1_util.Font = new System.Drawing.Font("Microsoft Sans Serif", 12F, System.Drawing.FontStyle.Bold, System.Drawing.GraphicsUnit.Point, ((System.Byte)(0)));
             this.labP1_util.ForeColor = System.Drawing.Color.White;
             this.labP1_util.Location = new System.Drawing.Point(7, 80);
             this.labP1_util.Name = "labP1_util";
@@ -667,7 +667,7 @@ namespace Calveria
             // 
             this.label4.BackColor = System.Drawing.Color.Black;
             this.label4.BorderStyle = System.Windows.Forms.BorderStyle.Fixed3D;
-            this.label4.Font = new System.Drawing.Font("Microsoft Sans Serif", 14.25F, System.Drawing.FontStyle.Bold, System.Drawing.GraphicsUnit.Point, ((System.Byte)(0)));
+            this.label4.Font = new System.Drawing.Font("Microsoft Sans Serif", 12F, System.Drawing.FontStyle.Bold, System.Drawing.GraphicsUnit.Point, ((System.Byte)(0)));
             this.label4.ForeColor = System.Drawing.Color.White;
             this.label4.Location = new System.Drawing.Point(64, 80);
             this.label4.Name = "label4";
@@ -692,7 +692,7 @@ namespace Calveria
             this.labV1_util.Anchor = ((System.Windows.Forms.AnchorStyles)((System.Windows.Forms.AnchorStyles.Bottom | System.Windows.Forms.AnchorStyles.Left)));
             this.labV1_util.BackColor = System.Drawing.Color.Black;
             this.labV1_util.BorderStyle = System.Windows.Forms.BorderStyle.Fixed3D;
-            this.labV1_util.Font = new System.Drawing.Font("Microsoft Sans Serif", 14.25F, System.Drawing.FontStyle.Bold, System.Drawing.GraphicsUnit.Point, ((System.Byte)(0)));
+            this.labV1_util.Font = new System.Drawing.Font("Microsoft Sans Serif", 12F, System.Drawing.FontStyle.Bold, System.Drawing.GraphicsUnit.Point, ((System.Byte)(0)));
             this.labV1_util.ForeColor = System.Drawing.Color.White;
             this.labV1_util.Location = new System.Drawing.Point(8, 80);
             this.labV1_util.Name = "labV1_util";
@@ -716,7 +716,7 @@ namespace Calveria
             // 
             this.label17.BackColor = System.Drawing.Color.Black;
             this.label17.BorderStyle = System.Windows.Forms.BorderStyle.Fixed3D;
-            this.label17.Font = new System.Drawing.Font("Microsoft Sans Serif", 14.25F, System.Drawing.FontStyle.Bold, System.Drawing.GraphicsUnit.Point, ((System.Byte)(0)));
+            this.label17.Font = new System.Drawing.Font("Microsoft Sans Serif", 12F, System.Drawing.FontStyle.Bold, System.Drawing.GraphicsUnit.Point, ((System.Byte)(0)));
             this.label17.ForeColor = System.Drawing.Color.White;
             this.label17.Location = new System.Drawing.Point(60, 80);
             this.label17.Name = "label17";
@@ -750,7 +750,7 @@ namespace Calveria
             this.labA1_util.Anchor = ((System.Windows.Forms.AnchorStyles)((System.Windows.Forms.AnchorStyles.Bottom | System.Windows.Forms.AnchorStyles.Left)));
             this.labA1_util.BackColor = System.Drawing.Color.Black;
             this.labA1_util.BorderStyle = System.Windows.Forms.BorderStyle.Fixed3D;
-            this.labA1_util.Font = new System.Drawing.Font("Microsoft Sans Serif", 14.25F, System.Drawing.FontStyle.Bold, System.Drawing.GraphicsUnit.Point, ((System.Byte)(0)));
+            this.labA1_util.Font = new System.Drawing.Font("Microsoft Sans Serif", 12F, System.Drawing.FontStyle.Bold, System.Drawing.GraphicsUnit.Point, ((System.Byte)(0)));
             this.labA1_util.ForeColor = System.Drawing.Color.White;
             this.labA1_util.Location = new System.Drawing.Point(7, 80);
             this.labA1_util.Name = "labA1_util";
@@ -1893,6 +1893,16 @@ namespace Calveria
 			SC_led_display();
             this.Refresh();
 
+		}
+
+		// Refresh reaches the form's own controls only (Mono): the meters sit deeper
+		public override void Refresh()
+		{
+			base.Refresh();
+			pal_v.Refresh();
+			pal_a.Refresh();
+			pal_kw.Refresh();
+			pal_pf.Refresh();
 		}
 
 		private void SC_led_display()

@@ -1315,6 +1315,13 @@ namespace Calveria
 			this.Refresh();
 		}
 
+		// Refresh reaches the form's own controls only (Mono): the graph sits in pal_data
+		public override void Refresh()
+		{
+			base.Refresh();
+			pal_graph.Refresh();
+		}
+
 		private void btnSave_Click(object sender, System.EventArgs e)
 		{
 

@@ -98,8 +98,27 @@ namespace Calveria.Tests
 					Assert.Equal(85, Ui.Field<short>(Tile(view, 0), "pf"));
 					Assert.Equal(1, Ui.Field<byte>(Tile(view, 0), "running"));
 					Assert.Equal(1, Ui.Field<byte>(Tile(view, 1), "comm_fault"));
+					foreach (Label l in Labels(view))		// Mono draws no text in a box lower than its line
+						Assert.True(l.Text == "" || l.Font.Height <= l.ClientSize.Height, l.Name + " is blank");
+					int painted = 0;
+					Ui.Field<Panel>(view, "pal_a").Paint += delegate { painted++; };
+					panel.Write(0, clsGlobal.vtag("AI_Bus_AVG_Curr_RMS"), new byte[] { 0, 0, 3, 0x84 });	// utility amps 900
+					Assert.True(Ui.WaitFor(() => Ui.Field<int>(view, "util_amps") == 900, 5000));
+					painted = 0;
+					Assert.True(Ui.WaitFor(() => painted > 0, 5000));		// the amps meter is redrawn
 				}
 			});
+		}
+
+		static System.Collections.Generic.IEnumerable<Label> Labels(Control c)
+		{
+			foreach (Control k in c.Controls)
+			{
+				if (k is Label)
+					yield return (Label)k;
+				foreach (Label l in Labels(k))
+					yield return l;
+			}
 		}
 
 		[Theory]

@@ -56,6 +56,7 @@ namespace Calveria.Tests
 				string csv = Path.Combine(Path.GetTempPath(), "calveria-trend-" + Guid.NewGuid() + ".csv");
 				string[] labels = new string[2];
 				uint graphed = 0;
+				int painted = 0, redrawn = 0;
 				Ui.On<frmTrending_CFG>(f =>
 				{
 					ComboBox[] ch = Ui.Field<ComboBox[]>(f, "comb_ch");
@@ -67,7 +68,12 @@ namespace Calveria.Tests
 					LogTests.When(g => g is frmTrending_local, g =>
 					{
 						frmTrending_local v = (frmTrending_local)g;
+						Ui.Field<Panel>(v, "pal_graph").Paint += delegate { painted++; };
 						Ui.WaitFor(() => !Ui.Field<bool>(v, "_first_load"), 10000);
+						Ui.Pump(200);
+						painted = 0;
+						Ui.Field<Button>(v, "btnDatapt").PerformClick();
+						redrawn = painted;
 						labels[0] = v.trend_CH[0].Text;
 						labels[1] = v.trend_CH[1].Text;
 						graphed = Ui.Field<uint>(v, "read_len");
@@ -83,6 +89,7 @@ namespace Calveria.Tests
 				Assert.Equal(new byte[] { 0, 0, 0, 2, 0xFF, 0xFF }, panel.Read(0, TREND_CFG + 6, 6));
 				Assert.Equal(new[] { "Oil Temp", "Oil Pressure" }, labels);
 				Assert.Equal(500u, graphed);
+				Assert.True(redrawn > 0, "graph redrawn on Data Point On/Off");
 				string[] lines = File.ReadAllLines(csv);
 				File.Delete(csv);
 				Assert.StartsWith(new DateTime(2024, 1, 1).ToString(), lines[1]);

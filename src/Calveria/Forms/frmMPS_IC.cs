@@ -645,7 +645,7 @@ namespace Calveria
             // 
             this.label18.BackColor = System.Drawing.Color.Black;
             this.label18.BorderStyle = System.Windows.Forms.BorderStyle.Fixed3D;
-            this.label18.Font = new System.Drawing.Font("Microsoft Sans Serif", 14.25F, System.Drawing.FontStyle.Bold, System.Drawing.GraphicsUnit.Point, ((System.Byte)(0)));
+            this.label18.Font = new System.Drawing.Font("Microsoft Sans Serif", 12F, System.Drawing.FontStyle.Bold, System.Drawing.GraphicsUnit.Point, ((System.Byte)(0)));
             this.label18.ForeColor = System.Drawing.Color.White;
             this.label18.Location = new System.Drawing.Point(64, 88);
             this.label18.Name = "label18";
@@ -659,7 +659,7 @@ namespace Calveria
             this.lab_t_gen_a.Anchor = (System.Windows.Forms.AnchorStyles.Left | System.Windows.Forms.AnchorStyles.Right);
             this.lab_t_gen_a.BackColor = System.Drawing.Color.Black;
             this.lab_t_gen_a.BorderStyle = System.Windows.Forms.BorderStyle.Fixed3D;
-            this.lab_t_gen_a.Font = new System.Drawing.Font("Microsoft Sans Serif", 14.25F, System.Drawing.FontStyle.Bold, System.Drawing.GraphicsUnit.Point, ((System.Byte)(0)));
+            this.lab_t_gen_a.Font = new System.Drawing.Font("Microsoft Sans Serif", 12F, System.Drawing.FontStyle.Bold, System.Drawing.GraphicsUnit.Point, ((System.Byte)(0)));
             this.lab_t_gen_a.ForeColor = System.Drawing.Color.White;
             this.lab_t_gen_a.Location = new System.Drawing.Point(8, 88);
             this.lab_t_gen_a.Name = "lab_t_gen_a";
@@ -672,7 +672,7 @@ namespace Calveria
             // 
             this.label8.BackColor = System.Drawing.Color.Black;
             this.label8.BorderStyle = System.Windows.Forms.BorderStyle.Fixed3D;
-            this.label8.Font = new System.Drawing.Font("Microsoft Sans Serif", 14.25F, System.Drawing.FontStyle.Bold, System.Drawing.GraphicsUnit.Point, ((System.Byte)(0)));
+            this.label8.Font = new System.Drawing.Font("Microsoft Sans Serif", 12F, System.Drawing.FontStyle.Bold, System.Drawing.GraphicsUnit.Point, ((System.Byte)(0)));
             this.label8.ForeColor = System.Drawing.Color.White;
             this.label8.Location = new System.Drawing.Point(64, 64);
             this.label8.Name = "label8";
@@ -686,7 +686,7 @@ namespace Calveria
             this.lab_t_gen_v.Anchor = (System.Windows.Forms.AnchorStyles.Left | System.Windows.Forms.AnchorStyles.Right);
             this.lab_t_gen_v.BackColor = System.Drawing.Color.Black;
             this.lab_t_gen_v.BorderStyle = System.Windows.Forms.BorderStyle.Fixed3D;
-            this.lab_t_gen_v.Font = new System.Drawing.Font("Microsoft Sans Serif", 14.25F, System.Drawing.FontStyle.Bold, System.Drawing.GraphicsUnit.Point, ((System.Byte)(0)));
+            this.lab_t_gen_v.Font = new System.Drawing.Font("Microsoft Sans Serif", 12F, System.Drawing.FontStyle.Bold, System.Drawing.GraphicsUnit.Point, ((System.Byte)(0)));
             this.lab_t_gen_v.ForeColor = System.Drawing.Color.White;
             this.lab_t_gen_v.Location = new System.Drawing.Point(8, 64);
             this.lab_t_gen_v.Name = "lab_t_gen_v";
@@ -713,7 +713,7 @@ namespace Calveria
             this.lab_t_gen_pf.Anchor = (System.Windows.Forms.AnchorStyles.Left | System.Windows.Forms.AnchorStyles.Right);
             this.lab_t_gen_pf.BackColor = System.Drawing.Color.Black;
             this.lab_t_gen_pf.BorderStyle = System.Windows.Forms.BorderStyle.Fixed3D;
-            this.lab_t_gen_pf.Font = new System.Drawing.Font("Microsoft Sans Serif", 14.25F, System.Drawing.FontStyle.Bold, System.Drawing.GraphicsUnit.Point, ((System.Byte)(0)));
+            this.lab_t_gen_pf.Font = new System.Drawing.Font("Microsoft Sans Serif", 12F, System.Drawing.FontStyle.Bold, System.Drawing.GraphicsUnit.Point, ((System.Byte)(0)));
             this.lab_t_gen_pf.ForeColor = System.Drawing.Color.White;
             this.lab_t_gen_pf.Location = new System.Drawing.Point(8, 40);
             this.lab_t_gen_pf.Name = "lab_t_gen_pf";
@@ -740,7 +740,7 @@ namespace Calveria
             this.lab_t_gen_kw.Anchor = (System.Windows.Forms.AnchorStyles.Left | System.Windows.Forms.AnchorStyles.Right);
             this.lab_t_gen_kw.BackColor = System.Drawing.Color.Black;
             this.lab_t_gen_kw.BorderStyle = System.Windows.Forms.BorderStyle.Fixed3D;
-            this.lab_t_gen_kw.Font = new System.Drawing.Font("Microsoft Sans Serif", 14.25F, System.Drawing.FontStyle.Bold, System.Drawing.GraphicsUnit.Point, ((System.Byte)(0)));
+            this.lab_t_gen_kw.Font = new System.Drawing.Font("Microsoft Sans Serif", 12F, System.Drawing.FontStyle.Bold, System.Drawing.GraphicsUnit.Point, ((System.Byte)(0)));
             this.lab_t_gen_kw.ForeColor = System.Drawing.Color.White;
             this.lab_t_gen_kw.Location = new System.Drawing.Point(8, 16);
             this.lab_t_gen_kw.Name = "lab_t_gen_kw";
@@ -785,7 +785,7 @@ namespace Calveria
             // 
             this.label5.BackColor = System.Drawing.Color.Black;
             this.label5.BorderStyle = System.Windows.Forms.BorderStyle.Fixed3D;
-            this.label5.Font = new System.Drawing.Font("Microsoft Sans Serif", 14.25F, System.Drawing.FontStyle.Bold, System.Drawing.GraphicsUnit.Point, ((System.Byte)(0)));
+            this.label5.Font = new System.Drawing.Font("Microsoft Sans Serif", 12F, System.Drawing.FontStyle.Bold, System.Drawing.GraphicsUnit.Point, ((System.Byte)(0)));
             this.label5.ForeColor = System.Drawing.Color.White;
             this.label5.Location = new System.Drawing.Point(67, 85);
             this.label5.Name = "label5";
@@ -799,7 +799,7 @@ namespace Calveria
             this.labV1.Anchor = (System.Windows.Forms.AnchorStyles.Left | System.Windows.Forms.AnchorStyles.Right);
             this.labV1.BackColor = System.Drawing.Color.Black;
             this.labV1.BorderStyle = System.Windows.Forms.BorderStyle.Fixed3D;
-            this.labV1.Font = new System.Drawing.Font("Microsoft Sans Serif", 14.25F, System.Drawing.FontStyle.Bold, System.Drawing.GraphicsUnit.Point, ((System.Byte)(0)));
+            this.labV1.Font = new System.Drawing.Font("Microsoft Sans Serif", 12F, System.Drawing.FontStyle.Bold, System.Drawing.GraphicsUnit.Point, ((System.Byte)(0)));
             this.labV1.ForeColor = System.Drawing.Color.White;
             this.labV1.Location = new System.Drawing.Point(7, 87);
             this.labV1.Name = "labV1";
@@ -858,7 +858,7 @@ namespace Calveria
             this.labP2.Anchor = (System.Windows.Forms.AnchorStyles.Left | System.Windows.Forms.AnchorStyles.Right);
             this.labP2.BackColor = System.Drawing.Color.Black;
             this.labP2.BorderStyle = System.Windows.Forms.BorderStyle.Fixed3D;
-            this.labP2.Font = new System.Drawing.Font("Microsoft Sans Serif", 14.25F, System.Drawing.FontStyle.Bold, System.Drawing.GraphicsUnit.Point, ((System.Byte)(0)));
+            this.labP2.Font = new System.Drawing.Font("Microsoft Sans Serif", 12F, System.Drawing.FontStyle.Bold, System.Drawing.GraphicsUnit.Point, ((System.Byte)(0)));
             this.labP2.ForeColor = System.Drawing.Color.White;
             this.labP2.Location = new System.Drawing.Point(13, 88);
             this.labP2.Name = "labP2";
@@ -917,7 +917,7 @@ namespace Calveria
             this.labP1.Anchor = (System.Windows.Forms.AnchorStyles.Left | System.Windows.Forms.AnchorStyles.Right);
             this.labP1.BackColor = System.Drawing.Color.Black;
             this.labP1.BorderStyle = System.Windows.Forms.BorderStyle.Fixed3D;
-            this.labP1.Font = new System.Drawing.Font("Microsoft Sans Serif", 14.25F, System.Drawing.FontStyle.Bold, System.Drawing.GraphicsUnit.Point, ((System.Byte)(0)));
+            this.labP1.Font = new System.Drawing.Font("Microsoft Sans Serif", 12F, System.Drawing.FontStyle.Bold, System.Drawing.GraphicsUnit.Point, ((System.Byte)(0)));
             this.labP1.ForeColor = System.Drawing.Color.White;
             this.labP1.Location = new System.Drawing.Point(7, 88);
             this.labP1.Name = "labP1";
@@ -961,7 +961,7 @@ namespace Calveria
             // 
             this.label16.BackColor = System.Drawing.Color.Black;
             this.label16.BorderStyle = System.Windows.Forms.BorderStyle.Fixed3D;
-            this.label16.Font = new System.Drawing.Font("Microsoft Sans Serif", 14.25F, System.Drawing.FontStyle.Bold, System.Drawing.GraphicsUnit.Point, ((System.Byte)(0)));
+            this.label16.Font = new System.Drawing.Font("Microsoft Sans Serif", 12F, System.Drawing.FontStyle.Bold, System.Drawing.GraphicsUnit.Point, ((System.Byte)(0)));
             this.label16.ForeColor = System.Drawing.Color.White;
             this.label16.Location = new System.Drawing.Point(67, 88);
             this.label16.Name = "label16";
@@ -975,7 +975,7 @@ namespace Calveria
             this.labA1.Anchor = (System.Windows.Forms.AnchorStyles.Left | System.Windows.Forms.AnchorStyles.Right);
             this.labA1.BackColor = System.Drawing.Color.Black;
             this.labA1.BorderStyle = System.Windows.Forms.BorderStyle.Fixed3D;
-            this.labA1.Font = new System.Drawing.Font("Microsoft Sans Serif", 14.25F, System.Drawing.FontStyle.Bold, System.Drawing.GraphicsUnit.Point, ((System.Byte)(0)));
+            this.labA1.Font = new System.Drawing.Font("Microsoft Sans Serif", 12F, System.Drawing.FontStyle.Bold, System.Drawing.GraphicsUnit.Point, ((System.Byte)(0)));
             this.labA1.ForeColor = System.Drawing.Color.White;
             this.labA1.Location = new System.Drawing.Point(7, 87);
             this.labA1.Name = "labA1";
@@ -1970,6 +1970,16 @@ namespace Calveria
 			}
             SC_led_display();
 			this.Refresh();
+		}
+
+		// Refresh reaches the form's own controls only (Mono): the meters sit deeper
+		public override void Refresh()
+		{
+			base.Refresh();
+			pal_v.Refresh();
+			pal_a.Refresh();
+			pal_kw.Refresh();
+			pal_pf.Refresh();
 		}
 
 		private void update_ram()
