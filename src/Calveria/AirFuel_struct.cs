@@ -27,9 +27,9 @@ namespace Calveria
         }
 
         public bool enable { get { initialize(); return ((Air_Fuel_array[0] != 0) || (Air_Fuel_array[1] != 0)); } set { initialize(); Air_Fuel_array[0] = 0x00; Air_Fuel_array[1] = value ? (byte)1 : (byte)0; } }
-        public ushort PulseWidth { get { return clsTools.Bytes_to_Word16(Air_Fuel_array[_PulseWidth_startbyte + 0], Air_Fuel_array[_PulseWidth_startbyte + 1]); } set { clsTools.Word16_to_Bytes(value, ref Air_Fuel_array[_PulseWidth_startbyte + 0], ref Air_Fuel_array[_PulseWidth_startbyte + 1]); } }
-        public ushort KpUp { get { return clsTools.Bytes_to_Word16(Air_Fuel_array[_KpUp_startbyte + 0], Air_Fuel_array[_KpUp_startbyte + 1]); } set { clsTools.Word16_to_Bytes(value, ref Air_Fuel_array[_KpUp_startbyte + 0], ref Air_Fuel_array[_KpUp_startbyte + 1]); } }
-        public ushort KpDown { get { return clsTools.Bytes_to_Word16(Air_Fuel_array[_KpDown_startbyte + 0], Air_Fuel_array[_KpDown_startbyte + 1]); } set { clsTools.Word16_to_Bytes(value, ref Air_Fuel_array[_KpDown_startbyte + 0], ref Air_Fuel_array[_KpDown_startbyte + 1]); } }
-        public ushort step { get { return clsTools.Bytes_to_Word16(Air_Fuel_array[_step_startbyte + 0], Air_Fuel_array[_step_startbyte + 1]); } set { clsTools.Word16_to_Bytes(value, ref Air_Fuel_array[_step_startbyte + 0], ref Air_Fuel_array[_step_startbyte + 1]); } }
+        public ushort PulseWidth { get { initialize(); return clsTools.Bytes_to_Word16(Air_Fuel_array[_PulseWidth_startbyte + 0], Air_Fuel_array[_PulseWidth_startbyte + 1]); } set { initialize(); clsTools.Word16_to_Bytes(value, ref Air_Fuel_array[_PulseWidth_startbyte + 0], ref Air_Fuel_array[_PulseWidth_startbyte + 1]); } }
+        public ushort KpUp { get { initialize(); return clsTools.Bytes_to_Word16(Air_Fuel_array[_KpUp_startbyte + 0], Air_Fuel_array[_KpUp_startbyte + 1]); } set { initialize(); clsTools.Word16_to_Bytes(value, ref Air_Fuel_array[_KpUp_startbyte + 0], ref Air_Fuel_array[_KpUp_startbyte + 1]); } }
+        public ushort KpDown { get { initialize(); return clsTools.Bytes_to_Word16(Air_Fuel_array[_KpDown_startbyte + 0], Air_Fuel_array[_KpDown_startbyte + 1]); } set { initialize(); clsTools.Word16_to_Bytes(value, ref Air_Fuel_array[_KpDown_startbyte + 0], ref Air_Fuel_array[_KpDown_startbyte + 1]); } }
+        public ushort step { get { initialize(); return clsTools.Bytes_to_Word16(Air_Fuel_array[_step_startbyte + 0], Air_Fuel_array[_step_startbyte + 1]); } set { initialize(); clsTools.Word16_to_Bytes(value, ref Air_Fuel_array[_step_startbyte + 0], ref Air_Fuel_array[_step_startbyte + 1]); } }
     }
 }
