@@ -161,8 +161,19 @@ namespace Calveria
 				this.Cursor = Cursors.WaitCursor;
 				progressBar1.Value = 0;
 				progressBar1.Visible = true;
-				WriteSys_plus_Data();
-				cfg_all.start_write_crit();
+				try
+				{
+					WriteSys_plus_Data();
+					cfg_all.start_write_crit();
+				}
+				catch(Exception ex)
+				{
+					this.Cursor = Cursors.Default;
+					progressBar1.Visible = false;
+					clsGlobal.Tools.setting_timer(0);
+					clsGlobal.setting_status = 3;
+					MessageBox.Show(ex.Message, "Bad parameter", MessageBoxButtons.OK, MessageBoxIcon.Warning);
+				}
 			}
 			else
 				if(MainForm._set_offline ==1)
@@ -337,7 +348,7 @@ namespace Calveria
 			}
 			catch
 			{
-
+				throw;
 			}
 		}
 
