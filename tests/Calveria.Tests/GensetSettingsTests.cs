@@ -335,6 +335,10 @@ namespace Calveria.Tests
 					Assert.Equal(77, clsGlobal.reg.Voltage_KP);
 					Assert.Equal(3, clsGlobal.Bi_fuel.EngineType);
 					Assert.Equal(0, clsGlobal.Bi_fuel.AutoGasControl);
+					p.SlaveID = 9;	// the panel falls silent: the write is not reported as done
+					new clsAll_config(new clsAll_config.write_done(() => calls++)).SetGenData();
+					Assert.Equal(2, calls);
+					Assert.Contains(Ui.Messages, m => m.Contains("No response from panel"));
 				}
 			});
 		}

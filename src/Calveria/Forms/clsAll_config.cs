@@ -34,7 +34,11 @@ namespace Calveria
 			{
 				if ((id != block_id.bifuel) || !clsGlobal.isHPanel())
 				{
-					Read_block(id);
+					if (!Read_block(id))
+					{
+						clsGlobal.Tools.Display_err("No response from panel", "GetGenData");
+						return;
+					}
 				}
 			}
 			this.notify();
@@ -46,7 +50,11 @@ namespace Calveria
 			{
 				if ((id != block_id.bifuel) || !clsGlobal.isHPanel())
 				{
-					Write_block(id);
+					if (!Write_block(id))
+					{
+						clsGlobal.Tools.Display_err("No response from panel", "SetGenData");
+						return;
+					}
 				}
 			}
 			this.done();
