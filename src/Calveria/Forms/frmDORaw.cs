@@ -448,7 +448,8 @@ namespace Calveria
             {
                 update_raw_res();
             }
-            Get_Raw_output_HUIO();
+            if (clsGlobal.HasHUIO())
+                Get_Raw_output_HUIO();
             update_raw_display();
             btnClose.Enabled = true;
             btnPrint.Enabled = true;
