@@ -112,6 +112,11 @@ namespace Calveria.Tests
 				Ui.Menu("menuDORes");
 				Assert.Equal(0, clsGlobal.log_text_done);
 				Assert.Equal("120. LAST OUTPUT", name);
+				frmDORes1 early = new frmDORes1(0);	// closed by its close box while the texts are still read
+				early.Show();
+				early.Close();
+				Ui.Pump(5000);
+				Assert.False(Ui.Field<System.Timers.Timer>(early, "timer1").Enabled);
 			});
 		}
 

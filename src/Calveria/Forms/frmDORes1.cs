@@ -29,6 +29,7 @@ namespace Calveria
         private byte[] DO_res = new byte[128];
         private byte res_count = 0;
         private byte DO_DisplayText_read = 0;
+        private bool form_closed = false;
 
         #endregion
 
@@ -206,6 +207,9 @@ namespace Calveria
 
         private void read_all()
         {
+            if (form_closed)
+                return;
+
             progressBar1.Value = 100;
 
             update_display_text();
@@ -285,6 +289,7 @@ namespace Calveria
 
         private void frmDORes1_Closed(object sender, EventArgs e)
         {
+            form_closed = true;
             timer1.Enabled = false;
             release_res();
             timer1.Dispose();
