@@ -176,6 +176,12 @@ namespace Calveria
 			clsGlobal.Modbus_comm.verReadWrite(clsGlobal.curSID, clsModbus.curraddr("AlarmLog_Parameters_start"), PARAM_BYTES_LEN, 2, data);
 			System.Threading.Thread.Sleep(300);
 			byte[] resp = (byte[])clsGlobal.Modbus_comm.clsComm.Input;
+			if (clsGlobal.Modbus_comm.IsValidResp(resp, clsGlobal.curSID) != 0)
+			{
+				MessageBox.Show("The panel did not store the log parameters.");
+				ReadLogParams();
+				return;
+			}
 			update_par_str();
 		}
 
