@@ -1375,6 +1375,12 @@ namespace Calveria
 
 		private void Gen_selected()
 		{
+            if (sub_open_F == 1)
+                f1.Close();
+
+            if (sub_open_Bifuel == 1)
+                f2.Close();
+
             set_abort(1);
             clsGlobal.Tools.config_mem_clear();
 			for (byte i = 0; i < _numberof_gen; i++)
@@ -1473,7 +1479,11 @@ namespace Calveria
                             case 3:
                             case 4:
                             case 5:
+                            default:
                                 MessageBox.Show("Panel type error", "ERROR", MessageBoxButtons.OK , MessageBoxIcon.Warning);
+                                MainForm._current_sub_slave = 0;
+                                selected_gen = 0;
+                                set_abort(0);
                                 break;
                         }
                         
@@ -2410,7 +2420,7 @@ namespace Calveria
                 {
                     byte temp_gen_num = Get_numberof_Gen();
 
-                    if (temp_gen_num >=0 && temp_gen_num < MAX_NUM_GENS)
+                    if (temp_gen_num >=0 && temp_gen_num <= MAX_NUM_GENS)
                         _numberof_gen = temp_gen_num;
                 } 
 				
@@ -2437,6 +2447,7 @@ namespace Calveria
 		{
 			MainForm._lock_menu = 0;
 			clsGlobal.main_read_done = 0;
+			release_res();
             if (sub_open_F == 1)
                 f1.Close();
 
@@ -2460,6 +2471,8 @@ namespace Calveria
 				buff_recv = (byte[])clsGlobal.Modbus_comm.clsComm.Input;
 				if (clsGlobal.Modbus_comm.IsValidResp(buff_recv, clsGlobal.curSID) == 0)
 					temp_gen = buff_recv[buff_recv.Length -4];
+				else
+					temp_gen = 255;
 			}
 
 			else 
