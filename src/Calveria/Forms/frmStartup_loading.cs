@@ -84,16 +84,19 @@ namespace Calveria
 		// the readers call back on the UI thread or on a timer thread
 		private void step()
 		{
+			if (stage == 255) return;
 			BeginInvoke(new MethodInvoker(Step_UI));
 		}
 
 		private void done()
 		{
+			if (stage == 255) return;
 			BeginInvoke(new MethodInvoker(Done_UI));
 		}
 
 		private void fail()
 		{
+			if (stage == 255) return;
 			BeginInvoke(new MethodInvoker(Fail_UI));
 		}
 
@@ -106,6 +109,7 @@ namespace Calveria
 
 		private void Done_UI()
 		{
+			if (stage == 255) return;
 			clsGlobal.Tools.setting_timer(0);
 			stage++;
 			Next_stage();
@@ -126,6 +130,7 @@ namespace Calveria
 			if (stage == 0 && readDI != null) readDI.abort_reading();
 			if (stage == 1 && readAI != null) readAI.abort_reading();
 			if (stage == 2 && readDO != null) readDO.abort_reading_DO();
+			if (stage == 3 && readDO_CH != null) readDO_CH.abort_reading_DO();
 			stage = 255;
 		}
 
