@@ -281,11 +281,28 @@ namespace Calveria
 				MessageBox.Show("'Interval' Out of range", "Out of range", MessageBoxButtons.OK, MessageBoxIcon.Warning);
 				return;
 			}
+			var old_status = clsGlobal.setting_status;
+			var old_speed = clsGlobal.trend_speed;
+			var old_trig_mode = clsGlobal.trend_trig_mode;
+			var old_buff_mode = clsGlobal.trend_buff_mode;
+			byte[] old_cfg = (byte[])cfg.Clone();
+			ushort[] old_ch = (ushort[])trending_cfg.Trending_CH.Clone();
 			clsGlobal.setting_status = 1;
 			update_ram();
 			clsGlobal.Modbus_comm.verReadWrite(clsGlobal.curSID, clsModbus.curraddr("Trending_Interval"), CFG_LEN, 2, cfg);
 			System.Threading.Thread.Sleep(300);
 			byte[] resp = (byte[])clsGlobal.Modbus_comm.clsComm.Input;
+			if (resp == null || clsGlobal.Modbus_comm.IsValidResp(resp, clsGlobal.curSID) != 0)
+			{
+				cfg = old_cfg;
+				Array.Copy(old_ch, trending_cfg.Trending_CH, old_ch.Length);
+				clsGlobal.trend_speed = old_speed;
+				clsGlobal.trend_trig_mode = old_trig_mode;
+				clsGlobal.trend_buff_mode = old_buff_mode;
+				clsGlobal.setting_status = old_status;
+				MessageBox.Show("The settings could not be written to the panel.", "Apply", MessageBoxButtons.OK, MessageBoxIcon.Warning);
+				return;
+			}
 			clsGlobal.Tools.setting_timer(0);
 			clsGlobal.setting_status = 3;
 		}
