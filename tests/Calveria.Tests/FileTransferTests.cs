@@ -193,6 +193,17 @@ namespace Calveria.Tests
 				Ui.Menu("mnuOffline");
 				Assert.Equal(0, MainForm._set_offline);
 				Assert.True(Ui.Field<MenuItem>(main, "mnuOffline").Enabled);
+				Ui.On<frmPassword>(p => p.Close());
+				Ui.On<frmoffline_get_type>(f =>
+				{
+					Ui.Field<TextBox>(f, "txtFile").Text = Path.Combine(Path.GetTempPath(), "no-such-folder", "x.xml");
+					Timer t = new Timer { Interval = 10 };	// outside the answering tick, so the message is answered
+					t.Tick += delegate { t.Stop(); Ui.Field<Button>(f, "btnOK").PerformClick(); f.Close(); };
+					t.Start();
+				});
+				Ui.Menu("mnuOffline");
+				Assert.Contains(Ui.Messages, m => m.Contains("Cannot create the configuration file"));
+				Assert.Equal(0, MainForm._set_offline);
 				Demo(9, file);
 				Assert.Equal(9, clsGlobal.panelType);
 				Assert.Equal("Default configuration", clsGlobal.offline_file_description);

@@ -50,7 +50,17 @@ namespace Calveria
 				return;
 			}
 			if (!File.Exists(file))
-				File.Copy(Default_file(), file);
+			{
+				try
+				{
+					File.Copy(Default_file(), file);
+				}
+				catch (Exception ex)
+				{
+					MessageBox.Show("Cannot create the configuration file:\n" + ex.Message, "Offline", MessageBoxButtons.OK, MessageBoxIcon.Warning);
+					return;
+				}
+			}
 			clsGlobal.panelType = (short)combPanelType.SelectedIndex;
 			clsGlobal.init_channel_number();
 			frmFileTransfer transfer = new frmFileTransfer();
