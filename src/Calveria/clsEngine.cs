@@ -192,7 +192,7 @@ namespace Calveria
                 if (HasDesyncParameter())
                 {
                     // gov array index of 7 is extra precision
-                    GovArray[7] = (ushort)((value * 100) + (GovArray[7] % 100));
+                    GovArray[7] = (ushort)((value * 100) + (GovArray[7] - (Target_Hz * 100)));
                 }
                 else
                 {

@@ -180,7 +180,7 @@ namespace Calveria.Tests
 					p.WriteWord(0, 0x043546, 240);
 					p.WriteWord(0, 0x043552, 260);
 					p.WriteWord(0, 0x043554, 220);
-					p.WriteWord(0, 0x0434ce, 6000);
+					p.WriteWord(0, 0x0434ce, 5990);		// 60 Hz with a desync offset of -0.10 Hz
 					clsGlobal.secu_level = 1;
 					Drive<frmEngine>("menuEngCFG", f =>
 					{
@@ -191,6 +191,7 @@ namespace Calveria.Tests
 					});
 					Assert.Equal(12, p.ReadWord(0, 0x041404));
 					Assert.Equal(1234, p.ReadWord(0, 0x041418));
+					Assert.Equal(5990, p.ReadWord(0, 0x0434ce));
 				}
 			});
 		}
