@@ -1226,7 +1226,10 @@ namespace Calveria
 				if(clsGlobal.Modbus_comm.clsComm.InBufferCount >0)
 				{
 					recv_mb = (byte[]) clsGlobal.Modbus_comm.clsComm.Input;
-					pm_sum = clsTools.Bytes_to_Word16((byte) recv_mb[recv_mb.Length -4],(byte) recv_mb[recv_mb.Length -3]);
+					if ((recv_mb != null) && (recv_mb.Length >= 4) && (clsGlobal.Modbus_comm.IsValidResp(recv_mb, clsGlobal.curSID) == 0))
+					{
+						pm_sum = clsTools.Bytes_to_Word16((byte) recv_mb[recv_mb.Length -4],(byte) recv_mb[recv_mb.Length -3]);
+					}
 				}
 
 				clsGlobal.Modbus_comm.verReadWrite(clsGlobal.curSID, addr + 64,(byte) (crc_len -2),1);
@@ -1235,6 +1238,7 @@ namespace Calveria
 				{
 					recv_mb = (byte[]) clsGlobal.Modbus_comm.clsComm.Input;
 					add = MB_H_CRC_LEN;
+					if ((recv_mb != null) && (recv_mb.Length >= add + (recv_len -1)*2) && (clsGlobal.Modbus_comm.IsValidResp(recv_mb, clsGlobal.curSID) == 0))
 					for (int i=0;i <(recv_len -1);i++)
 					{
 						gen_sum += clsTools.Bytes_to_Word16((byte) recv_mb[add],recv_mb[add +1]);
@@ -1333,6 +1337,14 @@ namespace Calveria
 
 		private void Gen_selected()
 		{
+			if (sub_open_F == 1)
+			{
+				f1.Close();
+			}
+			if (sub_open_Bifuel == 1)
+			{
+				f2.Close();
+			}
 			set_abort(1);
 			///release resource first
 			clsGlobal.Tools.config_mem_clear();
@@ -1434,8 +1446,14 @@ namespace Calveria
 							case 4:
 							case 5:
 								MessageBox.Show("Panel type error", "ERROR",MessageBoxButtons.OK,MessageBoxIcon.Warning);
+								MainForm._current_sub_slave =0;
+								selected_gen =0;
+								set_abort(0);
 								break;
 							default :
+								MainForm._current_sub_slave =0;
+								selected_gen =0;
+								set_abort(0);
 								break;
 						}
 
@@ -2176,6 +2194,7 @@ namespace Calveria
 		{
 			MainForm._lock_menu =0;
 			clsGlobal.main_read_done =0;
+			release_res();
 			if (sub_open_F == 1)
 			{
 				f1.Close();
@@ -2202,6 +2221,10 @@ namespace Calveria
 				if(clsGlobal.Modbus_comm.IsValidResp(recv_mb, clsGlobal.curSID) == 0)
 				{
 					numberof_gen = (byte) recv_mb[recv_mb.Length -4];
+				}
+				else
+				{
+					numberof_gen = 255; // no response 
 				}
 			}
 			else
@@ -2231,7 +2254,7 @@ namespace Calveria
 				sub_display.ShowDialog();
 				init_m_pro();
 				byte new_gen = Get_numberof_Gen();
-				if ((new_gen >= 0) && (new_gen < 10))
+				if ((new_gen >= 0) && (new_gen <= MAX_NUM_GENS))
 				{
 					_numberof_gen = new_gen;
 				}

@@ -137,8 +137,17 @@ namespace Calveria.Tests
 					Assert.Equal("BRAVO", gen.Text);
 					Assert.Equal(2, MainForm._current_sub_slave);
 					Assert.False(Ui.Field<Timer>(view, "PM_time").Enabled);
+					Ui.Call(Tile(view, 0), "OnClick", EventArgs.Empty);		// another generator while one is open
+					Assert.True(gen.IsDisposed);
+					Assert.Equal(1, MainForm._current_sub_slave);
+					gen = Application.OpenForms.Cast<Form>().Single(f => f is frmFPanelForm || f is frmBiFuel);
 					gen.Close();
 					Ui.Pump(200);
+					Assert.Equal(0, MainForm._current_sub_slave);
+					Assert.True(Ui.Field<Timer>(view, "PM_time").Enabled);
+					panel.WriteWord(2, PanelStandIn.REG_PANEL_TYPE, 4);		// a type no genset view shows
+					Ui.Call(Tile(view, 1), "OnClick", EventArgs.Empty);
+					Assert.Contains(Ui.Messages, m => m.Contains("Panel type error"));
 					Assert.Equal(0, MainForm._current_sub_slave);
 					Assert.True(Ui.Field<Timer>(view, "PM_time").Enabled);
 				}
@@ -213,7 +222,9 @@ namespace Calveria.Tests
 						Assert.Equal("250", Ui.Field<ListView>(cfg, "lstCommand").Items[0].SubItems[1].Text);
 						Assert.Equal("25", Ui.Field<ListView>(cfg, "lstHoliday").Items[0].SubItems[2].Text);
 						Assert.Equal("7", Ui.Field<TextBox>(cfg, "txtATS_delay").Text);
+						panel.Write(0, CRIT + 86, new byte[] { 10 });		// the panel now keeps the most generators it can
 					});
+					Assert.Equal(10, view.Controls.OfType<userGen>().Count());
 				}
 			});
 		}
