@@ -1209,6 +1209,7 @@ namespace Calveria
                 txtG_Cal.ReadOnly = true;
                 txtCT.ReadOnly = true;
                 txtEngCFG7.ReadOnly = true;
+                txtEngCFG8.ReadOnly = true;
                 txtSBT.ReadOnly = true;
                 txtNomVolts.ReadOnly = true;
                 txtDeviation.ReadOnly = true;
@@ -1865,7 +1866,8 @@ namespace Calveria
         private void print_this_form()
         {
             var of = new frmReports();
-            of.ReportSectionFlags.TransferSwitch = int.Parse(txtSwitchlNo_Goto.Text);
+            int sn;
+            of.ReportSectionFlags.TransferSwitch = int.TryParse(txtSwitchlNo_Goto.Text, out sn) ? sn : selected_switch_number + 1;
             of.generate_report();
             of.Print_Report();
 
@@ -2111,6 +2113,7 @@ namespace Calveria
             clsGlobal.Modbus_comm.v_modbus_addr(skip, out temp, out r_skip, out eng_timer_skip_len);
 
             int read_len = 12;
+            bool b_res = false;
             eng_timer_res_arr = new byte[read_len + eng_timer_skip_len];
             clsGlobal.Modbus_comm.verReadWrite(clsGlobal.curSID, skip, (byte)read_len, 1);
             System.Threading.Thread.Sleep(400);
@@ -2118,6 +2121,7 @@ namespace Calveria
             {
                 t_res_arr = ((byte[]) clsGlobal.Modbus_comm.clsComm.Input);
                 Array.Copy(t_res_arr, 5, eng_timer_res_arr, 0, read_len + eng_timer_skip_len);
+                b_res = true;
             }
             else
             {
@@ -2126,9 +2130,10 @@ namespace Calveria
                 {
                     t_res_arr = ((byte[]) clsGlobal.Modbus_comm.clsComm.Input);
                     Array.Copy(t_res_arr, 5, eng_timer_res_arr, 0, read_len + eng_timer_skip_len);
+                    b_res = true;
                 }
             }
-            if (eng_timer_res_arr.Length > 0)
+            if (b_res)
             {
                 temp_skip = eng_timer_skip_len;
 
@@ -2490,6 +2495,7 @@ namespace Calveria
             skip = clsModbus.curraddr("Gov_Target_Hz");
             clsGlobal.Modbus_comm.v_modbus_addr(skip, out temp, out temp_skip, out ex_gov_skip);
             int read_len = 2;
+            bool b_res = false;
 
             res_arr_gov = new byte[read_len + ex_gov_skip];
             clsGlobal.Modbus_comm.verReadWrite(clsGlobal.curSID, skip, (byte)read_len, 1);
@@ -2497,6 +2503,7 @@ namespace Calveria
             {
                 Tx_Buffer = ((byte[]) clsGlobal.Modbus_comm.clsComm.Input);
                 Array.Copy(Tx_Buffer, 5, res_arr_gov, 0, read_len + ex_gov_skip);
+                b_res = true;
             }
             else
             {
@@ -2505,10 +2512,11 @@ namespace Calveria
                 {
                     Tx_Buffer = ((byte[]) clsGlobal.Modbus_comm.clsComm.Input);
                     Array.Copy(Tx_Buffer, 5, res_arr_gov, 0, read_len + ex_gov_skip);
+                    b_res = true;
                 }
             }
 
-            if (res_arr_gov.Length > 0)
+            if (b_res)
             {
                 temp = ex_gov_skip;
                 clsGlobal.gov.GovArray[7] = clsTools.Bytes_to_Word16(res_arr_gov[temp], res_arr_gov[temp + 1]);
@@ -2600,9 +2608,11 @@ namespace Calveria
 
         private void btnNext_Click(object sender, EventArgs e)
         {
-            if ((int.Parse(txtSwitchlNo_Goto.Text) + 1) <= clsGlobal.Real_Max_SW_Num)
+            int goto_sn;
+            if (!int.TryParse(txtSwitchlNo_Goto.Text, out goto_sn)) goto_sn = selected_switch_number + 1;
+            if ((goto_sn + 1) <= clsGlobal.Real_Max_SW_Num)
             {
-                selected_switch_number = (int.Parse(txtSwitchlNo_Goto.Text));
+                selected_switch_number = goto_sn;
                 txtSwitchlNo_Goto.Text = (selected_switch_number + 1).ToString();
                 update_display();
 
@@ -2613,9 +2623,11 @@ namespace Calveria
 
         private void btnPrev_Click(object sender, EventArgs e)
         {
-            if ((int.Parse(txtSwitchlNo_Goto.Text) - 1) >= 1)
+            int goto_sn;
+            if (!int.TryParse(txtSwitchlNo_Goto.Text, out goto_sn)) goto_sn = selected_switch_number + 1;
+            if ((goto_sn - 1) >= 1)
             {
-                selected_switch_number = (int.Parse(txtSwitchlNo_Goto.Text) - 2);
+                selected_switch_number = goto_sn - 2;
                 txtSwitchlNo_Goto.Text = (selected_switch_number + 1).ToString();
 
 

@@ -136,7 +136,7 @@ namespace Calveria.Tests
 			Ui.Run(() =>
 			{
 				MainForm main = Ui.Connect(panel);
-				Open<frmTransferSwitch_CFG>("menu_TSwitch", f => { });		// reads the switch settings
+				Open<frmTransferSwitch_CFG>("menu_TSwitch", f => Assert.True(Ui.Field<TextBox>(f, "txtEngCFG8").ReadOnly));	// reads the switch settings; cooldown locked below level 1
 				Assert.True(Ui.Field<MenuItem>(main, "menuXfer").Enabled);
 				StatusFollowsThePanel<frmTransferSwitch>(panel);
 			});
