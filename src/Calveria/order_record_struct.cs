@@ -52,7 +52,7 @@ namespace Calveria
 		private string[] fields;
 		private void Initialize() { fields = new string[((int)idx._max)+1]; for (int i=0; i<=(((int)idx._max)+0); i++) fields[i] = ""; }
 		private string GetField(idx index) { if (fields==null) Initialize(); if (index>=(idx)fields.Length) return ""; return clsGlobal.SafeString(fields[(int)index]); }
-		private string SetField(idx index, string value) { if (fields==null || fields.Length<(int)index || fields[(int)index]==null) Initialize(); return fields[(int)index] = value; }
+		private string SetField(idx index, string value) { if (fields==null) Initialize(); if (fields.Length<=(int)index) Array.Resize(ref fields, ((int)idx._max)+1); return fields[(int)index] = value; }
 		public string SerialNumber { get { return GetField(idx.SerialNumber); } set { SetField(idx.SerialNumber, value); } }
 		public string GeneratorType { get { return GetField(idx.GeneratorType); } set { SetField(idx.GeneratorType, value); } }
 		public string FuelTypeGeneral { get { return GetField(idx.FuelTypeGeneral); } set { SetField(idx.FuelTypeGeneral, value); } }
