@@ -1352,6 +1352,8 @@ namespace Calveria
         public void get_file_cfg(string file_name)
         {
             clsConfig_file aConfig = DeserializeConfig(file_name);
+            if (aConfig == null)
+                return;
             update_ram(aConfig);
             clsGlobal.offline_Config = aConfig;
             clsGlobal.offline_file_serial_no = aConfig.serial_no;
@@ -1367,6 +1369,8 @@ namespace Calveria
 		public void convert_file(string open_file_name, string save_file_name) 
 		{
 			clsConfig_file aConfig = DeserializeConfig(open_file_name);
+			if (aConfig == null)
+				return;
 			aConfig.CalveRia_Version = clsGlobal.version_number;
 			aConfig.XML_File_Version = clsConfig_file._XML_FILE_VERSION;
 			update_ram(aConfig);
@@ -1405,6 +1409,10 @@ namespace Calveria
 			// check if the firmware proper for the unit type; if not, ask to download it...
 			// reference firmware file on network path = clsGlobal.CommandLine.Path + "\\firmware\\" + filename
 			clsConfig_file aConfig = DeserializeConfig( txtFile_Name.Text );
+			if( aConfig == null )
+			{
+				return;
+			}
 
 			if( clsGlobal.CommandLine.HasSerialOrPathParams ) 
 			{

@@ -207,6 +207,10 @@ namespace Calveria.Tests
 				Demo(9, file);
 				Assert.Equal(9, clsGlobal.panelType);
 				Assert.Equal("Default configuration", clsGlobal.offline_file_description);
+				File.WriteAllText(file + ".bad", "<Configurations><Engine>");		// a file cut short
+				new frmFileTransfer().get_file_cfg(file + ".bad");
+				Assert.Contains(Ui.Messages, m => m.Contains("Configurations:"));
+				Assert.Equal("Default configuration", clsGlobal.offline_file_description);
 			});
 			Assert.Equal(9, frmFileTransfer.DeserializeConfig(file).avr_config.Panel_Type);
 		}
