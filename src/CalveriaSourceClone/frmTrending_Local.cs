@@ -748,6 +748,7 @@ namespace Calveria
                     {
                         clear_buff();
                     }
+					SP_timer.Tick -=new System.EventHandler(this.SP_timer_Tick);
 					SP_timer.Tick +=new System.EventHandler(this.SP_timer_Tick);
 					SP_timer.Start();
                     SP_update_on = true;
@@ -777,6 +778,7 @@ namespace Calveria
                     btnStart.Text = "Start";
                     check_buff.Stop();
                     check_buff.Tick -= new System.EventHandler(this.check_buff_Tick);
+                    return;
                 }
 
                 if (frmTrending_CFG.IsBuffFull () == true)
@@ -1186,6 +1188,9 @@ namespace Calveria
         private void frmTrending_local_Closed(object sender, System.EventArgs e)
         {
             this.set_update(false);
+            check_buff.Stop();
+            check_buff.Tick -= new System.EventHandler(this.check_buff_Tick);
+            check_buff.Dispose();
             if (_slow_speed == true)
             {
                 SP_timer.Stop();
@@ -1348,7 +1353,10 @@ namespace Calveria
 				for(int a=0;a<log_header.channels_per_frame;a++)
 				{
 
-					sw.Write(clsTools.HS_V_A_Convert (data_log[a+k*log_header.channels_per_frame],a).ToString());
+					if (clsGlobal.trend_speed == (int)clsTools.TREND_MODE.HI_SPEED)
+						sw.Write(clsTools.HS_V_A_Convert (data_log[a+k*log_header.channels_per_frame],a).ToString());
+					else
+						sw.Write(data_log[a+k*log_header.channels_per_frame].ToString());
 					sw.Write(",");
                 }
 				sw.Write(sw.NewLine);
