@@ -125,6 +125,16 @@ namespace Calveria.Tests
 			{
 				Ui.Connect(panel);
 				string csv = Path.Combine(Path.GetTempPath(), "calveria-remote-" + Guid.NewGuid() + ".csv");
+				Exception early = null;
+				Ui.On<frmRemote_Trending_View>(f =>
+				{
+					Ui.Field<TextBox>(f, "txtFileName").Text = csv;
+					StartRemote(f, "rd_file", true, "5");	// fast File mode stopped before its first reply
+					early = Record.Exception(() => Ui.Field<Button>(f, "btnStart").PerformClick());
+					f.Close();
+				});
+				Ui.Menu("menuRemoteTrending");
+				Assert.Null(early);
 				Ui.On<frmRemote_Trending_View>(f =>
 				{
 					SetAI(panel, 0, 150);

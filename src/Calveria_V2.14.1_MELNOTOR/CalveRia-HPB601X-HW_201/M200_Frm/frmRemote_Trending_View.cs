@@ -977,6 +977,7 @@ namespace Calveria
 				if (MainForm.remote_trending_on == ON) 
 				{
 					btnStart.Text = "Stop";	
+					file_realtime = 2;
 				}
 				else
 					btnStart.Text = "Start";
@@ -1115,7 +1116,7 @@ namespace Calveria
 			
 				case "Stop":
 					fast_timer.Stop();
-					if (file_realtime != 1)
+					if (file_realtime != 1 && sw_fast != null)
 						sw_fast.Close();
 					fast_timer.Elapsed -=new System.Timers.ElapsedEventHandler(this.fast_timer_Elapsed);
 					btnStart.Text = "Start";
@@ -1162,17 +1163,20 @@ namespace Calveria
 			//new code 20070828
 			if (clsGlobal._connect > 0)		
 			{
-				if (rd_Realtime.Checked == true)
-					file_realtime = 1;						//realtime
-				else if (rd_file.Checked == true)
-				{  
-					MainForm.first_append = 1;
-					file_realtime = 2;							//file
-				}
-				else if (rd_Both.Checked == true)
-				{  
-					MainForm.first_append = 1;
-					file_realtime = 3;							//Both
+				if (btnStart.Text == "Start" | file_realtime == 0)
+				{
+					if (rd_Realtime.Checked == true)
+						file_realtime = 1;						//realtime
+					else if (rd_file.Checked == true)
+					{  
+						MainForm.first_append = 1;
+						file_realtime = 2;							//file
+					}
+					else if (rd_Both.Checked == true)
+					{  
+						MainForm.first_append = 1;
+						file_realtime = 3;							//Both
+					}
 				}
 				if (fastTrending == 1)
 				{
@@ -1233,6 +1237,7 @@ namespace Calveria
 						break; 
 
 					case 3:		//Both realtime, file
+					case 4:
 						switch(btnStart.Text)
 						{
 							case "Start":
@@ -1417,6 +1422,8 @@ namespace Calveria
                         clsGlobal.Modbus_comm.clsComm.OnComm -= new System.EventHandler(this.clsComm_AI_fast);
                     }
                 }
+                if (sw_fast != null)
+                    sw_fast.Close();
             }
             else if (btnStart.Text == "Stop" & file_realtime != 2)
             {
