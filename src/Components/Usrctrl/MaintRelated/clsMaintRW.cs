@@ -264,10 +264,18 @@ namespace Calveria
         {
             time_out.Stop();
             clsGlobal.Modbus_comm.clsComm.OnComm -= on_write_Maint_Type;
-            write_one_ok();
             byte[] data_recv = (byte[])clsGlobal.Modbus_comm.clsComm.Input;
-            err_count = 0; //clear
-            write_lifeTime();
+            if (clsGlobal.Modbus_comm.IsValidResp(data_recv, clsGlobal.curSID) == 0)
+            {
+                write_one_ok();
+                err_count = 0; //clear
+                write_lifeTime();
+            }
+            else if (err_count < MAX_ERR_COUNT)
+            {
+                err_count++;
+                write_Maint_Type();
+            }
         }
       
         public void write_lifeTime()
@@ -294,10 +302,18 @@ namespace Calveria
         {
             time_out.Stop();
             clsGlobal.Modbus_comm.clsComm.OnComm -= on_write_lifeTime;
-            write_one_ok();
             byte[] data_recv = (byte[])clsGlobal.Modbus_comm.clsComm.Input;
-            err_count = 0; //clear
-            write_UsedTime_1();
+            if (clsGlobal.Modbus_comm.IsValidResp(data_recv, clsGlobal.curSID) == 0)
+            {
+                write_one_ok();
+                err_count = 0; //clear
+                write_UsedTime_1();
+            }
+            else if (err_count < MAX_ERR_COUNT)
+            {
+                err_count++;
+                write_lifeTime();
+            }
         }
        
         public void write_UsedTime_1()
@@ -330,10 +346,18 @@ namespace Calveria
         {
             time_out.Stop();
             clsGlobal.Modbus_comm.clsComm.OnComm -= on_write_lifeUsed_1;
-            write_one_ok();
             byte[] data_recv = (byte[])clsGlobal.Modbus_comm.clsComm.Input;
-            err_count = 0; //clear
-            write_UsedTime_2();
+            if (clsGlobal.Modbus_comm.IsValidResp(data_recv, clsGlobal.curSID) == 0)
+            {
+                write_one_ok();
+                err_count = 0; //clear
+                write_UsedTime_2();
+            }
+            else if (err_count < MAX_ERR_COUNT)
+            {
+                err_count++;
+                write_UsedTime_1();
+            }
         }
         public void write_UsedTime_2()
         {
@@ -360,8 +384,16 @@ namespace Calveria
             time_out.Stop();
             clsGlobal.Modbus_comm.clsComm.OnComm -= on_write_lifeUsed_2;
             byte[] data_recv = (byte[])clsGlobal.Modbus_comm.clsComm.Input;
-            write_all_ok();
-            time_out.Elapsed -= time_out_Elapsed;  // critical
+            if (clsGlobal.Modbus_comm.IsValidResp(data_recv, clsGlobal.curSID) == 0)
+            {
+                write_all_ok();
+                time_out.Elapsed -= time_out_Elapsed;  // critical
+            }
+            else if (err_count < MAX_ERR_COUNT)
+            {
+                err_count++;
+                write_UsedTime_2();
+            }
         }
     }
 }
