@@ -342,6 +342,7 @@ namespace Calveria
             clsGlobal.Modbus_comm.v_modbus_addr(num3, out num, out num2, out this.skip_len);
             this.inter_len = (int) (clsGlobal.vtag("Reg_hvlim") - clsGlobal.vtag("Reg_Target_Volts"));
             int num4 = (2 + this.inter_len) + 4;
+            bool flag = false;
             this.res_arr = new byte[num4 + this.skip_len];
             clsGlobal.Modbus_comm.verReadWrite(clsGlobal.curSID, num3, (byte) num4, 1, new byte[0]);
             Thread.Sleep(400);
@@ -351,6 +352,7 @@ namespace Calveria
                 if (clsGlobal.Modbus_comm.IsValidResp(buff, clsGlobal.curSID) == 0)
                 {
                     Array.Copy(buff, 5, this.res_arr, 0, num4 + this.skip_len);
+                    flag = true;
                 }
             }
             else
@@ -362,10 +364,11 @@ namespace Calveria
                     if (clsGlobal.Modbus_comm.IsValidResp(buffer2, clsGlobal.curSID) == 0)
                     {
                         Array.Copy(buffer2, 5, this.res_arr, 0, num4 + this.skip_len);
+                        flag = true;
                     }
                 }
             }
-            if (this.res_arr.Length > 0)
+            if (flag)
             {
                 int skip_len = this.skip_len;
                 clsGlobal.reg.RegArray[3] = clsTools.Bytes_to_Word16(this.res_arr[skip_len], this.res_arr[skip_len + 1]);
@@ -878,12 +881,16 @@ namespace Calveria
                 num = (short) (num + 1);
             }
             while ((clsGlobal.Modbus_comm.IsValidResp(buff, clsGlobal.curSID) > 0) && (num < 10));
-            this.update_extra();
-            this.update_gov();
+            if ((clsGlobal.Modbus_comm.IsValidResp(buff, clsGlobal.curSID) > 0) || !this.update_extra() || !this.update_gov())
+            {
+                MessageBox.Show("The engine settings could not be written to the panel.", "Communication error", MessageBoxButtons.OK, MessageBoxIcon.Exclamation);
+                this.btnApply.Enabled = true;
+                return;
+            }
             frmRegulator.Sync_MultiVoltage_Parameters();
         }
 
-        private void update_extra()
+        private bool update_extra()
         {
             short num = 0;
             int len = ((this.skip_len + 2) + this.inter_len) + 4;
@@ -897,6 +904,7 @@ namespace Calveria
                 num = (short) (num + 1);
             }
             while ((clsGlobal.Modbus_comm.IsValidResp(buff, clsGlobal.curSID) > 0) && (num < 10));
+            return clsGlobal.Modbus_comm.IsValidResp(buff, clsGlobal.curSID) == 0;
         }
 
         private void update_extra_ram()
@@ -935,7 +943,7 @@ namespace Calveria
             this.txtRegCFG11.Text = clsGlobal.reg.lvlim.ToString();
         }
 
-        private void update_gov()
+        private bool update_gov()
         {
             short num = 0;
             int len = this.ex_gov_skip + 2;
@@ -949,6 +957,7 @@ namespace Calveria
                 num = (short) (num + 1);
             }
             while ((clsGlobal.Modbus_comm.IsValidResp(buff, clsGlobal.curSID) > 0) && (num < 10));
+            return clsGlobal.Modbus_comm.IsValidResp(buff, clsGlobal.curSID) == 0;
         }
 
         private void Update_ram()
