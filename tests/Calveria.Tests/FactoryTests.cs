@@ -97,6 +97,11 @@ namespace Calveria.Tests
 					MainForm main = Ui.Connect(panel);
 					Assert.False(Ui.Field<MenuItem>(main, "menuEEPROM").Visible);
 					Ui.Call(main, "Release_res");	// pauses the genset view as menuEEPROM_Click does
+					frmEEPromDump first = new frmEEPromDump();
+					first.Show();
+					Ui.Field<TextBox>(first, "txtFileName").Text = file;
+					Ui.Field<Button>(first, "btnStart").PerformClick();
+					first.Close();	// closed from its title bar while dumping
 					frmEEPromDump dump = new frmEEPromDump();
 					dump.Show();
 					Ui.Field<TextBox>(dump, "txtFileName").Text = file;

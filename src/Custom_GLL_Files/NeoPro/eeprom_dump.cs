@@ -193,12 +193,22 @@ namespace Calveria {
 						this.cur_pac_count = 0;
 					}
 				}
+				else
+					Reading_EEPROM();
 			}
 		}
 
 		private void btnClose_Click(object sender, System.EventArgs e) {
 			if (comm_res != 0)
 				clsGlobal.Modbus_comm.clsComm.OnComm -= new EventHandler(clsComm_OnComm);
+		}
+
+		protected override void OnClosed(EventArgs e) {
+			if (comm_res != 0) {
+				clsGlobal.Modbus_comm.clsComm.OnComm -= new EventHandler(clsComm_OnComm);
+				comm_res = 0;
+			}
+			base.OnClosed(e);
 		}
 
 		public static byte[] ReadBytesFromEEPROMPage(uint vAddr, int byteCount) {
@@ -212,6 +222,8 @@ namespace Calveria {
 
 				System.Threading.Thread.Sleep(400);//crucial wait, 'cuz eeproms are slow
 				byte[] fulldata = (byte[])clsGlobal.Modbus_comm.clsComm.Input;
+				if (clsGlobal.Modbus_comm.IsValidResp(fulldata, clsGlobal.curSID) != 0)
+					throw new Exception("Invalid response while reading EEPROM page at " + vAddr);
 				Array.Copy(fulldata, 5, res, 0, res.Length);
 			} else { res[0] = 0; }
 			return res;
