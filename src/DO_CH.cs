@@ -91,7 +91,7 @@ namespace Calveria
                 clsGlobal.Modbus_comm.verReadWrite(clsGlobal.curSID, start, 64, 1, new byte[0]);
                 time_out.Start();
             }
-            else
+            else if (timeout_notify != null)
                 timeout_notify();
         }
         // reads the channel names, two per response
@@ -125,7 +125,9 @@ namespace Calveria
             else
             { 
                 start = (uint)(cur_ch_start + DO_CH_No * 64);
-                clsGlobal.Modbus_comm.verReadWrite(clsGlobal.curSID, start, 64, 1, new byte[0]);
+                err_count++;
+                if (err_count < 10)
+                    clsGlobal.Modbus_comm.verReadWrite(clsGlobal.curSID, start, 64, 1, new byte[0]);
                 time_out.Start();
             }
         }
@@ -138,6 +140,7 @@ namespace Calveria
                 for (short i = (short)DO_CHno; i <= DO_CHno + 1; i++)
                 {
                     idx = (byte)(i - DO_CHno);
+                    clsGlobal.DO_CH_Array[i].ChannelID = (short)clsTools.Bytes_to_Word16(buff_recv[idx * 32 + 5], buff_recv[idx * 32 + 6]);
                     clsGlobal.DO_CH_Array[i].DisplayText = GetString(idx,20);
                 }
             }
@@ -162,6 +165,7 @@ namespace Calveria
             if (numberofWrite == 0)
             {
                 offset = 0;
+                clsTools.Word16_to_Bytes(clsGlobal.DO_CH_Array[ChNo].ChannelID, ref sndDataBuf[offset], ref sndDataBuf[1 + offset]);
                 str_len = clsGlobal.DO_CH_Array[ChNo].DisplayText.Length;
                 char[] chr_text = clsGlobal.DO_CH_Array[ChNo].DisplayText.ToCharArray(0, str_len);
                 for (byte i = 0; i < str_len; i++)
