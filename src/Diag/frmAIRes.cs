@@ -426,6 +426,10 @@ namespace Calveria
 					{
 						this.txtAIRes[i].Text = (this.AI_res_raw[i - 20]).ToString();
 					}
+					if (i >= 30 && i < 33)
+					{
+						this.txtAIRes[i].Text = (this.AI_res_raw[i - 21]).ToString();
+					}
 					if (i == 21 || i == 25 || i == 29 || i > 32)
 					{
 						this.txtAIRes[i].Text = "N/A";

@@ -22,6 +22,7 @@ namespace Calveria.Tests
 				Ui.Connect(panel);
 				panel.Write(0, clsGlobal.vtag("AI_Result_start") + 4, new byte[] { 0, 0, 0x30, 0x39 });
 				panel.WriteWord(0, clsGlobal.vtag("_Raw_A2D_Data_start") + 26, 777);
+				panel.WriteWord(0, clsGlobal.vtag("_Raw_A2D_Data_start") + 18, 555);	// raw A/D word 9: generator volts A, channel 31
 				string processed = null, raw = null;
 				Ui.On<frmAIRes>(f =>
 				{
@@ -30,12 +31,12 @@ namespace Calveria.Tests
 					processed = value[1].Text;
 					Ui.Field<RadioButton>(f, "radRaw").Checked = true;
 					Ui.WaitFor(() => value[1].Text == "777", 4000);
-					raw = value[1].Text;
+					raw = value[1].Text + "/" + value[30].Text;
 					f.Close();
 				});
 				Ui.Menu("menuAIRes");
 				Assert.Equal("12345", processed);
-				Assert.Equal("777", raw);
+				Assert.Equal("777/555", raw);
 			});
 		}
 
