@@ -61,6 +61,7 @@ namespace Calveria
             pac_type = 1;
             Read_Proc();
             clsGlobal.Modbus_comm.clsComm.OnComm += new System.EventHandler(this.OnRead_One);
+            time_out.Elapsed -= new System.Timers.ElapsedEventHandler(time_out_Elapsed);
             time_out.Elapsed += new System.Timers.ElapsedEventHandler(time_out_Elapsed);
         }
         private void time_out_Elapsed(object sender, System.Timers.ElapsedEventArgs e)
@@ -89,6 +90,8 @@ namespace Calveria
             pac_type = 2;
             Write_Proc();
             clsGlobal.Modbus_comm.clsComm.OnComm += new System.EventHandler(this.OnWrite_One);
+            time_out.Elapsed -= new System.Timers.ElapsedEventHandler(time_out_Elapsed);
+            time_out.Elapsed += new System.Timers.ElapsedEventHandler(time_out_Elapsed);
         }
 
         private void Read_Proc()
