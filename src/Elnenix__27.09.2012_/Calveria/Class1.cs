@@ -125,7 +125,8 @@ namespace Calveria
             else
             {
                 //Èç¹ûÓÐ³¬¸ß10´ÎÒÔÉÏµÄ³¬Ê±ÌáÊ¾£¬ÊÇÒ»ÈÏÎªÊÇ´®¿Ú²»ÓÃÁË¡£¡£
-                timeout_notify.Invoke();
+                if (timeout_notify != null)
+                    timeout_notify.Invoke();
             }
         }
         private void clsComm_OnComm_1(Object sender, EventArgs e)
@@ -168,7 +169,9 @@ namespace Calveria
             else
             {
                 UInt32 eDT_Addr = (UInt32)(cur_prom_start + DO_NCA_No * 64);
-                clsGlobal.Modbus_comm.verReadWrite(clsGlobal.curSID, eDT_Addr, 64, 1, new byte[0]);
+                err_count++;
+                if (err_count < 10)
+                    clsGlobal.Modbus_comm.verReadWrite(clsGlobal.curSID, eDT_Addr, 64, 1, new byte[0]);
                 time_out.Start();
             }
         }
@@ -209,7 +212,9 @@ namespace Calveria
             else
             {
                 UInt32 eDT_Addr = (UInt32)(cur_crit_start + DO_CA_No * 64);
-                clsGlobal.Modbus_comm.verReadWrite(clsGlobal.curSID, eDT_Addr, 64, 1, new byte[0]);
+                err_count++;
+                if (err_count < 10)
+                    clsGlobal.Modbus_comm.verReadWrite(clsGlobal.curSID, eDT_Addr, 64, 1, new byte[0]);
                 time_out.Start();
 
             }
@@ -322,6 +327,7 @@ namespace Calveria
             byte pktNum = (byte)(ChNo % (64 / clsGlobal.vtag("DO_Chan_Crit_size")));
 
             dLen = (byte)((ChNo % (64 / clsGlobal.vtag("DO_Chan_Crit_size")) + 1) * clsGlobal.vtag("DO_Chan_Crit_size"));
+            set_current_ver_addr_DO();
 
             cur_crit_start = (UInt32)(cur_crit_start + ChNo / 8 * 64);  //¶ÔÓ¦µØÖ·´îÉÏµ±Ç°¼ÆÊýÆ÷
             byte Ch;
