@@ -105,7 +105,9 @@ namespace Calveria
         public void Request_AI_CFG_NCA()
         {
             pac_s = CURRENT_S_AI;
-            clsGlobal.Modbus_comm.verReadWrite(clsGlobal.curSID, cur_prom_start_AI, 64, 1, new Byte[0]);
+            UInt32 addr = (UInt32)(cur_prom_start_AI + AI_NCA_No * 64);
+            clsGlobal.Modbus_comm.verReadWrite(clsGlobal.curSID, addr, 64, 1, new Byte[0]);
+            clsGlobal.Modbus_comm.clsComm.OnComm -= new EventHandler(clsComm_OnComm_AI);
             clsGlobal.Modbus_comm.clsComm.OnComm += new EventHandler(clsComm_OnComm_AI);
             time_out.Start();
         }
@@ -134,6 +136,7 @@ namespace Calveria
                         {
                             clsGlobal.Modbus_comm.verReadWrite(clsGlobal.curSID, addr, 64, 1, new Byte[0]);
                         }
+                        time_out.Start();
                         
                     }
                     else
