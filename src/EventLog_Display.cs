@@ -70,6 +70,7 @@ public class frmEventLog_Display : System.Windows.Forms.Form
 		Log = lstEventLog;
 
 		if (frmSite.bDialup) time_out = new System.Timers.Timer(2000);
+		time_out.SynchronizingObject = this;
 	}
 
 	/// <summary>
@@ -332,6 +333,7 @@ public class frmEventLog_Display : System.Windows.Forms.Form
 
 	private void On_read_all()
 	{
+		if(IsDisposed) return;
 		clsGlobal.log_text_only = 1;
 		if(clsGlobal.log_param_done == 0)
 			Read_log_setting();
@@ -351,6 +353,7 @@ public class frmEventLog_Display : System.Windows.Forms.Form
 		time_out.Elapsed +=new System.Timers.ElapsedEventHandler(time_out_Elapsed);
 		uint address = clsModbus.curraddr("EventLog_Next");
 		clsGlobal.Modbus_comm.verReadWrite(clsGlobal.curSID, address, (byte)(64-skip_len), 1, new byte[0]);
+		time_out.Start();
 	}
 	private void getNextEventLog()
 	{
@@ -363,7 +366,10 @@ public class frmEventLog_Display : System.Windows.Forms.Form
 	private void time_out_Elapsed(object sender, System.Timers.ElapsedEventArgs e)
 	{
 		time_out.Stop();
-		getNextEventLog();
+		if(_count == MAX_PARAM_COUNT)
+			getLast_pac();
+		else
+			getNextEventLog();
 	
 	}
 	private void getLast_pac()
@@ -371,6 +377,7 @@ public class frmEventLog_Display : System.Windows.Forms.Form
 		update_prog(5);
 		uint address = (uint)(clsModbus.curraddr("EventLog_Next")+_count*64);
 		clsGlobal.Modbus_comm.verReadWrite(clsGlobal.curSID, (uint)(address-skip_len), 38, 1, new byte[0]);
+		time_out.Start();
 
 	}
 
@@ -566,6 +573,13 @@ public class frmEventLog_Display : System.Windows.Forms.Form
 
 		clsGlobal.Modbus_comm.clsComm.OnComm-= new EventHandler(this.clsComm_OnComm_read_logsetting);
 
+		if(i_buf == null || clsGlobal.Modbus_comm.IsValidResp(i_buf, clsGlobal.curSID) != 0 || i_buf.Length < 5+PARAM_BYTES_LEN)
+		{
+			initForm();
+			Read_event_log();
+			return;
+		}
+
 		Array.Copy(i_buf, 5, set_data, 0, PARAM_BYTES_LEN);
 			
 		for(int i=0;i<MAX_PARAM_COUNT; i++)
@@ -691,6 +705,10 @@ public class frmEventLog_Display : System.Windows.Forms.Form
 
 	private void frmEventLog_Display_Closing(object sender, System.ComponentModel.CancelEventArgs e)
 	{
+		time_out.Stop();
+		time_out.Elapsed -= new System.Timers.ElapsedEventHandler(time_out_Elapsed);
+		clsGlobal.Modbus_comm.clsComm.OnComm-= new EventHandler(this.clsComm_OnComm_eventLog);
+		clsGlobal.Modbus_comm.clsComm.OnComm-= new EventHandler(this.clsComm_OnComm_read_logsetting);
 		StoreReportString();
 	}
 

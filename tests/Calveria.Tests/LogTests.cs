@@ -114,6 +114,11 @@ namespace Calveria.Tests
 					Assert.Empty(list.Items);
 				});
 				Assert.Equal(0, panel.ReadWord(0, EVENT_LOG));
+				panel.SlaveID = 7;	// the next view's first request goes unanswered: its time-out asks again
+				When(g => g is frmEventLog_Display, g => panel.SlaveID = 1);
+				bool read = false;
+				ViewLog<frmEventLog_Display>("menu_Eventlog", list => read = Ui.Field<Button>(list.FindForm(), "btnClose").Enabled);
+				Assert.True(read);
 			});
 		}
 
