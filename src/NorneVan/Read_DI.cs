@@ -135,7 +135,9 @@ namespace Calveria
             else
             {
                 UInt32 addr = (UInt32)(this.cur_prom_start + DI_NCA_No * 64);
-                clsGlobal.Modbus_comm.verReadWrite(clsGlobal.curSID, addr, 64, 1, new byte[0]);
+                err_count++;
+                if (err_count < 10)
+                    clsGlobal.Modbus_comm.verReadWrite(clsGlobal.curSID, addr, 64, 1, new byte[0]);
                 time_out.Start();
             }
         }
@@ -177,6 +179,16 @@ namespace Calveria
             time_out.Stop();
             System.Threading.Thread.Sleep(clsGlobal.delay_test);
             buff_recv = (byte[])clsGlobal.Modbus_comm.clsComm.Input;
+            byte error = clsGlobal.Modbus_comm.IsValidResp(buff_recv, clsGlobal.curSID);
+            if (error != 0)
+            {
+                UInt32 retryaddr = (UInt32)(this.cur_crit_start + DI_CA_No * 64);
+                err_count++;
+                if (err_count < 10)
+                    clsGlobal.Modbus_comm.verReadWrite(clsGlobal.curSID, retryaddr, 64, 1, new byte[0]);
+                time_out.Start();
+                return;
+            }
             if (clsGlobal.isHPanel() && DI_CA_No == 3)
             {
                 updateDI_CA(1); //last one statement
