@@ -70,10 +70,13 @@ namespace Calveria
         }
         public void Request_log_data()
         {
+            init();
+            clsGlobal.Modbus_comm.clsComm.OnComm -= new EventHandler(clsComm_OnComm_log_data);
             clsGlobal.Modbus_comm.clsComm.OnComm += new EventHandler(clsComm_OnComm_log_data);
             res_count++;
             clsGlobal.Modbus_comm.verReadWrite(clsGlobal.curSID, this.get_current_addr(), 64, 1, new byte[0]);
 
+            time_out.Elapsed -= new ElapsedEventHandler(time_out_Elapsed);
             time_out.Elapsed += new ElapsedEventHandler(time_out_Elapsed);
             time_out.Start();
 
@@ -101,6 +104,7 @@ namespace Calveria
                         read_all();
                         clsGlobal.Modbus_comm.clsComm.OnComm -= new System.EventHandler(clsComm_OnComm_log_data);
                         res_count--;
+                        return;
                     }
                 }
                 else
