@@ -209,9 +209,12 @@ namespace Calveria.Tests
 					{
 						TextBox t = Ui.Field<TextBox>(f, "txtGenCFG5");
 						Assert.True(Ui.WaitFor(() => t.Text == "5", 5000));
+						t.Text = "";
+						Apply(f);	// an empty CT ratio is refused, not a crash
 						t.Text = "40";
 						Apply(f);
 					});
+					Assert.Contains(Ui.Messages, m => m.Contains("Expected an integer value."));
 					Assert.Equal(40, p.ReadWord(0, 0x040a88));
 				}
 			});

@@ -565,6 +565,14 @@ namespace Calveria {
 				MessageBox.Show("The range of 'Engine 3, flywheel teeth' is 1 - 1000 ", "Out of range", MessageBoxButtons.OK, MessageBoxIcon.Warning)  ;
 				return(1) ;
 			}
+			foreach(TextBox tb in new TextBox[] {txtGenCFG4, txtGenCFG5}) {
+				try {
+					ushort.Parse(tb.Text);
+				} catch {
+					MessageBox.Show("Expected an integer value.","Bad parameter", MessageBoxButtons.OK, MessageBoxIcon.Warning);
+					return(1) ;
+				}
+			}
 			if(comb_norm_RPM.Text == "") {
 				MessageBox.Show("'60 Hertz RPM' is invalid", "Out of range", MessageBoxButtons.OK, MessageBoxIcon.Warning)  ;
 				return(1) ;
