@@ -132,6 +132,7 @@ namespace Calveria
         public void start_crit_req()
         {
             prom_s = 0;
+            crit_index = 0;
             start_crit_addr = clsGlobal.vtag("_Power_Manager_Crit");
            
             currAddr = start_crit_addr;
@@ -140,14 +141,17 @@ namespace Calveria
 
             comm1.verReadWrite(clsGlobal.curSID, currAddr, 0x40, 0x01, new byte[0x0]);
             res_count_crit_r ++;
+            comm1.clsComm.OnComm -= new EventHandler(clsComm_OnComm_crit);
             comm1.clsComm.OnComm += new EventHandler(clsComm_OnComm_crit);
             time_out.Start();
+            time_out.Elapsed -= new System.Timers.ElapsedEventHandler(time_out_Elapsed);
             time_out.Elapsed += new System.Timers.ElapsedEventHandler(time_out_Elapsed);
         }
 
         public void start_prom_req()
         {
             prom_s = 1;
+            prom_index = 0;
             start_prom_addr = clsGlobal.vtag("_Power_Manager_Prom");
             
             currAddr = start_prom_addr;
@@ -158,6 +162,7 @@ namespace Calveria
 
             res_count_prom_r ++;
             time_out.Start();
+            comm1.clsComm.OnComm -= new EventHandler(clsComm_OnComm_prom);
             comm1.clsComm.OnComm += new EventHandler(clsComm_OnComm_prom);
         }
 
@@ -356,6 +361,10 @@ namespace Calveria
                     crit_write(last);
                 }
             }
+            else
+            {
+                crit_write((byte)((crit_index == max_crit_pac_no) ? 1 : 0));
+            }
         }
 
         public void start_write_prom()
@@ -378,7 +387,7 @@ namespace Calveria
             currAddr = (UInt32)(clsGlobal.vtag("_Power_Manager_Prom") + 0x40 * prom_index);
             if (last == 0x01)
             {
-                comm1.verReadWrite(clsGlobal.curSID, currAddr, 0x40, 0x02, prom_byte_out_last());
+                comm1.verReadWrite(clsGlobal.curSID, currAddr, (byte)prom_byte_out_last().Length, 0x02, prom_byte_out_last());
             }
             else
             {
@@ -710,7 +719,7 @@ namespace Calveria
             {
                 case 0:
                     {
-                        if (comm1.clsComm.InBufferCount > 0)
+                        if (comm1.clsComm.InBufferCount > 0 && crit_index < max_crit_pac_no)
                         {
                             fill_crit_byte();
                         }
@@ -719,7 +728,7 @@ namespace Calveria
                     }
                 case 1:
                     {
-                        if (comm1.clsComm.InBufferCount > 0)
+                        if (comm1.clsComm.InBufferCount > 0 && prom_index < max_prom_pac_no)
                         {
                             fill_prom_byte();
                         }

@@ -164,6 +164,7 @@ namespace Calveria.Tests
 					panel.Write(0, PROM + 160, new byte[] { 0, 100, 0, 90, 1, 1, 8, 0, 12, 31, 17, 0, 0, 1 });
 					panel.Write(0, PROM + 560, new byte[] { 1 });	// one command
 					panel.WriteWord(0, CRIT + 78, 5);				// ATS transfer delay
+					panel.Write(0, PROM + 570, new byte[] { 0xAA, 0xAA, 0xAA, 0xAA, 0xAA, 0xAA });	// just past the 570 PROM bytes
 					Form view = Open(panel, 3);
 					Dialog<frmMPS_CFG>(() => Press(view, "btnConfig"), cfg =>
 					{
@@ -213,6 +214,7 @@ namespace Calveria.Tests
 					Assert.Equal(new byte[] { 12, 25 }, panel.Read(0, PROM + 480, 2));
 					Assert.Equal(new byte[] { 1, 1 }, panel.Read(0, PROM + 560, 2));
 					Assert.Equal(7, panel.ReadWord(0, CRIT + 78));
+					Assert.Equal(new byte[] { 0xAA, 0xAA, 0xAA, 0xAA, 0xAA, 0xAA }, panel.Read(0, PROM + 570, 6));	// the last PROM packet is 58 bytes
 					Assert.Equal(3, view.Controls.OfType<userGen>().Count());
 
 					Dialog<frmMPS_CFG>(() => Press(view, "btnConfig"), cfg =>
