@@ -63,6 +63,10 @@ namespace Calveria
                     Array.Copy(input, 5, clsGlobal.port_byte_arr, 0, 18);
                     read_ok();
                 }
+                else
+                {
+                    Read_port_cfg();
+                }
             }
         }
 
@@ -92,7 +96,14 @@ namespace Calveria
             clsGlobal.Modbus_comm.clsComm.OnComm -= new EventHandler(this.on_write_done);
             byte[] input = (byte[])(clsGlobal.Modbus_comm.clsComm.Input);
 
-            write_ok();
+            if (clsGlobal.Modbus_comm.IsValidResp(input, clsGlobal.curSID) == 0)
+            {
+                write_ok();
+            }
+            else
+            {
+                Write_port_cfg();
+            }
         }
 
         public delegate void read_done();
