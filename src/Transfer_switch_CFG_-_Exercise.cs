@@ -527,6 +527,7 @@ namespace Calveria
 
 		private void Security_warning(object sender, System.Windows.Forms.MouseEventArgs e)
 		{
+			((CheckBox)sender).AutoCheck=clsGlobal.secu_level>=1;
 			warning_msg();
 		}
 
