@@ -388,7 +388,7 @@ namespace Calveria
                 for (int i = 0; i < instance.Firmware_Descriptor_array.Length; i++)
                 {
                     String model_from_sn = clsGlobal.SafeString(instance.Firmware_Descriptor_array[i].Model_File).Trim().ToLower();
-                    if (model_from_sn.CompareTo(str.Substring(0, Math.Min(str.Length, model_from_sn.Length))) == 0)
+                    if (model_from_sn.Length > 0 && model_from_sn.CompareTo(str.Substring(0, Math.Min(str.Length, model_from_sn.Length))) == 0)
                     {
                         result = i;
                         break;
