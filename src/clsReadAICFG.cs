@@ -245,7 +245,7 @@ namespace Calveria
 		{
             clsGlobal.Modbus_comm.clsComm.OnComm += new EventHandler(this.clsComm_OnComm_5);
 			this.res_count[4] += 1;
-			uint address = this.cur_prom_start + (uint)ChNo * 64u;
+			uint address = this.cur_prom_start + (uint)(ChNo - ChNo % 2) * 32u;
 			if (ChNo % 2 == 0)
 			{
 				clsGlobal.Modbus_comm.verReadWrite(clsGlobal.curSID, address, 32, 1, new byte[0]);
@@ -342,6 +342,12 @@ namespace Calveria
 			}
 			else
 			{
+				this.err_count += 1;
+				if (this.err_count >= 10)
+				{
+					this.time_out.Start();
+					return;
+				}
 				uint address = this.cur_prom_start + (uint)this.AI_NCA_No * 64u;
 				if (this.AI_NCA_No == (byte)this.pac_number)
 				{
@@ -407,7 +413,8 @@ namespace Calveria
 				this.time_out.Start();
 				return;
 			}
-			this.timeout_notify();
+			if (this.timeout_notify != null)
+				this.timeout_notify();
 		}
 
 		private void update_readBack_NCA(byte ChNo)
