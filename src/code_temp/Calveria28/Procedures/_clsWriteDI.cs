@@ -38,15 +38,19 @@ namespace Calveria
             clsGlobal.Modbus_comm.clsComm.InBufferCount = 0;
             if (err_count < 10)
             {
-                if (pac_CA != 1)
+                if (pac_CA != 1 && isH && DI_NCA_No == max_DI_NCA_pac)
+                    Write_DI_CFG_NCA_Last();
+                else if (pac_CA != 1)
                     Write_DI_CFG_NCA();
+                else if (DI_CA_No == max_CA_pac)
+                    write_last_CA();
                 else
                     Write_DI_CFG_CA();
             }
         }
 
-        public clsWriteDI() { }
-        public clsWriteDI(Write_DI_one d1, Write_DI_Finish d2)
+        public clsWriteDI() { time_out.Elapsed += new ElapsedEventHandler(time_out_Elapsed); }
+        public clsWriteDI(Write_DI_one d1, Write_DI_Finish d2) : this()
         {
             write_DI = d1;
             write_all_DI = d2;
@@ -230,6 +234,7 @@ namespace Calveria
                 ptr++;
             }
             clsGlobal.Modbus_comm.verReadWrite(clsGlobal.curSID, Modbus_Address, 32, 2, msg);
+            time_out.Start();
         }
 
 
