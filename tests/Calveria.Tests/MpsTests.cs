@@ -181,7 +181,12 @@ namespace Calveria.Tests
 						Ui.OnMessage("Duplicate Slave ID", DialogResult.OK);
 						Press(cfg, "btnAdd");
 						Assert.Equal(2, gens.Items.Count);
-						Fill(cfg, "txtSlaveID", "3");
+						Fill(cfg, "txtSlaveID", "");
+						Press(cfg, "btnAdd");		// no slave ID: refused
+						Fill(cfg, "txtSlaveID", "3"); Fill(cfg, "txtMaxkvar", "0");
+						Press(cfg, "btnAdd");		// no MaxKVAR: refused
+						Assert.Equal(2, gens.Items.Count);
+						Fill(cfg, "txtMaxkvar", "100");
 						Press(cfg, "btnAdd");
 						Press(cfg, "btnApply_gen");
 						Done(cfg);

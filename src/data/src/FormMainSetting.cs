@@ -14,11 +14,13 @@ namespace Calveria
                 if (int.Parse(txtMaxkvar.Text) <= 0)
                 {
                     MessageBox.Show("MaxKVAR not set", "Warning", MessageBoxButtons.OK, MessageBoxIcon.Exclamation);
+                    return false;
                 }
             }
             else
             {
                 MessageBox.Show("MaxKVAR not set", "Warning", MessageBoxButtons.OK, MessageBoxIcon.Exclamation);
+                return false;
             }
 
             if (txtSlaveID.Text != "")
@@ -32,6 +34,7 @@ namespace Calveria
             else
             {
                 MessageBox.Show("SlaveID not set", "Warning", MessageBoxButtons.OK, MessageBoxIcon.Exclamation);
+                return false;
             } 
             return true;
         }
@@ -538,7 +541,7 @@ namespace Calveria
                 clsPM_CFG_ALL.command_cfg[i].exclude = byte.Parse(lstCommand.Items[i].SubItems[12].Text);
             }
 
-            clsPM_CFG_ALL.command_number = (byte)lstCommand.Items.Count;
+            clsPM_CFG_ALL.command_number = (byte)Math.Min(lstCommand.Items.Count, 20);
             for (int i = lstCommand.Items.Count; i < 20; i++)
             {
                 clsPM_CFG_ALL.command_cfg[i].kw = 0;
@@ -563,7 +566,7 @@ namespace Calveria
                 clsPM_CFG_ALL.holiday_cfg[i].holiday_month = byte.Parse(lstHoliday.Items[i].SubItems[1].Text);
                 clsPM_CFG_ALL.holiday_cfg[i].holiday_day = byte.Parse(lstHoliday.Items[i].SubItems[2].Text);
             }
-            clsPM_CFG_ALL.holiday_number = (byte)lstHoliday.Items.Count;
+            clsPM_CFG_ALL.holiday_number = (byte)Math.Min(lstHoliday.Items.Count, 40);
         }
 
         private ushort Get_out_service_bitmap()
