@@ -20,6 +20,7 @@ namespace Calveria
             {
                 time_out = new System.Timers.Timer(2000);
             }
+            time_out.SynchronizingObject = this;
         }
         public static string ReportString = "";
         private void StoreReportString()
@@ -312,6 +313,7 @@ namespace Calveria
         }
         private void On_read_all()
         {
+            if (IsDisposed) return;
             //clear flag no matter get text done or not
             clsGlobal.log_text_only = 1;
             time_out.Elapsed += new System.Timers.ElapsedEventHandler(time_out_Elapsed);
@@ -370,6 +372,7 @@ namespace Calveria
                 // alarm_log will be read after read log setting
                 if (retry_count < 3)
                 {
+                    clsGlobal.Modbus_comm.clsComm.OnComm -= new System.EventHandler(clsComm_OnComm_read_logsetting);
                     Read_log_setting();
                     retry_count += 1;
                 }
@@ -377,8 +380,12 @@ namespace Calveria
                 {
                     // skip this channel
                     clear_log_setting();
-                    GetNextAlarmLog();
+                    Read_alarm_log();
                 }
+            }
+            else if (_count == 6)
+            {
+                GetLast_pac();
             }
             else
             {
@@ -403,6 +410,7 @@ namespace Calveria
             // Modbus
             UInt32 offset = (uint)(clsModbus.curraddr("_Alarmlog_Next_Index") + _count * 64);
             clsGlobal.Modbus_comm.verReadWrite(clsGlobal.curSID, offset, last_pac_len, 1);
+            time_out.Start();
         }
 
         private byte[] ram_buff = new byte[422];
@@ -705,6 +713,10 @@ namespace Calveria
             clsGlobal.Modbus_comm.clsComm.OnComm -= new System.EventHandler(clsComm_OnComm_read_logsetting);
             Thread.Sleep(clsGlobal.delay_test);
             byte[] recv_byte = (byte[])(clsGlobal.Modbus_comm.clsComm.Input);
+            if (clsGlobal.Modbus_comm.IsValidResp(recv_byte, clsGlobal.curSID) != 0 || recv_byte.Length < 5 + PARAM_BYTES_LEN)
+            {
+                return;     // the running time-out asks again
+            }
             System.Array.Copy(recv_byte, 5, set_data, 0, PARAM_BYTES_LEN);
 
             time_out.Stop();
@@ -791,6 +803,10 @@ namespace Calveria
 
         private void frmAlarmLog_Display_Closing(object sender, CancelEventArgs e)
         {
+            time_out.Stop();
+            time_out.Elapsed -= new System.Timers.ElapsedEventHandler(time_out_Elapsed);
+            clsGlobal.Modbus_comm.clsComm.OnComm -= new System.EventHandler(clsComm_OnComm_alarmLog);
+            clsGlobal.Modbus_comm.clsComm.OnComm -= new System.EventHandler(clsComm_OnComm_read_logsetting);
             this.StoreReportString();
         }
     }
