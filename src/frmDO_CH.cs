@@ -326,7 +326,7 @@ namespace Calveria
 			{
 				clsGlobal.setting_status = 1;
 				btnApply.Enabled = false;
-				byte ChannlNo = (byte)(int.Parse(txtChannelNo_Goto.Text) - 1);
+				byte ChannlNo = cur_chno;
 				DO_prog.Value = 0;
 				DO_prog.Visible = true;
 				UpdateRam(ChannlNo);
@@ -364,6 +364,7 @@ namespace Calveria
 
 		public void updateDisplayScreen(byte ChannelNo)
 		{
+			cur_chno = ChannelNo;
 			txtChannelNo.Text = (ChannelNo + 1).ToString();
 			txtDisplayText.Text = clsGlobal.DO_CH_Array[ChannelNo].DisplayText;
 		}
@@ -371,7 +372,8 @@ namespace Calveria
 		private void btnNext_Click(object sender, EventArgs e)
 		{
 			btnApply.Enabled = true;
-			byte ChannelNo = (byte)(int.Parse(txtChannelNo_Goto.Text) - 1);
+			int parsedNo;
+			byte ChannelNo = int.TryParse(txtChannelNo_Goto.Text, out parsedNo) ? (byte)(parsedNo - 1) : cur_chno;
 			if (ChannelNo < 31)
 			{
 				ChannelNo++;
@@ -383,7 +385,8 @@ namespace Calveria
 		private void btnPrev_Click(object sender, EventArgs e)
 		{
 			btnApply.Enabled = true;
-			byte ChannelNo = (byte)(int.Parse(txtChannelNo_Goto.Text) - 1);
+			int parsedNo;
+			byte ChannelNo = int.TryParse(txtChannelNo_Goto.Text, out parsedNo) ? (byte)(parsedNo - 1) : cur_chno;
 			if (ChannelNo > 0)
 			{
 				ChannelNo--;
@@ -467,7 +470,12 @@ namespace Calveria
 			if (txtChannelNo_Goto.Text != "")
 			{
 				btnApply.Enabled = true;
-				byte ChannelNo = (byte)(int.Parse(txtChannelNo_Goto.Text) - 1);
+				int parsedNo;
+				if (!int.TryParse(txtChannelNo_Goto.Text, out parsedNo))
+				{
+					parsedNo = 0;
+				}
+				byte ChannelNo = (byte)(parsedNo - 1);
 				if (ChannelNo < 32)
 				{
 					updateDisplayScreen(ChannelNo);

@@ -165,13 +165,25 @@ namespace Calveria.Tests
 			using (PanelStandIn panel = Ui.StartPanel(0))
 				Ui.Run(() =>
 				{
+					panel.WriteWord(0, 0x043b80, 75);	// the channel IDs of DO 1 and 2 stay as the panel has them
+					panel.WriteWord(0, 0x043b80 + 32, 76);
 					Connect(panel, 1);
 					Open<frmDO_CH>("menuDO_CH", f =>
 					{
 						Goto(f, 2);
 						Box(f, "txtDisplayText").Text = "Pump Relay";
+						Box(f, "txtChannelNo_Goto").Text = "5";	// typed but not gone to: Apply keeps the channel shown
 						Press(f, "btnApply", "DO_prog");
+						Goto(f, 1);
+						Box(f, "txtDisplayText").Text = "Fuel Relay";
+						Press(f, "btnApply", "DO_prog");
+						Box(f, "txtChannelNo_Goto").Text = "x";
+						Ui.Field<Button>(f, "btnGoto").PerformClick();	// not a number: the range message
+						Box(f, "txtChannelNo_Goto").Text = "x";
+						Ui.Field<Button>(f, "btnNext").PerformClick();
 					});
+					Assert.Contains(Ui.Messages, m => m.Contains("The range of 'Channel Number' is 1 -- 32"));
+					Assert.Equal(new ushort[] { 75, 76 }, new[] { panel.ReadWord(0, 0x043b80), panel.ReadWord(0, 0x043b80 + 32) });
 					Assert.Equal("Pump Relay", panel.ReadText(0, clsGlobal.vtag("DO_ChannelNames_start") + 32 + 2, 20).Trim());
 					Assert.Equal("Pump Relay", clsGlobal.DO_CH_Array[1].DisplayText);
 				});
