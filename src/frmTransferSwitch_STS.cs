@@ -671,7 +671,7 @@ namespace Calveria
 			{
 				byte[] myarray = (byte[])clsGlobal.Modbus_comm.clsComm.Input;
 
-				if (myarray.Length > NBR_BYTE_INDEX + NBR_REGISTERS)
+				if (myarray.Length > NBR_BYTE_INDEX + OFFSET + 1)
 				{
 					sw_status = (byte)(myarray[NBR_BYTE_INDEX + NBR_SLAVE_ID + 1] & EXT_XFER_CLOSE);
 					ext_sw_state = myarray[NBR_BYTE_INDEX + NBR_REGISTERS + 0];
@@ -747,6 +747,8 @@ namespace Calveria
 
 		private void xfer_update()
 		{
+			lbl_Loadshed.BackColor = System.Drawing.SystemColors.Control;
+
 			switch(sw_xfer_state)
 			{
 				case (byte) SW_Xfer_State_t.SW_XFER_UTILE_CONNECT:
