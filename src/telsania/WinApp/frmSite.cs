@@ -513,7 +513,15 @@ namespace Calveria
 				MessageBox.Show("Please select a site to connect.","ERROR",MessageBoxButtons.OK,MessageBoxIcon.Warning);
 				return false;
 			}
-			clsGlobal.curSID = byte.Parse(labSlaveAddr.Text);
+			try
+			{
+				clsGlobal.curSID = byte.Parse(labSlaveAddr.Text);
+			}
+			catch
+			{
+				MessageBox.Show("Check Slave address please","ERROR",MessageBoxButtons.OK,MessageBoxIcon.Warning);
+				return false;
+			}
 			this.Cursor = Cursors.WaitCursor;
 			this.btnConnect.Enabled = false;
 			MainForm._set_offline =0;
@@ -603,11 +611,18 @@ namespace Calveria
 				{
 					Thread.Sleep(200);
 					recv_buff = (byte[])clsGlobal.Modbus_comm.clsComm.Input;
+					if(recv_buff != null && recv_buff.Length >= 3)
+						exError = clsGlobal.Modbus_comm.IsValidResp(recv_buff,clsGlobal.curSID);
+					else
+						exError = -1;
 
-					recNum =recv_buff.Length;
-					clsGlobal.panelType = recv_buff[recNum-3];
-					clsGlobal._connect = 1;
-                    clsGlobal.main_form.EnableMenuPerConnectionStatus();
+					if(exError ==0)
+					{
+						recNum =recv_buff.Length;
+						clsGlobal.panelType = recv_buff[recNum-3];
+						clsGlobal._connect = 1;
+						clsGlobal.main_form.EnableMenuPerConnectionStatus();
+					}
                 }
 			}
 			if((exError >0) & (exError < clsModbus.exception_code.Length))
@@ -785,7 +800,14 @@ namespace Calveria
 			this.labSlaveAddr.Text = SitedataGrid[curCell].ToString();
 			if(this.labSlaveAddr.Text != "")
 			{
-				clsGlobal.curSID =byte.Parse(labSlaveAddr.Text);
+				try
+				{
+					clsGlobal.curSID =byte.Parse(labSlaveAddr.Text);
+				}
+				catch
+				{
+					clsGlobal.curSID  = 0;
+				}
 			}
 			else
 			{
@@ -835,7 +857,8 @@ namespace Calveria
 				this.radioSerial.Checked =true;
 			if(((DataSet)this.SitedataGrid.DataSource).Tables[0].Rows.Count >int.Parse(clsAppSettings.Last_Con_Site))
 				SitedataGrid.CurrentCell = new DataGridCell(int.Parse(clsAppSettings.Last_Con_Site),  0);
-			get_select();
+			if(dataset != null && dataset.Tables.Count > 0 && dataset.Tables[0].Rows.Count > 0)
+				get_select();
 			
 		}
 
