@@ -344,7 +344,7 @@ namespace Calveria
 			this.menuDisConnect.Enabled = false;
 			this.menuDisConnect.Index = 1;
 			this.menuDisConnect.Text = "&Disconnect";
-			this.menuDisConnect.Click += new System.EventHandler(this.menuItem5_Click);
+			this.menuDisConnect.Click += new System.EventHandler(this.menuDisConnect_Click);
 			// 
 			// mnuOffline
 			// 
@@ -439,7 +439,7 @@ namespace Calveria
 			// 
 			this.menuNameplate.Index = 9;
 			this.menuNameplate.Text = "Nameplate Data";
-			this.menuNameplate.Click += new System.EventHandler(this.menuItem5_Click_1);
+			this.menuNameplate.Click += new System.EventHandler(this.menuNameplate_Click);
 			// 
 			// menuBifuel_cfg
 			// 
@@ -651,7 +651,7 @@ namespace Calveria
 			// 
 			this.menuTrendingCFG.Index = 0;
 			this.menuTrendingCFG.Text = "Local Trending Settings";
-			this.menuTrendingCFG.Click += new System.EventHandler(this.menuItem16_Click);
+			this.menuTrendingCFG.Click += new System.EventHandler(this.menuTrendingCFG_Click);
 			// 
 			// menuRemoteTrending
 			// 
@@ -1673,7 +1673,7 @@ namespace Calveria
 			}
 		}
 
-		private void menuItem5_Click(object sender, System.EventArgs e)
+		private void menuDisConnect_Click(object sender, System.EventArgs e)
 		{
 			disConnect();
 
@@ -1980,7 +1980,7 @@ namespace Calveria
 			
 		}
 
-		private void menuItem16_Click(object sender, System.EventArgs e)
+		private void menuTrendingCFG_Click(object sender, System.EventArgs e)
 		{
 			Release_res();
 			if(clsGlobal.log_text_done !=1 & clsGlobal._connect > 0)
@@ -2060,7 +2060,7 @@ namespace Calveria
 			AboutForm.Dispose();
 		}
 
-		private void menuItem5_Click_1(object sender, System.EventArgs e)
+		private void menuNameplate_Click(object sender, System.EventArgs e)
 		{
 			Show_Nameplate();
 		}
