@@ -84,7 +84,7 @@ namespace Calveria
             time_out.Stop();
             MainForm.time_out_count++;
             err_count++;
-            clsGlobal.Modbus_comm.clsComm.InBufferCount = (short)0;
+            clsGlobal.Modbus_comm.clsComm.InBufferCount = 0;
             if (err_count < 10)
             {
                 uint start = (uint)(cur_ch_start + DO_CH_No * 64);
@@ -176,7 +176,7 @@ namespace Calveria
                 {
                     for (int i = str_len; i < 20; i++)
                     {
-                        sndDataBuf[i + 2 + offset] = (byte)(byte)32;
+                        sndDataBuf[i + 2 + offset] = 32;
                     }
                 }
             }
@@ -195,7 +195,7 @@ namespace Calveria
                     }
                     for (int i = str_len; i < 20; i++)
                     {
-                        sndDataBuf[i + 2 + offset] = (byte)(byte)32;
+                        sndDataBuf[i + 2 + offset] = 32;
                     }
                 }
             }

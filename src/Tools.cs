@@ -408,8 +408,8 @@ namespace Calveria
 
                 if (split_result[0] > '1')
                     chg_fun = true;
-                else if (((len_ > 4) && (split_result[len_] <= (char)'9')) ||
-                         ((len_ < 3) && (split_result[len_] < (char)'9')))
+                else if (((len_ > 4) && (split_result[len_] <= '9')) ||
+                         ((len_ < 3) && (split_result[len_] < '9')))
                     chg_fun = false;
                 else if (split_result[2] == '9')
                 {

@@ -218,7 +218,7 @@ namespace Calveria {
 			if (byteCount < 1 || byteCount > 64)
 				throw new Exception("byteCount should be 1 to 64 but was " + byteCount);
 			if (clsGlobal._connect > 0) { 
-				clsGlobal.Modbus_comm.verReadWrite(clsGlobal.curSID, vAddr, (byte)(byteCount + byteCount % 2), (int)1, new byte[] {});//0x11: Read Serial Port EEPROM
+				clsGlobal.Modbus_comm.verReadWrite(clsGlobal.curSID, vAddr, (byte)(byteCount + byteCount % 2), 1, new byte[] {});//0x11: Read Serial Port EEPROM
 
 				System.Threading.Thread.Sleep(400);//crucial wait, 'cuz eeproms are slow
 				byte[] fulldata = (byte[])clsGlobal.Modbus_comm.clsComm.Input;
@@ -240,7 +240,7 @@ namespace Calveria {
 				Array.Copy(data, 0, fixed_data, 0, data.Length);
 				byte[] fulldata;
 				do {
-					clsGlobal.Modbus_comm.verReadWrite(clsGlobal.curSID, vAddr, (byte)fixed_data.Length, (int)2, fixed_data);//0x12: Write Serial Port EEPROM
+					clsGlobal.Modbus_comm.verReadWrite(clsGlobal.curSID, vAddr, (byte)fixed_data.Length, 2, fixed_data);//0x12: Write Serial Port EEPROM
 
 					System.Threading.Thread.Sleep(400); //crucial wait, 'cuz eeproms are slow
 					fulldata = (byte[])clsGlobal.Modbus_comm.clsComm.Input;

@@ -860,7 +860,7 @@ namespace Calveria
 			string res_temp;
 			int color_loc = item_loc - 20;
 			int sl;
-			int show_count =(fastTrending == 0)? (int)MAX_TREND_ITEMS: (int)fast_trend_num ;
+			int show_count =(fastTrending == 0)? MAX_TREND_ITEMS : fast_trend_num ;
 
 			for (int i=0; i< show_count; i++)
 			{
@@ -915,7 +915,7 @@ namespace Calveria
 		{  
 			clsGlobal.Tools.setting_timer((byte)tasks.TASK_DELAY);
 			clsGlobal.setting_status = SETTING_STATUS.NONE;
-			int show_count =(fastTrending == 0)? (int)MAX_TREND_ITEMS: (int)1 ;
+			int show_count =(fastTrending == 0)? MAX_TREND_ITEMS : 1;
 			for (int j= 0 ; j<show_count; j++)
 			{
 				comb_ID[j].Items.Add("NULL CHANNEL");
@@ -1054,7 +1054,7 @@ namespace Calveria
 
 		private void init_realtime_data()
 		{
-			int show_count =(fastTrending == 0)? (int)MAX_TREND_ITEMS: (int)fast_trend_num ; 
+			int show_count =(fastTrending == 0)? MAX_TREND_ITEMS : fast_trend_num ; 
 			for (int i=0; i<show_count; i++)
 			{
 				dw_point_arr[i].PA = new System.Drawing.Point[MAX_DOT_COUNT] ;
@@ -1334,7 +1334,7 @@ namespace Calveria
 		{
 			try
 			{
-				int show_count =(fastTrending == 0)? (int)MAX_TREND_ITEMS: (int)fast_trend_num ;
+				int show_count =(fastTrending == 0)? MAX_TREND_ITEMS : fast_trend_num ;
 				StreamWriter sw  = new StreamWriter(clsGlobal.trending_file_name);
 				for (int i=0; i < show_count; i++)
 				{
@@ -1464,7 +1464,7 @@ namespace Calveria
 			int cur_v, file_v;
 			int draw_count = trend_dot_array.Count;
 		
-			int show_count =(fastTrending == 0)? (int)MAX_TREND_ITEMS: (int)fast_trend_num ;
+			int show_count =(fastTrending == 0)? MAX_TREND_ITEMS : fast_trend_num ;
 
 			Pen[] myPen = new Pen[show_count]; 
 			for (int i=0; i< show_count; i++)
@@ -1601,7 +1601,7 @@ namespace Calveria
 
 		private void new_dot_to_array()
 		{
-			int show_count =(fastTrending == 0)? (int)MAX_TREND_ITEMS: (int)fast_trend_num ; 
+			int show_count =(fastTrending == 0)? MAX_TREND_ITEMS : fast_trend_num ; 
 
 			int[] draw_array = new int[show_count];
 			for (int i=0; i<show_count; i++)

@@ -1890,12 +1890,12 @@ namespace Calveria
 		private void Display_update()
 		{
 			this.labP1_util.Text = util_kw.ToString();
-			this.labP2_util.Text = ((float)((float)util_pf/100)).ToString("###0.00");
+			this.labP2_util.Text = ((float)util_pf/100).ToString("###0.00");
 			this.labV1_util.Text = util_volts.ToString();
 			this.labA1_util.Text = util_amps.ToString();
 
 			this.labP1.Text = gen_kw.ToString();
-			this.labP2.Text = ((float)((float)gen_pf/100)).ToString("###0.00");
+			this.labP2.Text = ((float)gen_pf/100).ToString("###0.00");
 			this.labV1.Text = gen_volts.ToString();
 			this.labA1.Text = gen_amps.ToString();
 

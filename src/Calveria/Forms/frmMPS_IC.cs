@@ -1959,7 +1959,7 @@ namespace Calveria
         private void Display_update()
 		{
 			labP1.Text = util_kw.ToString();
-			labP2.Text = ((float)util_pf /(float)100).ToString("###0.00");
+			labP2.Text = ((float)util_pf / 100).ToString("###0.00");
 			
 			labV1.Text = util_volts.ToString();
 

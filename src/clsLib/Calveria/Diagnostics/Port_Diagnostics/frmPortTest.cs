@@ -36,7 +36,7 @@ namespace Calveria
 		{
 			this.InitializeComponent();
 			this.base_addr = clsModbus.curraddr("_Comm_Diag_Function");
-			((Form) this).Icon = (Icon) clsGlobal.main_form.Icon;
+			this.Icon = clsGlobal.main_form.Icon;
 			this.helpProvider1.HelpNamespace = clsGlobal.AppexePath + "help/Communications_Port_Test.html";
 		}
 
@@ -179,7 +179,7 @@ namespace Calveria
 		{
 			if (clsGlobal.isHPanel())
 			{
-				this.num_port.Maximum = new decimal(1);
+				this.num_port.Maximum = 1;
 			}
 			if (clsGlobal._connect > 0)
 			{
@@ -368,7 +368,7 @@ namespace Calveria
 
 		private void btnClose_Click(object sender, EventArgs e)
 		{
-			((Form) this).Close();
+			this.Close();
 		}
 
 		private void frmPortTest_Closed(object sender, EventArgs e)
