@@ -180,18 +180,18 @@ namespace Calveria
                 MessageBox.Show("The range of 'Target Hz' is 48 - 63(Hz)", "Out of range", MessageBoxButtons.OK, MessageBoxIcon.Exclamation);
                 return 1;
             }
-            ushort num = (ushort) ((ushort.Parse(this.txtGovCFG8.Text) * 0x55) / 100);
-            ushort num2 = (ushort) ((ushort.Parse(this.txtGovCFG8.Text) * 0x5f) / 100);
-            if (!clsGlobal.Tools.Limit_check_ushort(this.txtEngCFG11.Text, num, num2))
+            ushort low_limit = (ushort) ((ushort.Parse(this.txtGovCFG8.Text) * 0x55) / 100);
+            ushort high_limit = (ushort) ((ushort.Parse(this.txtGovCFG8.Text) * 0x5f) / 100);
+            if (!clsGlobal.Tools.Limit_check_ushort(this.txtEngCFG11.Text, low_limit, high_limit))
             {
-                MessageBox.Show("The range of 'Load accept frequency' is " + num.ToString() + " - " + num2.ToString() + "(Hz)", "Out of range", MessageBoxButtons.OK, MessageBoxIcon.Exclamation);
+                MessageBox.Show("The range of 'Load accept frequency' is " + low_limit.ToString() + " - " + high_limit.ToString() + "(Hz)", "Out of range", MessageBoxButtons.OK, MessageBoxIcon.Exclamation);
                 return 1;
             }
-            num = (ushort) ((ushort.Parse(this.txtRegCFG4.Text) * 0x55) / 100);
-            num2 = (ushort) ((ushort.Parse(this.txtRegCFG4.Text) * 0x5f) / 100);
-            if (!clsGlobal.Tools.Limit_check_ushort(this.txtEngCFG12.Text, num, num2))
+            low_limit = (ushort) ((ushort.Parse(this.txtRegCFG4.Text) * 0x55) / 100);
+            high_limit = (ushort) ((ushort.Parse(this.txtRegCFG4.Text) * 0x5f) / 100);
+            if (!clsGlobal.Tools.Limit_check_ushort(this.txtEngCFG12.Text, low_limit, high_limit))
             {
-                MessageBox.Show("The range of 'Load accept voltage' is" + num.ToString() + " - " + num2.ToString() + "(Vrms)", "Out of range", MessageBoxButtons.OK, MessageBoxIcon.Exclamation);
+                MessageBox.Show("The range of 'Load accept voltage' is" + low_limit.ToString() + " - " + high_limit.ToString() + "(Vrms)", "Out of range", MessageBoxButtons.OK, MessageBoxIcon.Exclamation);
                 return 1;
             }
             if (!clsGlobal.isHPanel())
@@ -301,10 +301,10 @@ namespace Calveria
 
         private void get_TSload_per()
         {
-            uint num = clsModbus.curraddr("_External_Switch_Config_Struct");
+            uint addr = clsModbus.curraddr("_External_Switch_Config_Struct");
             int len = this.ex_TSload_skip + 2;
             this.res_arr_TSload = new byte[len];
-            clsGlobal.Modbus_comm.verReadWrite(clsGlobal.curSID, num, (byte) len, 1, new byte[0]);
+            clsGlobal.Modbus_comm.verReadWrite(clsGlobal.curSID, addr, (byte) len, 1, new byte[0]);
             Thread.Sleep(200);
             if (clsGlobal.Modbus_comm.clsComm.InBufferCount > 0)
             {
@@ -336,23 +336,23 @@ namespace Calveria
 
         private void Get_extra_data()
         {
-            int num;
-            int num2;
-            uint num3 = clsModbus.curraddr("Reg_Target_Volts");
-            clsGlobal.Modbus_comm.v_modbus_addr(num3, out num, out num2, out this.skip_len);
+            int file;
+            int rec;
+            uint addr = clsModbus.curraddr("Reg_Target_Volts");
+            clsGlobal.Modbus_comm.v_modbus_addr(addr, out file, out rec, out this.skip_len);
             this.inter_len = (int) (clsGlobal.vtag("Reg_hvlim") - clsGlobal.vtag("Reg_Target_Volts"));
-            int num4 = (2 + this.inter_len) + 4;
-            bool flag = false;
-            this.res_arr = new byte[num4 + this.skip_len];
-            clsGlobal.Modbus_comm.verReadWrite(clsGlobal.curSID, num3, (byte) num4, 1, new byte[0]);
+            int len = (2 + this.inter_len) + 4;
+            bool read_ok = false;
+            this.res_arr = new byte[len + this.skip_len];
+            clsGlobal.Modbus_comm.verReadWrite(clsGlobal.curSID, addr, (byte) len, 1, new byte[0]);
             Thread.Sleep(400);
             if (clsGlobal.Modbus_comm.clsComm.InBufferCount > 0)
             {
                 byte[] buff = (byte[]) clsGlobal.Modbus_comm.clsComm.Input;
                 if (clsGlobal.Modbus_comm.IsValidResp(buff, clsGlobal.curSID) == 0)
                 {
-                    Array.Copy(buff, 5, this.res_arr, 0, num4 + this.skip_len);
-                    flag = true;
+                    Array.Copy(buff, 5, this.res_arr, 0, len + this.skip_len);
+                    read_ok = true;
                 }
             }
             else
@@ -363,12 +363,12 @@ namespace Calveria
                     byte[] buffer2 = (byte[]) clsGlobal.Modbus_comm.clsComm.Input;
                     if (clsGlobal.Modbus_comm.IsValidResp(buffer2, clsGlobal.curSID) == 0)
                     {
-                        Array.Copy(buffer2, 5, this.res_arr, 0, num4 + this.skip_len);
-                        flag = true;
+                        Array.Copy(buffer2, 5, this.res_arr, 0, len + this.skip_len);
+                        read_ok = true;
                     }
                 }
             }
-            if (flag)
+            if (read_ok)
             {
                 int skip_len = this.skip_len;
                 clsGlobal.reg.RegArray[3] = clsTools.Bytes_to_Word16(this.res_arr[skip_len], this.res_arr[skip_len + 1]);
@@ -385,22 +385,22 @@ namespace Calveria
 
         private void Get_gov_targetHz()
         {
-            int num;
-            uint num2 = clsModbus.curraddr("Gov_Target_Hz");
-            clsGlobal.Modbus_comm.v_modbus_addr(num2, out num, out num, out this.ex_gov_skip);
+            int file;
+            uint addr = clsModbus.curraddr("Gov_Target_Hz");
+            clsGlobal.Modbus_comm.v_modbus_addr(addr, out file, out file, out this.ex_gov_skip);
             int len = 2;
             this.res_arr_gov = new byte[len + this.ex_gov_skip];
             byte[] buff = new byte[100];
-            int num4 = 0;
+            int tries = 0;
             do
             {
-                clsGlobal.Modbus_comm.verReadWrite(clsGlobal.curSID, num2, (byte) len, 1, new byte[0]);
+                clsGlobal.Modbus_comm.verReadWrite(clsGlobal.curSID, addr, (byte) len, 1, new byte[0]);
                 Thread.Sleep(400);
                 buff = (byte[]) clsGlobal.Modbus_comm.clsComm.Input;
-                num4++;
+                tries++;
             }
-            while ((clsGlobal.Modbus_comm.IsValidResp(buff, clsGlobal.curSID) > 0) && (num4 < 10));
-            if (num4 < 10)
+            while ((clsGlobal.Modbus_comm.IsValidResp(buff, clsGlobal.curSID) > 0) && (tries < 10));
+            if (tries < 10)
             {
                 Array.Copy(buff, 5, this.res_arr_gov, 0, len + this.ex_gov_skip);
                 if (this.res_arr_gov.Length > 0)
@@ -414,9 +414,9 @@ namespace Calveria
 
         private void GetEngData()
         {
-            uint num = clsModbus.curraddr("EN_Transfer_Enable");
+            uint addr = clsModbus.curraddr("EN_Transfer_Enable");
             clsGlobal.Modbus_comm.clsComm.InBufferCount = 0;
-            clsGlobal.Modbus_comm.verReadWrite(clsGlobal.curSID, num, 0x40, 1, new byte[0]);
+            clsGlobal.Modbus_comm.verReadWrite(clsGlobal.curSID, addr, 0x40, 1, new byte[0]);
         }
 
         private void InitializeComponent()
@@ -870,17 +870,17 @@ namespace Calveria
 
         private void Update_panel()
         {
-            short num = 0;
-            uint num2 = clsModbus.curraddr("EN_Transfer_Enable");
+            short tries = 0;
+            uint addr = clsModbus.curraddr("EN_Transfer_Enable");
             byte[] buff = new byte[100];
             do
             {
-                clsGlobal.Modbus_comm.verReadWrite(clsGlobal.curSID, num2, 0x18, 2, this.set_data);
+                clsGlobal.Modbus_comm.verReadWrite(clsGlobal.curSID, addr, 0x18, 2, this.set_data);
                 Thread.Sleep(400);
                 buff = (byte[]) clsGlobal.Modbus_comm.clsComm.Input;
-                num = (short) (num + 1);
+                tries = (short) (tries + 1);
             }
-            while ((clsGlobal.Modbus_comm.IsValidResp(buff, clsGlobal.curSID) > 0) && (num < 10));
+            while ((clsGlobal.Modbus_comm.IsValidResp(buff, clsGlobal.curSID) > 0) && (tries < 10));
             if ((clsGlobal.Modbus_comm.IsValidResp(buff, clsGlobal.curSID) > 0) || !this.update_extra() || !this.update_gov())
             {
                 MessageBox.Show("The engine settings could not be written to the panel.", "Communication error", MessageBoxButtons.OK, MessageBoxIcon.Exclamation);
@@ -892,18 +892,18 @@ namespace Calveria
 
         private bool update_extra()
         {
-            short num = 0;
+            short tries = 0;
             int len = ((this.skip_len + 2) + this.inter_len) + 4;
-            uint num2 = clsModbus.curraddr("Reg_Target_Volts");
+            uint addr = clsModbus.curraddr("Reg_Target_Volts");
             byte[] buff = new byte[100];
             do
             {
-                clsGlobal.Modbus_comm.verReadWrite(clsGlobal.curSID, num2, (byte) len, 2, this.res_arr);
+                clsGlobal.Modbus_comm.verReadWrite(clsGlobal.curSID, addr, (byte) len, 2, this.res_arr);
                 Thread.Sleep(400);
                 buff = (byte[]) clsGlobal.Modbus_comm.clsComm.Input;
-                num = (short) (num + 1);
+                tries = (short) (tries + 1);
             }
-            while ((clsGlobal.Modbus_comm.IsValidResp(buff, clsGlobal.curSID) > 0) && (num < 10));
+            while ((clsGlobal.Modbus_comm.IsValidResp(buff, clsGlobal.curSID) > 0) && (tries < 10));
             return clsGlobal.Modbus_comm.IsValidResp(buff, clsGlobal.curSID) == 0;
         }
 
@@ -945,18 +945,18 @@ namespace Calveria
 
         private bool update_gov()
         {
-            short num = 0;
+            short tries = 0;
             int len = this.ex_gov_skip + 2;
-            uint num2 = clsModbus.curraddr("Gov_Target_Hz");
+            uint addr = clsModbus.curraddr("Gov_Target_Hz");
             byte[] buff = new byte[100];
             do
             {
-                clsGlobal.Modbus_comm.verReadWrite(clsGlobal.curSID, num2, (byte) len, 2, this.res_arr_gov);
+                clsGlobal.Modbus_comm.verReadWrite(clsGlobal.curSID, addr, (byte) len, 2, this.res_arr_gov);
                 Thread.Sleep(400);
                 buff = (byte[]) clsGlobal.Modbus_comm.clsComm.Input;
-                num = (short) (num + 1);
+                tries = (short) (tries + 1);
             }
-            while ((clsGlobal.Modbus_comm.IsValidResp(buff, clsGlobal.curSID) > 0) && (num < 10));
+            while ((clsGlobal.Modbus_comm.IsValidResp(buff, clsGlobal.curSID) > 0) && (tries < 10));
             return clsGlobal.Modbus_comm.IsValidResp(buff, clsGlobal.curSID) == 0;
         }
 
