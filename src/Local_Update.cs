@@ -8,16 +8,16 @@ namespace Calveria
         private byte[] receive_byte;
         public delegate void NotifyDelegate();
         protected NotifyDelegate owner;
-        private short _sub_salve;
+        private short _sub_slave;
         byte _resource_count = 0;
         protected byte _master_slave = 0;
         protected UInt32 curaddr;
 
-        public clsResUpdate(NotifyDelegate d, byte master_slave, short sub_salve)
+        public clsResUpdate(NotifyDelegate d, byte master_slave, short sub_slave)
         {
             owner = d;
             _master_slave = master_slave;
-            _sub_salve = sub_salve;
+            _sub_slave = sub_slave;
 
         }
         public void AI_RES_READ()
@@ -94,7 +94,7 @@ namespace Calveria
         private void Get_Front_Panel_leds()
         {
             byte[] _receive_byte = new byte[7];
-            UInt32 addr = (UInt32)(_sub_salve << 28 & 0xF0000000) | clsGlobal.vtag("_Engine_Front_Panel_LEDs");
+            UInt32 addr = (UInt32)(_sub_slave << 28 & 0xF0000000) | clsGlobal.vtag("_Engine_Front_Panel_LEDs");
             clsGlobal.Modbus_comm.verReadWrite(clsGlobal.curSID, addr, 2, 1, new byte[0]);
             System.Threading.Thread.Sleep(300);
             if (clsGlobal.Modbus_comm.clsComm.InBufferCount > 0)

@@ -647,12 +647,12 @@ namespace Calveria
 
             if (clsGlobal.Modbus_comm.clsComm.InBufferCount > 0)
             {
-                byte[] xrt = (byte[])clsGlobal.Modbus_comm.clsComm.Input;
+                byte[] resp = (byte[])clsGlobal.Modbus_comm.clsComm.Input;
 
-                response_val = clsGlobal.Modbus_comm.IsValidResp(xrt, clsGlobal.curSID);
+                response_val = clsGlobal.Modbus_comm.IsValidResp(resp, clsGlobal.curSID);
                 if (response_val == 0)
                 {
-                    user_output = xrt[4];                              
+                    user_output = resp[4];                              
                 }
             }
 

@@ -198,8 +198,8 @@ namespace Calveria
             {
                 if (i != clsGlobal.vtag("AI_Chan_Crit_count"))
                 {
-                    ushort modba_addr = (ushort)(((i - A_ch) * 32) + 5 + 1);
-                    clsGlobal.AnalogNonCachedArray[i].ChannelID = buff_recv[modba_addr];
+                    ushort id_pos = (ushort)(((i - A_ch) * 32) + 5 + 1);
+                    clsGlobal.AnalogNonCachedArray[i].ChannelID = buff_recv[id_pos];
                     clsGlobal.AnalogNonCachedArray[i].DisplayText = GetString((byte)(i - A_ch), 20);
                     clsGlobal.AnalogNonCachedArray[i].Units = GetString((byte)(i - A_ch), 6);
                 }

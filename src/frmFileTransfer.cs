@@ -729,12 +729,12 @@ namespace Calveria
 		{
 			progPtoF.Value = 0;
 			count = 0;
-			clsDialoutRW.Read_one rw = new clsDialoutRW.Read_one(dialout_R);
-			clsDialoutRW.Read_All write = new clsDialoutRW.Read_All(dialout_R_Finish);
-			clsDialoutRW.Write_one mad = new clsDialoutRW.Write_one(dialout_W);
+			clsDialoutRW.Read_one read_one = new clsDialoutRW.Read_one(dialout_R);
+			clsDialoutRW.Read_All read_all = new clsDialoutRW.Read_All(dialout_R_Finish);
+			clsDialoutRW.Write_one write_one = new clsDialoutRW.Write_one(dialout_W);
 			clsDialoutRW.Write_All dialout_write_finish = new clsDialoutRW.Write_All(dialout_Write_All);
 			
-			dialout_CFG = new clsDialoutRW(rw, write, mad, dialout_write_finish);
+			dialout_CFG = new clsDialoutRW(read_one, read_all, write_one, dialout_write_finish);
 			dialout_CFG.Start_read();
 		}
 
@@ -1756,8 +1756,8 @@ namespace Calveria
             }
 
             if (clsGlobal.Modbus_comm.clsComm.InBufferCount>0) {
-                byte[] aos = (byte[])clsGlobal.Modbus_comm.clsComm.Input;
-                clsGlobal.gov.Soft_start_timer = clsTools.Bytes_to_Word16(aos[47], aos[48]);
+                byte[] buff = (byte[])clsGlobal.Modbus_comm.clsComm.Input;
+                clsGlobal.gov.Soft_start_timer = clsTools.Bytes_to_Word16(buff[47], buff[48]);
             }
         }
 
@@ -2209,12 +2209,12 @@ namespace Calveria
 
 		private void Write_dialout_number()
 		{
-			clsDialoutRW.Read_one nOTIFY = new clsDialoutRW.Read_one(dialout_R);
+			clsDialoutRW.Read_one read_one = new clsDialoutRW.Read_one(dialout_R);
 			clsDialoutRW.Read_All Read_end = new clsDialoutRW.Read_All(dialout_R_Finish);
 			clsDialoutRW.Write_one write_f = new clsDialoutRW.Write_one(dialout_W);
 			clsDialoutRW.Write_All write_notify = new clsDialoutRW.Write_All(dialout_Write_All);
 			
-			dialout_CFG = new clsDialoutRW(nOTIFY, Read_end, write_f, write_notify);
+			dialout_CFG = new clsDialoutRW(read_one, Read_end, write_f, write_notify);
 			dialout_CFG.Start_write();
 		}
 
@@ -2357,9 +2357,9 @@ namespace Calveria
                 System.Threading.Thread.Sleep(300);
                 if (clsGlobal.Modbus_comm.clsComm.InBufferCount > 0)
                 {
-                    byte[] tpbuf = (byte[])clsGlobal.Modbus_comm.clsComm.Input;
-                    if (clsGlobal.Modbus_comm.IsValidResp(tpbuf,clsGlobal.curSID)==0) {
-                        resp = clsGlobal.Tools.GetString(tpbuf, 64, 5);
+                    byte[] buff = (byte[])clsGlobal.Modbus_comm.clsComm.Input;
+                    if (clsGlobal.Modbus_comm.IsValidResp(buff,clsGlobal.curSID)==0) {
+                        resp = clsGlobal.Tools.GetString(buff, 64, 5);
                         ok = 1;
                     }
 				} 

@@ -885,14 +885,14 @@ namespace Calveria
 
 		private void Get_Display_text()
 		{
-			clsReadAICFG.NotifyDelegate reaeInterrupt;
-			clsReadAICFG.NotifyDelegate1 reaeAll;
+			clsReadAICFG.NotifyDelegate read_one_notify;
+			clsReadAICFG.NotifyDelegate1 read_all_notify;
 
-			reaeInterrupt = new clsReadAICFG.NotifyDelegate(read_one);
-			reaeAll = new clsReadAICFG.NotifyDelegate1(read_all);
-			clsReadAICFG cls_reade_FW_ID = new clsReadAICFG(reaeInterrupt, reaeAll, 1);
+			read_one_notify = new clsReadAICFG.NotifyDelegate(read_one);
+			read_all_notify = new clsReadAICFG.NotifyDelegate1(read_all);
+			clsReadAICFG AI_cfg_reader = new clsReadAICFG(read_one_notify, read_all_notify, 1);
 
-			cls_reade_FW_ID.Request_AI_CFG_NCA();
+			AI_cfg_reader.Request_AI_CFG_NCA();
 		}
 
 		private void read_one()

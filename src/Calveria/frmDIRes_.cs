@@ -374,9 +374,9 @@ namespace Calveria
                 }
                 else
                 {
-                    clsReadIn.NotifyDelegate rn1 = new clsReadIn.NotifyDelegate(read_all);
-                    clsReadIn.NotifyOne rn2 = new clsReadIn.NotifyOne(read_one);
-                    clsReadIn rd_in = new clsReadIn(rn1, rn2, (byte)LOOPBACK_DIAGNOSTIC_TYPE.DIGITAL_INPUT);
+                    clsReadIn.NotifyDelegate read_all_notify = new clsReadIn.NotifyDelegate(read_all);
+                    clsReadIn.NotifyOne read_one_notify = new clsReadIn.NotifyOne(read_one);
+                    clsReadIn rd_in = new clsReadIn(read_all_notify, read_one_notify, (byte)LOOPBACK_DIAGNOSTIC_TYPE.DIGITAL_INPUT);
                     rd_in.Process();
                 }
             }

@@ -1283,10 +1283,10 @@ namespace Calveria
 
 		private void Get_init_data()
 		{
-			clsPM_CFG_ALL.Write_prom wdelg1 = new clsPM_CFG_ALL.Write_prom(this.prom_all);
-			clsPM_CFG_ALL.Read_prom rdelg1 = new clsPM_CFG_ALL.Read_prom(this.prom_all);
-			clsPM_CFG_ALL.process_status sdelg = new clsPM_CFG_ALL.process_status(this.prom_1);
-			clsPM_CFG_ALL clscfg = new clsPM_CFG_ALL(wdelg1, rdelg1, sdelg);
+			clsPM_CFG_ALL.Write_prom write_prom = new clsPM_CFG_ALL.Write_prom(this.prom_all);
+			clsPM_CFG_ALL.Read_prom read_prom = new clsPM_CFG_ALL.Read_prom(this.prom_all);
+			clsPM_CFG_ALL.process_status status = new clsPM_CFG_ALL.process_status(this.prom_1);
+			clsPM_CFG_ALL clscfg = new clsPM_CFG_ALL(write_prom, read_prom, status);
 			clscfg.start_crit_req();
 			
 		}
@@ -2466,22 +2466,22 @@ namespace Calveria
 		private void pal_v_Paint(object sender, System.Windows.Forms.PaintEventArgs e)
 		{
 			Font fnt = new Font("Arial", 10);
-			SolidBrush mrush = new SolidBrush(Color.Blue);
-			e.Graphics.FillEllipse(mrush, 0, 0, this.pal_v.Height, this.pal_v.Height);
+			SolidBrush brush = new SolidBrush(Color.Blue);
+			e.Graphics.FillEllipse(brush, 0, 0, this.pal_v.Height, this.pal_v.Height);
 			Pen myPen = new Pen(Color.White, 2);
 			int end_point = 3+ this.pal_v.Height/2 + (int)((this.pal_v.Height/2 - 5)*Math.Sin(Math.PI /4));
 			e.Graphics.DrawLine(myPen, this.pal_v.Height/2, this.pal_v.Height/2, end_point, end_point);
-			mrush = new SolidBrush(Color.Black);
-			e.Graphics.DrawString(this.m_voltage.max_v.ToString(), fnt, mrush, end_point, end_point -3);
-			e.Graphics.DrawString("0", fnt, mrush, 0, end_point -3);
+			brush = new SolidBrush(Color.Black);
+			e.Graphics.DrawString(this.m_voltage.max_v.ToString(), fnt, brush, end_point, end_point -3);
+			e.Graphics.DrawString("0", fnt, brush, 0, end_point -3);
 
 			e.Graphics.DrawLine(myPen, this.pal_v.Height/2, this.pal_v.Height/2,12,end_point);
-			mrush = new SolidBrush(Color.Red);
-			e.Graphics.FillEllipse(mrush, this.pal_v.Height/2 - 5, this.pal_v.Height/2-5, 10, 10);
+			brush = new SolidBrush(Color.Red);
+			e.Graphics.FillEllipse(brush, this.pal_v.Height/2 - 5, this.pal_v.Height/2-5, 10, 10);
 
 			////// voltage   display
 			Set_V_meter_display(e);
-			mrush.Dispose();
+			brush.Dispose();
 			myPen.Dispose();
 		}
 
@@ -2590,63 +2590,63 @@ namespace Calveria
 		private void pal_a_Paint(object sender, System.Windows.Forms.PaintEventArgs e)
 		{
 			Font fnt = new Font("Arial", 10);
-			SolidBrush mrush = new SolidBrush(Color.Blue);
-			e.Graphics.FillEllipse(mrush, 0, 0, this.pal_a.Height, this.pal_a.Height);
+			SolidBrush brush = new SolidBrush(Color.Blue);
+			e.Graphics.FillEllipse(brush, 0, 0, this.pal_a.Height, this.pal_a.Height);
 			Pen myPen = new Pen(Color.White, 2);
 			int end_point = 3+ this.pal_a.Height/2 + (int)((this.pal_a.Height/2 - 5)*Math.Sin(Math.PI /4));
 			e.Graphics.DrawLine(myPen, this.pal_a.Height/2, this.pal_a.Height/2, end_point, end_point);
-			mrush = new SolidBrush(Color.Black);
-			e.Graphics.DrawString(this.m_amps.max_v.ToString(), fnt, mrush, end_point, end_point -3);
-			e.Graphics.DrawString("0", fnt, mrush, 0, end_point -3);
+			brush = new SolidBrush(Color.Black);
+			e.Graphics.DrawString(this.m_amps.max_v.ToString(), fnt, brush, end_point, end_point -3);
+			e.Graphics.DrawString("0", fnt, brush, 0, end_point -3);
 
 			e.Graphics.DrawLine(myPen, this.pal_a.Height/2, this.pal_a.Height/2,12,end_point);
-			mrush = new SolidBrush(Color.Red);
-			e.Graphics.FillEllipse(mrush, this.pal_a.Height/2 - 5, this.pal_a.Height/2-5, 10, 10);
+			brush = new SolidBrush(Color.Red);
+			e.Graphics.FillEllipse(brush, this.pal_a.Height/2 - 5, this.pal_a.Height/2-5, 10, 10);
 
 			Set_A_meter_display(e);
-			mrush.Dispose();
+			brush.Dispose();
 			myPen.Dispose();
 		}
 
 		private void pal_kw_Paint(object sender, System.Windows.Forms.PaintEventArgs e)
 		{
 			Font fnt = new Font("Arial", 10);
-			SolidBrush mrush = new SolidBrush(Color.Blue);
-			e.Graphics.FillEllipse(mrush, 0, 0, this.pal_kw.Height, this.pal_kw.Height);
+			SolidBrush brush = new SolidBrush(Color.Blue);
+			e.Graphics.FillEllipse(brush, 0, 0, this.pal_kw.Height, this.pal_kw.Height);
 			Pen myPen = new Pen(Color.White, 2);
 			int end_point = 3+ this.pal_kw.Height/2 + (int)((this.pal_kw.Height/2 - 5)*Math.Sin(Math.PI /4));
 			e.Graphics.DrawLine(myPen, this.pal_kw.Height/2, this.pal_kw.Height/2, end_point, end_point);
-			mrush = new SolidBrush(Color.Black);
-			e.Graphics.DrawString(this.m_kw.max_v.ToString(), fnt, mrush, end_point, end_point -3);
-			e.Graphics.DrawString("0", fnt, mrush, 0, end_point -3);
+			brush = new SolidBrush(Color.Black);
+			e.Graphics.DrawString(this.m_kw.max_v.ToString(), fnt, brush, end_point, end_point -3);
+			e.Graphics.DrawString("0", fnt, brush, 0, end_point -3);
 
 			e.Graphics.DrawLine(myPen, this.pal_kw.Height/2, this.pal_kw.Height/2,12,end_point);
-			mrush = new SolidBrush(Color.Red);
-			e.Graphics.FillEllipse(mrush, this.pal_kw.Height/2 - 5, this.pal_kw.Height/2-5, 10, 10);
+			brush = new SolidBrush(Color.Red);
+			e.Graphics.FillEllipse(brush, this.pal_kw.Height/2 - 5, this.pal_kw.Height/2-5, 10, 10);
 
 			Set_KW_meter_display(e);
-			mrush.Dispose();
+			brush.Dispose();
 			myPen.Dispose();
 		}
 
 		private void pal_pf_Paint(object sender, System.Windows.Forms.PaintEventArgs e)
 		{
 			Font fnt = new Font("Arial", 10);
-			SolidBrush mrush = new SolidBrush(Color.Blue);
-			e.Graphics.FillEllipse(mrush, 0, 0, this.pal_pf.Height, this.pal_pf.Height);
+			SolidBrush brush = new SolidBrush(Color.Blue);
+			e.Graphics.FillEllipse(brush, 0, 0, this.pal_pf.Height, this.pal_pf.Height);
 			Pen myPen = new Pen(Color.White, 2);
 
             e.Graphics.DrawLine(myPen, 0, this.pal_pf.Height / 2, this.pal_pf.Height / 2, this.pal_pf.Height / 2);
-			mrush = new SolidBrush(Color.Black);
-			e.Graphics.DrawString("0", fnt, mrush, this.pal_pf.Height, this.pal_pf.Height/2 -10);
-			e.Graphics.DrawString("-1", fnt, mrush, this.pal_pf.Height/2-3, this.pal_pf.Height - 15);
-			e.Graphics.DrawString("1", fnt, mrush, this.pal_pf.Height/2-3, 0);
+			brush = new SolidBrush(Color.Black);
+			e.Graphics.DrawString("0", fnt, brush, this.pal_pf.Height, this.pal_pf.Height/2 -10);
+			e.Graphics.DrawString("-1", fnt, brush, this.pal_pf.Height/2-3, this.pal_pf.Height - 15);
+			e.Graphics.DrawString("1", fnt, brush, this.pal_pf.Height/2-3, 0);
 
-			mrush = new SolidBrush(Color.Red);
-			e.Graphics.FillEllipse(mrush, this.pal_pf.Height/2 - 5, this.pal_pf.Height/2-5, 10, 10);
+			brush = new SolidBrush(Color.Red);
+			e.Graphics.FillEllipse(brush, this.pal_pf.Height/2 - 5, this.pal_pf.Height/2-5, 10, 10);
 
 			Set_PF_meter_display(e);
-			mrush.Dispose();
+			brush.Dispose();
 			myPen.Dispose();
 		}
 
@@ -2700,11 +2700,11 @@ namespace Calveria
 		private void panel2_Paint(object sender, System.Windows.Forms.PaintEventArgs e)
 		{
 			Font fnt = new Font("Arial", 10);
-			SolidBrush mrush = new SolidBrush(Color.Blue);
-			mrush = new SolidBrush(Color.Black);
-            e.Graphics.DrawString("0", fnt, mrush, -2, this.pal_pf.Height / 2 + 10);
+			SolidBrush brush = new SolidBrush(Color.Blue);
+			brush = new SolidBrush(Color.Black);
+            e.Graphics.DrawString("0", fnt, brush, -2, this.pal_pf.Height / 2 + 10);
 
-			mrush.Dispose();
+			brush.Dispose();
 		}
 
 		private void run_timer_Tick(object sender, System.EventArgs e)

@@ -390,12 +390,12 @@ namespace Calveria
         private void Get_Raw_output_HUIO()
         {
             int i, j;
-            uint huio_Addressster;
+            uint huio_address;
             byte[] res;
             int res_addr = 7; //Response value starts
 
-            huio_Addressster = clsModbus.curraddr("_HUIO");
-            clsGlobal.Modbus_comm.verReadWrite(clsGlobal.curSID, huio_Addressster, 8, 1, new byte[0]);
+            huio_address = clsModbus.curraddr("_HUIO");
+            clsGlobal.Modbus_comm.verReadWrite(clsGlobal.curSID, huio_address, 8, 1, new byte[0]);
 
             System.Threading.Thread.Sleep(300);
             res = clsGlobal.Modbus_comm.clsComm.Input;
