@@ -55,12 +55,12 @@ namespace Calveria
         protected Write_prom d_write;
         protected process_status d_status;
 
-        public static ushort[] load_shed_set = new ushort[4]; //4 load sheds
-        public static ushort[] ats_load = new ushort[4]; //4 ats outputs
+        public static ushort[] load_shed_set = new ushort[MAX_NUM_LOAD_SHEDS]; //4 load sheds
+        public static ushort[] ats_load = new ushort[MAX_NUM_ATS_OUTPUTS]; //4 ats outputs
 
-        public static Gen_CFG[] gen_cfg = new Gen_CFG[10];   //10 gens
-        public static Command_CFG[] command_cfg = new Command_CFG[20]; // 20 commands
-        public static Holiday_CFG[] holiday_cfg = new Holiday_CFG[40]; // 40 holidays
+        public static Gen_CFG[] gen_cfg = new Gen_CFG[MAX_NUM_GENS];   //10 gens
+        public static Command_CFG[] command_cfg = new Command_CFG[MAX_PM_CMDS]; // 20 commands
+        public static Holiday_CFG[] holiday_cfg = new Holiday_CFG[MAX_HOLIDAYS]; // 40 holidays
         public static Gen_Sys_CFG gen_sys_cfg = new Gen_Sys_CFG();
 
         clsModbus comm1 = new clsModbus();
@@ -297,7 +297,7 @@ namespace Calveria
         {
             UInt16 i, temp;
 
-            for (i = 0; i < 10; i++)
+            for (i = 0; i < MAX_NUM_GENS; i++)
             {
                 clsTools.Word16_to_Bytes(gen_cfg[i].gen_kwmax, ref Crit_All[i * 0x2], ref Crit_All[i * 0x2 + 1]);
                 clsTools.Word16_to_Bytes(gen_cfg[i].gen_kwmin, ref Crit_All[i * 0x2 + 20], ref Crit_All[i * 0x2 + 21]);
@@ -308,13 +308,13 @@ namespace Calveria
 
             clsTools.Word16_to_Bytes(gen_sys_cfg.out_of_service, ref Crit_All[temp], ref Crit_All[temp + 1]); temp += 2;
 
-            for (i = 0; i < 4; i++)
+            for (i = 0; i < MAX_NUM_LOAD_SHEDS; i++)
             {
                 clsTools.Word16_to_Bytes(load_shed_set[i], ref Crit_All[temp], ref Crit_All[temp + 1]);
                 temp += 2;
             }
 
-            for (i = 0; i < 4; i++)
+            for (i = 0; i < MAX_NUM_ATS_OUTPUTS; i++)
             {
                 clsTools.Word16_to_Bytes(ats_load[i], ref Crit_All[temp], ref Crit_All[temp + 1]);
                 temp += 2;
@@ -329,7 +329,7 @@ namespace Calveria
             Crit_All[temp] = gen_sys_cfg.gen_number; temp++;
             Crit_All[temp] = gen_sys_cfg.tdn_time; temp++;   
 
-            for (i = 0; i < 10; i++)
+            for (i = 0; i < MAX_NUM_GENS; i++)
             {
                 Crit_All[i + temp] = gen_cfg[i].gen_priority;
                 Crit_All[i + temp + 10] = gen_cfg[i].gen_slaveID;
@@ -526,9 +526,9 @@ namespace Calveria
 
             temp1 = 160;
 
-            for (i = 0; i < 20; i++)
+            for (i = 0; i < MAX_PM_CMDS; i++)
             {
-                temp2 = (UInt16)(temp1 + i * 16);
+                temp2 = (UInt16)(temp1 + i * COMMAND_LEN);
                 clsTools.Word16_to_Bytes(command_cfg[i].kw, ref Prom_All[temp2], ref Prom_All[temp2 + 1]); temp2 += 2;
                 clsTools.Word16_to_Bytes(command_cfg[i].pf, ref Prom_All[temp2], ref Prom_All[temp2 + 1]); temp2 += 2;
                 Prom_All[temp2] = command_cfg[i].start_month; temp2++;
@@ -546,7 +546,7 @@ namespace Calveria
 
             temp2 = (UInt16)(temp1 + 320);
 
-            for (i = 0; i < 40; i++)
+            for (i = 0; i < MAX_HOLIDAYS; i++)
             {
                 Prom_All[temp2] = holiday_cfg[i].holiday_month; temp2++;
                 Prom_All[temp2] = holiday_cfg[i].holiday_day; temp2++;
@@ -572,9 +572,9 @@ namespace Calveria
 
             temp1 = 160;
 
-            for (i = 0; i < 20; i++)
+            for (i = 0; i < MAX_PM_CMDS; i++)
             {
-                temp2 = (UInt16)(temp1 + i * 16);
+                temp2 = (UInt16)(temp1 + i * COMMAND_LEN);
                 command_cfg[i].kw = (short)clsTools.Bytes_to_Word16(Prom_All[temp2], Prom_All[temp2 + 1]); temp2 += 2;
                 command_cfg[i].pf = (short)clsTools.Bytes_to_Word16(Prom_All[temp2], Prom_All[temp2 + 1]); temp2 += 2;
                 command_cfg[i].start_month = Prom_All[temp2]; temp2++;
@@ -591,14 +591,14 @@ namespace Calveria
 
             temp2 = (UInt16)(temp1 + 320);
 
-            for (i = 0; i < 40; i++)
+            for (i = 0; i < MAX_HOLIDAYS; i++)
             {
                 holiday_cfg[i].holiday_month = Prom_All[temp2]; temp2++;
                 holiday_cfg[i].holiday_day = Prom_All[temp2]; temp2++;
             }
 
-            command_number = Prom_All[temp2]; if (command_number < 0 || command_number > 20) command_number = 0; temp2++;
-            holiday_number = Prom_All[temp2]; if (holiday_number < 0 || holiday_number > 40) holiday_number = 0; temp2++;
+            command_number = Prom_All[temp2]; if (command_number < 0 || command_number > MAX_PM_CMDS) command_number = 0; temp2++;
+            holiday_number = Prom_All[temp2]; if (holiday_number < 0 || holiday_number > MAX_HOLIDAYS) holiday_number = 0; temp2++;
             system_voltage = clsTools.Bytes_to_Word32(Prom_All[temp2], Prom_All[temp2 + 1], Prom_All[temp2 + 2], Prom_All[temp2 + 3]); temp2 += 4;
             voltage_pickup = Prom_All[temp2]; temp2++;
             voltage_dropout = Prom_All[temp2]; temp2++;
@@ -636,7 +636,7 @@ namespace Calveria
         {
             UInt16 i, temp;
 
-            for (i = 0; i < 10; i++)
+            for (i = 0; i < MAX_NUM_GENS; i++)
             {
                 gen_cfg[i].gen_kwmax = (short)(clsTools.Bytes_to_Word16(Crit_All[i * 0x2], Crit_All[2 * i + 1]));
                 gen_cfg[i].gen_kwmin = (short)(clsTools.Bytes_to_Word16(Crit_All[2 * i + 20], Crit_All[2 * i + 21]));
@@ -646,13 +646,13 @@ namespace Calveria
             temp = 60;
             gen_sys_cfg.out_of_service = clsTools.Bytes_to_Word16(Crit_All[temp], Crit_All[temp + 1]); temp += 2;
 
-            for (i = 0; i < 4; i++)
+            for (i = 0; i < MAX_NUM_LOAD_SHEDS; i++)
             {
                 load_shed_set[i] = clsTools.Bytes_to_Word16(Crit_All[temp], Crit_All[temp + 1]);
                 temp += 2;
             }
 
-            for (i = 0; i < 4; i++)
+            for (i = 0; i < MAX_NUM_ATS_OUTPUTS; i++)
             {
                 ats_load[i] = clsTools.Bytes_to_Word16(Crit_All[temp], Crit_All[temp + 1]);
                 temp += 2;
@@ -664,7 +664,7 @@ namespace Calveria
             gen_sys_cfg.inphase_xfer_select = Crit_All[temp]; temp++;
             gen_sys_cfg.gen_number = Crit_All[temp]; temp++;
             gen_sys_cfg.tdn_time = Crit_All[temp]; temp++;   
-            for (i = 0; i < 10; i++)
+            for (i = 0; i < MAX_NUM_GENS; i++)
             {
                 gen_cfg[i].gen_priority = Crit_All[i + temp];
                 gen_cfg[i].gen_slaveID = Crit_All[i + temp + 10];

@@ -45,7 +45,7 @@ namespace Calveria
 
             int item_count;
 
-            if (lstGen_CFG.Items.Count < 10)
+            if (lstGen_CFG.Items.Count < clsPM_CFG_ALL.MAX_NUM_GENS)
             {
                 item_count = lstGen_CFG.Items.Count;
 
@@ -155,7 +155,7 @@ namespace Calveria
         {
             byte value = clsPM_CFG_ALL.gen_sys_cfg.gen_number;
 
-            if (value <= 10)
+            if (value <= clsPM_CFG_ALL.MAX_NUM_GENS)
             {
                 for (byte i = 0; i < value; i++)
                 {
@@ -189,7 +189,7 @@ namespace Calveria
 
             byte gen_num = clsPM_CFG_ALL.gen_sys_cfg.gen_number;
 
-            if (gen_num <= 10)
+            if (gen_num <= clsPM_CFG_ALL.MAX_NUM_GENS)
             {
                 for (int j = 1; j < 16; j++)
                 {
@@ -375,7 +375,7 @@ namespace Calveria
 
         private void Load_command()
         {
-            if (clsPM_CFG_ALL.command_number <= 20)
+            if (clsPM_CFG_ALL.command_number <= clsPM_CFG_ALL.MAX_PM_CMDS)
             {
                 for (byte i = 0; i < clsPM_CFG_ALL.command_number; i++)
                 {
@@ -399,7 +399,7 @@ namespace Calveria
 
         private void Load_holiday()
         {
-            if (clsPM_CFG_ALL.holiday_number <= 40)
+            if (clsPM_CFG_ALL.holiday_number <= clsPM_CFG_ALL.MAX_HOLIDAYS)
             {
                 for (byte i = 0; i < clsPM_CFG_ALL.holiday_number; i++)
                 {
@@ -525,7 +525,7 @@ namespace Calveria
 
         private void command_to_ram()
         {
-            for (int i = 0; i < lstCommand.Items.Count && i < 20; i++)
+            for (int i = 0; i < lstCommand.Items.Count && i < clsPM_CFG_ALL.MAX_PM_CMDS; i++)
             {
                 clsPM_CFG_ALL.command_cfg[i].kw = short.Parse(lstCommand.Items[i].SubItems[1].Text);
                 clsPM_CFG_ALL.command_cfg[i].pf = short.Parse(lstCommand.Items[i].SubItems[2].Text);
@@ -541,8 +541,8 @@ namespace Calveria
                 clsPM_CFG_ALL.command_cfg[i].exclude = byte.Parse(lstCommand.Items[i].SubItems[12].Text);
             }
 
-            clsPM_CFG_ALL.command_number = (byte)Math.Min(lstCommand.Items.Count, 20);
-            for (int i = lstCommand.Items.Count; i < 20; i++)
+            clsPM_CFG_ALL.command_number = (byte)Math.Min(lstCommand.Items.Count, clsPM_CFG_ALL.MAX_PM_CMDS);
+            for (int i = lstCommand.Items.Count; i < clsPM_CFG_ALL.MAX_PM_CMDS; i++)
             {
                 clsPM_CFG_ALL.command_cfg[i].kw = 0;
                 clsPM_CFG_ALL.command_cfg[i].pf = 0;
@@ -561,12 +561,12 @@ namespace Calveria
 
         private void holiday_to_ram()
         {
-            for (int i = 0; i < lstHoliday.Items.Count && i < 40; i++)
+            for (int i = 0; i < lstHoliday.Items.Count && i < clsPM_CFG_ALL.MAX_HOLIDAYS; i++)
             {
                 clsPM_CFG_ALL.holiday_cfg[i].holiday_month = byte.Parse(lstHoliday.Items[i].SubItems[1].Text);
                 clsPM_CFG_ALL.holiday_cfg[i].holiday_day = byte.Parse(lstHoliday.Items[i].SubItems[2].Text);
             }
-            clsPM_CFG_ALL.holiday_number = (byte)Math.Min(lstHoliday.Items.Count, 40);
+            clsPM_CFG_ALL.holiday_number = (byte)Math.Min(lstHoliday.Items.Count, clsPM_CFG_ALL.MAX_HOLIDAYS);
         }
 
         private ushort Get_out_service_bitmap()
