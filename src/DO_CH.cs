@@ -85,7 +85,7 @@ namespace Calveria
             MainForm.time_out_count++;
             err_count++;
             clsGlobal.Modbus_comm.clsComm.InBufferCount = 0;
-            if (err_count < 10)
+            if (err_count < clsGlobal.MAX_ERR_COUNT)
             {
                 uint start = (uint)(cur_ch_start + DO_CH_No * 64);
                 clsGlobal.Modbus_comm.verReadWrite(clsGlobal.curSID, start, 64, 1, new byte[0]);
@@ -126,7 +126,7 @@ namespace Calveria
             { 
                 start = (uint)(cur_ch_start + DO_CH_No * 64);
                 err_count++;
-                if (err_count < 10)
+                if (err_count < clsGlobal.MAX_ERR_COUNT)
                     clsGlobal.Modbus_comm.verReadWrite(clsGlobal.curSID, start, 64, 1, new byte[0]);
                 time_out.Start();
             }

@@ -136,7 +136,7 @@ namespace Calveria
             {
                 UInt32 addr = (UInt32)(this.cur_prom_start + DI_NCA_No * 64);
                 err_count++;
-                if (err_count < 10)
+                if (err_count < clsGlobal.MAX_ERR_COUNT)
                     clsGlobal.Modbus_comm.verReadWrite(clsGlobal.curSID, addr, 64, 1, new byte[0]);
                 time_out.Start();
             }
@@ -148,7 +148,7 @@ namespace Calveria
             MainForm.time_out_count++;
             err_count++;
             clsGlobal.Modbus_comm.clsComm.InBufferCount = 0;
-            if (err_count < 10)
+            if (err_count < clsGlobal.MAX_ERR_COUNT)
             {
                 UInt32 tmpaddr;
                 if (pac_CA == 1)
@@ -184,7 +184,7 @@ namespace Calveria
             {
                 UInt32 retryaddr = (UInt32)(this.cur_crit_start + DI_CA_No * 64);
                 err_count++;
-                if (err_count < 10)
+                if (err_count < clsGlobal.MAX_ERR_COUNT)
                     clsGlobal.Modbus_comm.verReadWrite(clsGlobal.curSID, retryaddr, 64, 1, new byte[0]);
                 time_out.Start();
                 return;

@@ -343,7 +343,7 @@ namespace Calveria
 			else
 			{
 				this.err_count += 1;
-				if (this.err_count >= 10)
+				if (this.err_count >= clsGlobal.MAX_ERR_COUNT)
 				{
 					this.time_out.Start();
 					return;
@@ -378,7 +378,7 @@ namespace Calveria
                 clsGlobal.Modbus_comm.clsComm.OnComm -= new EventHandler(this.clsComm_OnComm_2);
 				this.res_count[1] -= 1;
 			}
-			if (this.err_count < 10)
+			if (this.err_count < clsGlobal.MAX_ERR_COUNT)
 			{
 				this.read_one_ok();
 				if (this.pac_CA != 1)

@@ -107,7 +107,7 @@ namespace Calveria
             MainForm.time_out_count++;
             err_count++;
             clsGlobal.Modbus_comm.clsComm.InBufferCount = 0;//Çå³ý½ÓÊÕËüÊ±ÊÕµ½µÄÐÅÏ¢¡£
-            if (err_count < 10)
+            if (err_count < clsGlobal.MAX_ERR_COUNT)
             {
                 UInt32 Addr;
                 if (pac_CA != 1)
@@ -170,7 +170,7 @@ namespace Calveria
             {
                 UInt32 eDT_Addr = (UInt32)(cur_prom_start + DO_NCA_No * 64);
                 err_count++;
-                if (err_count < 10)
+                if (err_count < clsGlobal.MAX_ERR_COUNT)
                     clsGlobal.Modbus_comm.verReadWrite(clsGlobal.curSID, eDT_Addr, 64, 1, new byte[0]);
                 time_out.Start();
             }
@@ -213,7 +213,7 @@ namespace Calveria
             {
                 UInt32 eDT_Addr = (UInt32)(cur_crit_start + DO_CA_No * 64);
                 err_count++;
-                if (err_count < 10)
+                if (err_count < clsGlobal.MAX_ERR_COUNT)
                     clsGlobal.Modbus_comm.verReadWrite(clsGlobal.curSID, eDT_Addr, 64, 1, new byte[0]);
                 time_out.Start();
 

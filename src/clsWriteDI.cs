@@ -36,7 +36,7 @@ namespace Calveria
             time_out.Stop();          
             err_count++;
             clsGlobal.Modbus_comm.clsComm.InBufferCount = 0;
-            if (err_count < 10)
+            if (err_count < clsGlobal.MAX_ERR_COUNT)
             {
                 if (pac_CA != 1 && isH && DI_NCA_No == max_DI_NCA_pac)
                     Write_DI_CFG_NCA_Last();
