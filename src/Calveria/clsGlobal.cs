@@ -309,7 +309,7 @@ namespace Calveria
         #endregion
 
         #region ##### Dial Port settings #####
-        public static byte[] port_byte_arr          = new byte[18];
+        public static byte[] port_byte_arr          = new byte[PORT_CFG_LEN];
 
         // Helper file
         public static string HelpFile;

@@ -27,8 +27,8 @@ namespace Calveria
 
         public void Read_port_cfg()
         {
-            UInt32 temp = clsModbus.curraddr("Port_Cfg");
-            clsGlobal.Modbus_comm.verReadWrite(clsGlobal.curSID, temp, 18, 1, new byte[0]);
+            UInt32 addr = clsModbus.curraddr("Port_Cfg");
+            clsGlobal.Modbus_comm.verReadWrite(clsGlobal.curSID, addr, clsGlobal.PORT_CFG_LEN, 1, new byte[0]);
             clsGlobal.Modbus_comm.clsComm.OnComm += new EventHandler(this.on_read_done);
         }
 
@@ -44,7 +44,7 @@ namespace Calveria
 
                 if (clsGlobal.Modbus_comm.IsValidResp(input, clsGlobal.curSID) == 0)
                 {
-                    Array.Copy(input, 5, clsGlobal.port_byte_arr, 0, 18);
+                    Array.Copy(input, 5, clsGlobal.port_byte_arr, 0, clsGlobal.PORT_CFG_LEN);
                     read_ok();
                 }
                 else
@@ -60,7 +60,7 @@ namespace Calveria
                 
                 if(clsGlobal.Modbus_comm.IsValidResp(input, clsGlobal.curSID) == 0)
                 {
-                    Array.Copy(input, 5, clsGlobal.port_byte_arr, 0, 18);
+                    Array.Copy(input, 5, clsGlobal.port_byte_arr, 0, clsGlobal.PORT_CFG_LEN);
                     read_ok();
                 }
                 else
@@ -73,20 +73,20 @@ namespace Calveria
         public void Write_port_cfg()
         {
 
-            UInt32 temp = clsModbus.curraddr("Port_Cfg");
+            UInt32 addr = clsModbus.curraddr("Port_Cfg");
 
-            byte temp1 = 0;
+            byte checksum = 0;
             for (int i = 0; i < 16; i++)
             {
-                temp1 += clsGlobal.port_byte_arr[i];
+                checksum += clsGlobal.port_byte_arr[i];
             }
 
             clsGlobal.port_byte_arr[16] = 7;
-            temp1 += 7;
-            clsGlobal.port_byte_arr[17] = temp1;
+            checksum += 7;
+            clsGlobal.port_byte_arr[17] = checksum;
 
             
-            clsGlobal.Modbus_comm.verReadWrite(clsGlobal.curSID, temp, 18, 2, clsGlobal.port_byte_arr);
+            clsGlobal.Modbus_comm.verReadWrite(clsGlobal.curSID, addr, clsGlobal.PORT_CFG_LEN, 2, clsGlobal.port_byte_arr);
 
             clsGlobal.Modbus_comm.clsComm.OnComm += new EventHandler(this.on_write_done);
         }
