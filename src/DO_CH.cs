@@ -71,7 +71,7 @@ namespace Calveria
         uint cur_ch_start;
         public void Request_DO_CH()
 		{
-            clsGlobal.Modbus_comm.clsComm.OnComm += new System.EventHandler(this.clsComm_OnComm_1);
+            clsGlobal.Modbus_comm.clsComm.OnComm += new System.EventHandler(this.clsComm_OnComm_read);
             res_1++;
             clsGlobal.Modbus_comm.verReadWrite(clsGlobal.curSID, cur_ch_start, 64, 1, new byte[0]); 
 
@@ -95,7 +95,7 @@ namespace Calveria
                 timeout_notify();
         }
         // reads the channel names, two per response
-        private void clsComm_OnComm_1(object sender, System.EventArgs e)
+        private void clsComm_OnComm_read(object sender, System.EventArgs e)
         {
             time_out.Stop();
             Thread.Sleep(clsGlobal.delay_test);
@@ -116,7 +116,7 @@ namespace Calveria
                 }
                 else
                 {
-                    clsGlobal.Modbus_comm.clsComm.OnComm -= new System.EventHandler(this.clsComm_OnComm_1);
+                    clsGlobal.Modbus_comm.clsComm.OnComm -= new System.EventHandler(this.clsComm_OnComm_read);
 
                     res_1--;
                     DO_F();
@@ -233,7 +233,7 @@ namespace Calveria
         private void release_res()
         {
             for (int i = 0; i < res_1; i++)
-                clsGlobal.Modbus_comm.clsComm.OnComm -= new System.EventHandler(this.clsComm_OnComm_1);
+                clsGlobal.Modbus_comm.clsComm.OnComm -= new System.EventHandler(this.clsComm_OnComm_read);
         }
 
         public void Dispose()

@@ -27,7 +27,7 @@ namespace Calveria
             Get_running_hours();
             curaddr = clsModbus.curraddr("AI_Result_start");
             clsGlobal.Modbus_comm.verReadWrite(clsGlobal.curSID, curaddr, (byte)clsGlobal.AnalogByteLen, 1, new byte[0]);
-            clsGlobal.Modbus_comm.clsComm.OnComm += new EventHandler(clsComm_OnComm_1);
+            clsGlobal.Modbus_comm.clsComm.OnComm += new EventHandler(clsComm_OnComm_AI_res);
             _resource_count++;
         }
         private void Get_running_hours()
@@ -136,9 +136,9 @@ namespace Calveria
             clsGlobal.front_panel_leds_array.auto_sw = (byte)(panel_leds & 0x04);
             clsGlobal.front_panel_leds_array.manual_sw = (byte)(panel_leds & 0x02);
         }
-        void clsComm_OnComm_1(object sender, EventArgs e)
+        void clsComm_OnComm_AI_res(object sender, EventArgs e)
         {
-            clsGlobal.Modbus_comm.clsComm.OnComm -= new EventHandler(clsComm_OnComm_1);
+            clsGlobal.Modbus_comm.clsComm.OnComm -= new EventHandler(clsComm_OnComm_AI_res);
             _resource_count--;
             System.Threading.Thread.Sleep(100);
             byte start_pos;
@@ -169,7 +169,7 @@ namespace Calveria
             {
                 try
                 {
-                    clsGlobal.Modbus_comm.clsComm.OnComm -= new System.EventHandler(clsComm_OnComm_1);
+                    clsGlobal.Modbus_comm.clsComm.OnComm -= new System.EventHandler(clsComm_OnComm_AI_res);
                 }
                 catch (Exception)
                 {

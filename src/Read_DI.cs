@@ -80,7 +80,7 @@ namespace Calveria
 
         private void Request_DI_CFG_NCA()
         {
-            clsGlobal.Modbus_comm.clsComm.OnComm += new EventHandler(clsComm_OnComm_1);
+            clsGlobal.Modbus_comm.clsComm.OnComm += new EventHandler(clsComm_OnComm_read_NCA);
             res_1++;
 
             clsGlobal.Modbus_comm.verReadWrite(clsGlobal.curSID, this.cur_prom_start, 64, 1, new byte[0]);
@@ -89,7 +89,7 @@ namespace Calveria
             time_out.Start();
         }
 
-        private void clsComm_OnComm_1(object sender, EventArgs e)
+        private void clsComm_OnComm_read_NCA(object sender, EventArgs e)
         {
             time_out.Stop();
             System.Threading.Thread.Sleep(clsGlobal.delay_test);
@@ -118,7 +118,7 @@ namespace Calveria
                 }
                 else
                 {
-                    clsGlobal.Modbus_comm.clsComm.OnComm -= new System.EventHandler(clsComm_OnComm_1);
+                    clsGlobal.Modbus_comm.clsComm.OnComm -= new System.EventHandler(clsComm_OnComm_read_NCA);
                     res_1--;
                     if (_type != 0)
                     {
@@ -167,14 +167,14 @@ namespace Calveria
 
         private void Request_DI_CFG_CA()
         {
-            clsGlobal.Modbus_comm.clsComm.OnComm += new EventHandler(clsComm_OnComm_2);
+            clsGlobal.Modbus_comm.clsComm.OnComm += new EventHandler(clsComm_OnComm_read_CA);
             res_2++;
             clsGlobal.Modbus_comm.verReadWrite(clsGlobal.curSID, this.cur_crit_start, 64, 1, new byte[0]);
 
             time_out.Start();
         }
 
-        private void clsComm_OnComm_2(object sender, EventArgs e)
+        private void clsComm_OnComm_read_CA(object sender, EventArgs e)
         {
             time_out.Stop();
             System.Threading.Thread.Sleep(clsGlobal.delay_test);
@@ -220,7 +220,7 @@ namespace Calveria
             }
             else
             {
-                clsGlobal.Modbus_comm.clsComm.OnComm -= new System.EventHandler(clsComm_OnComm_2);
+                clsGlobal.Modbus_comm.clsComm.OnComm -= new System.EventHandler(clsComm_OnComm_read_CA);
                 res_2--;
                 owner();
             }
@@ -414,14 +414,14 @@ namespace Calveria
             {
                 for (int i = 0; i < res_1; i++)
                 {
-                    clsGlobal.Modbus_comm.clsComm.OnComm -= new System.EventHandler(clsComm_OnComm_1);
+                    clsGlobal.Modbus_comm.clsComm.OnComm -= new System.EventHandler(clsComm_OnComm_read_NCA);
                 }
             }
             if (res_2 > 0)
             {
                 for (int i = 0; i < res_2; i++)
                 {
-                    clsGlobal.Modbus_comm.clsComm.OnComm -= new EventHandler(clsComm_OnComm_2);
+                    clsGlobal.Modbus_comm.clsComm.OnComm -= new EventHandler(clsComm_OnComm_read_CA);
                 }
             }
         }

@@ -173,7 +173,7 @@ namespace Calveria
 				}
 			}
 			uint address = this.cur_prom_start + (uint)ChNo * 32u;
-            clsGlobal.Modbus_comm.clsComm.OnComm += new EventHandler(this.clsComm_OnComm_3);
+            clsGlobal.Modbus_comm.clsComm.OnComm += new EventHandler(this.clsComm_OnComm_NCA);
 			clsGlobal.Modbus_comm.verReadWrite(clsGlobal.curSID, address, byteCount, 2, buffer);
 			this.res_count[2] += 1;
 		}
@@ -228,22 +228,22 @@ namespace Calveria
 				pos += 1;
 			}
 			clsGlobal.Modbus_comm.verReadWrite(clsGlobal.curSID, address, byteCount, 2, buffer);
-            clsGlobal.Modbus_comm.clsComm.OnComm += new EventHandler(this.clsComm_OnComm_4);
+            clsGlobal.Modbus_comm.clsComm.OnComm += new EventHandler(this.clsComm_OnComm_CA);
 			this.res_count[3] += 1;
 		}
 
-		private void clsComm_OnComm_3(object sender, EventArgs e)
+		private void clsComm_OnComm_NCA(object sender, EventArgs e)
 		{
 			System.Threading.Thread.Sleep(clsGlobal.delay_test);
 			byte[] response = (byte[])clsGlobal.Modbus_comm.clsComm.Input;
 			this.write_one();
-            clsGlobal.Modbus_comm.clsComm.OnComm -= new EventHandler(this.clsComm_OnComm_3);
+            clsGlobal.Modbus_comm.clsComm.OnComm -= new EventHandler(this.clsComm_OnComm_NCA);
 			this.res_count[2] -= 1;
 		}
 
 		public void ReadBack(byte ChNo)
 		{
-            clsGlobal.Modbus_comm.clsComm.OnComm += new EventHandler(this.clsComm_OnComm_5);
+            clsGlobal.Modbus_comm.clsComm.OnComm += new EventHandler(this.clsComm_OnComm_readBack_NCA);
 			this.res_count[4] += 1;
 			uint address = this.cur_prom_start + (uint)(ChNo - ChNo % 2) * 32u;
 			if (ChNo % 2 == 0)
@@ -254,42 +254,42 @@ namespace Calveria
 			clsGlobal.Modbus_comm.verReadWrite(clsGlobal.curSID, address, 64, 1, new byte[0]);
 		}
 
-		public void ReadBack_2(byte ChNo)
+		public void ReadBack_CA(byte ChNo)
 		{
 			uint address = this.cur_crit_start + (uint)ChNo * 8u;
 			clsGlobal.Modbus_comm.mbparms_from_vaddr(address);
 			int skip = (int)clsGlobal.Modbus_comm.command.skip;
-            clsGlobal.Modbus_comm.clsComm.OnComm += new EventHandler(this.clsComm_OnComm_6);
+            clsGlobal.Modbus_comm.clsComm.OnComm += new EventHandler(this.clsComm_OnComm_readBack_CA);
 			this.res_count[5] += 1;
 			clsGlobal.Modbus_comm.verReadWrite(clsGlobal.curSID, address, (byte)(skip + 8), 1, new byte[0]);
 		}
 
-		private void clsComm_OnComm_5(object sender, EventArgs e)
+		private void clsComm_OnComm_readBack_NCA(object sender, EventArgs e)
 		{
-            clsGlobal.Modbus_comm.clsComm.OnComm -= new EventHandler(this.clsComm_OnComm_5);
+            clsGlobal.Modbus_comm.clsComm.OnComm -= new EventHandler(this.clsComm_OnComm_readBack_NCA);
 			this.res_count[4] -= 1;
 			this.update_readBack_NCA(current_ch_no);
-			this.ReadBack_2(current_ch_no);
+			this.ReadBack_CA(current_ch_no);
 		}
 
-		private void clsComm_OnComm_6(object sender, EventArgs e)
+		private void clsComm_OnComm_readBack_CA(object sender, EventArgs e)
 		{
-            clsGlobal.Modbus_comm.clsComm.OnComm -= new EventHandler(this.clsComm_OnComm_6);
+            clsGlobal.Modbus_comm.clsComm.OnComm -= new EventHandler(this.clsComm_OnComm_readBack_CA);
 			this.res_count[5] -= 1;
 			this.update_readBack_CA(current_ch_no);
 			this.read_back_ok();
 		}
 
-		private void clsComm_OnComm_4(object sender, EventArgs e)
+		private void clsComm_OnComm_CA(object sender, EventArgs e)
 		{
-            clsGlobal.Modbus_comm.clsComm.OnComm -= new EventHandler(this.clsComm_OnComm_4);
+            clsGlobal.Modbus_comm.clsComm.OnComm -= new EventHandler(this.clsComm_OnComm_CA);
 			this.res_count[3] -= 1;
 			this.write_all();
 		}
 
 		public void Request_AI_CFG_NCA()
 		{
-            clsGlobal.Modbus_comm.clsComm.OnComm += new EventHandler(this.clsComm_OnComm_1);
+            clsGlobal.Modbus_comm.clsComm.OnComm += new EventHandler(this.clsComm_OnComm_read_NCA);
 			this.res_count[0] += 1;
 			clsGlobal.Modbus_comm.verReadWrite(clsGlobal.curSID, this.cur_prom_start, 64, 1, new byte[0]);
 			this.time_out.Elapsed -= new ElapsedEventHandler(this.time_out_Elapsed);
@@ -297,7 +297,7 @@ namespace Calveria
 			this.time_out.Start();
 		}
 
-		private void clsComm_OnComm_1(object sender, EventArgs e)
+		private void clsComm_OnComm_read_NCA(object sender, EventArgs e)
 		{
 			this.time_out.Stop();
 			System.Threading.Thread.Sleep(clsGlobal.delay_test);
@@ -324,7 +324,7 @@ namespace Calveria
 				}
 				else
 				{
-                    clsGlobal.Modbus_comm.clsComm.OnComm -= new EventHandler(this.clsComm_OnComm_1);
+                    clsGlobal.Modbus_comm.clsComm.OnComm -= new EventHandler(this.clsComm_OnComm_read_NCA);
 					this.res_count[0] -= 1;
 					if (this._type == 0)
 					{
@@ -370,12 +370,12 @@ namespace Calveria
 			clsGlobal.Modbus_comm.clsComm.InBufferCount = 0;
 			if (this.pac_CA != 1)
 			{
-                clsGlobal.Modbus_comm.clsComm.OnComm -= new EventHandler(this.clsComm_OnComm_1);
+                clsGlobal.Modbus_comm.clsComm.OnComm -= new EventHandler(this.clsComm_OnComm_read_NCA);
 				this.res_count[0] -= 1;
 			}
 			else
 			{
-                clsGlobal.Modbus_comm.clsComm.OnComm -= new EventHandler(this.clsComm_OnComm_2);
+                clsGlobal.Modbus_comm.clsComm.OnComm -= new EventHandler(this.clsComm_OnComm_read_CA);
 				this.res_count[1] -= 1;
 			}
 			if (this.err_count < clsGlobal.MAX_ERR_COUNT)
@@ -383,7 +383,7 @@ namespace Calveria
 				this.read_one_ok();
 				if (this.pac_CA != 1)
 				{
-                    clsGlobal.Modbus_comm.clsComm.OnComm += new EventHandler(this.clsComm_OnComm_1);
+                    clsGlobal.Modbus_comm.clsComm.OnComm += new EventHandler(this.clsComm_OnComm_read_NCA);
 					this.res_count[0] += 1;
 					uint address = this.cur_prom_start + (uint)this.AI_NCA_No * 64u;
 					if (this.AI_NCA_No == (byte)this.pac_number)
@@ -397,7 +397,7 @@ namespace Calveria
 				}
 				else
 				{
-                    clsGlobal.Modbus_comm.clsComm.OnComm += new EventHandler(this.clsComm_OnComm_2);
+                    clsGlobal.Modbus_comm.clsComm.OnComm += new EventHandler(this.clsComm_OnComm_read_CA);
 					this.res_count[1] += 1;
 					uint address = this.cur_crit_start + (uint)this.AI_CA_No * 64u;
 					if (this.AI_CA_No == (byte)this.pac_number)
@@ -499,7 +499,7 @@ namespace Calveria
 
 		private void Request_AI_CFG_CA()
 		{
-            clsGlobal.Modbus_comm.clsComm.OnComm += new EventHandler(this.clsComm_OnComm_2);
+            clsGlobal.Modbus_comm.clsComm.OnComm += new EventHandler(this.clsComm_OnComm_read_CA);
 			this.res_count[1] += 1;
 			clsGlobal.Modbus_comm.verReadWrite(clsGlobal.curSID, this.cur_crit_start, 64, 1, new byte[0]);
 			this.time_out.Start();
@@ -507,7 +507,7 @@ namespace Calveria
 			this.time_out.Elapsed += new ElapsedEventHandler(this.time_out_Elapsed);
 		}
 
-		private void clsComm_OnComm_2(object sender, EventArgs e)
+		private void clsComm_OnComm_read_CA(object sender, EventArgs e)
 		{
 			this.time_out.Stop();
 			System.Threading.Thread.Sleep(clsGlobal.delay_test);
@@ -534,7 +534,7 @@ namespace Calveria
 			{
 				this.AI_CA_No = 0;
 				this.read_all_ok();
-				clsGlobal.Modbus_comm.clsComm.OnComm -= new EventHandler(this.clsComm_OnComm_2);
+				clsGlobal.Modbus_comm.clsComm.OnComm -= new EventHandler(this.clsComm_OnComm_read_CA);
 				this.res_count[1] -= 1;
 			}
 		}
@@ -576,7 +576,7 @@ namespace Calveria
 						j = 0;
 						while (j < (int)this.res_count[i])
 						{
-                            clsGlobal.Modbus_comm.clsComm.OnComm -= new EventHandler(this.clsComm_OnComm_1);
+                            clsGlobal.Modbus_comm.clsComm.OnComm -= new EventHandler(this.clsComm_OnComm_read_NCA);
 							j++;
 						}
 						break;
@@ -584,7 +584,7 @@ namespace Calveria
 						j = 0;
 						while (j < (int)this.res_count[i])
 						{
-                            clsGlobal.Modbus_comm.clsComm.OnComm -= new EventHandler(this.clsComm_OnComm_2);
+                            clsGlobal.Modbus_comm.clsComm.OnComm -= new EventHandler(this.clsComm_OnComm_read_CA);
 							j++;
 						}
 						break;
@@ -592,7 +592,7 @@ namespace Calveria
 						j = 0;
 						while (j < (int)this.res_count[i])
 						{
-                            clsGlobal.Modbus_comm.clsComm.OnComm -= new EventHandler(this.clsComm_OnComm_3);
+                            clsGlobal.Modbus_comm.clsComm.OnComm -= new EventHandler(this.clsComm_OnComm_NCA);
 							j++;
 						}
 						break;
@@ -600,7 +600,7 @@ namespace Calveria
 						j = 0;
 						while (j < (int)this.res_count[i])
 						{
-                            clsGlobal.Modbus_comm.clsComm.OnComm -= new EventHandler(this.clsComm_OnComm_4);
+                            clsGlobal.Modbus_comm.clsComm.OnComm -= new EventHandler(this.clsComm_OnComm_CA);
 							j++;
 						}
 						break;
@@ -608,7 +608,7 @@ namespace Calveria
 						j = 0;
 						while (j < (int)this.res_count[i])
 						{
-                            clsGlobal.Modbus_comm.clsComm.OnComm -= new EventHandler(this.clsComm_OnComm_5);
+                            clsGlobal.Modbus_comm.clsComm.OnComm -= new EventHandler(this.clsComm_OnComm_readBack_NCA);
 							j++;
 						}
 						break;
@@ -616,7 +616,7 @@ namespace Calveria
 						j = 0;
 						while (j < (int)this.res_count[i])
 						{
-                            clsGlobal.Modbus_comm.clsComm.OnComm -= new EventHandler(this.clsComm_OnComm_6);
+                            clsGlobal.Modbus_comm.clsComm.OnComm -= new EventHandler(this.clsComm_OnComm_readBack_CA);
 							j++;
 						}
 						break;

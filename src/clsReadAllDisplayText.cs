@@ -63,7 +63,7 @@ namespace Calveria
             pac_s = CURRENT_S_DI;
             UInt32 addr = (UInt32)(cur_prom_start_DI + DI_NCA_No * 64);
             clsGlobal.Modbus_comm.verReadWrite(clsGlobal.curSID, addr, 64, 1, new byte[0]);
-            clsGlobal.Modbus_comm.clsComm.OnComm += new EventHandler(clsComm_OnComm_1);
+            clsGlobal.Modbus_comm.clsComm.OnComm += new EventHandler(clsComm_OnComm_DI);
             time_out.Start();
             time_out.Elapsed += new ElapsedEventHandler(time_out_Elapsed);
         }
@@ -74,7 +74,7 @@ namespace Calveria
             time_out.Start();
         }
 
-        private void clsComm_OnComm_1(Object sender, EventArgs e)
+        private void clsComm_OnComm_DI(Object sender, EventArgs e)
         {
             System.Threading.Thread.Sleep(clsGlobal.delay_test);
             if (clsGlobal.Modbus_comm.clsComm.InBufferCount > 0)
@@ -92,7 +92,7 @@ namespace Calveria
                     }
                     else
                     {
-                        clsGlobal.Modbus_comm.clsComm.OnComm -= new EventHandler(clsComm_OnComm_1);
+                        clsGlobal.Modbus_comm.clsComm.OnComm -= new EventHandler(clsComm_OnComm_DI);
                         Request_AI_CFG_NCA();
                     }
                 }

@@ -93,7 +93,7 @@ namespace Calveria
         public void Request_DO_CFG_NCA()
         {
             
-            clsGlobal.Modbus_comm.clsComm.OnComm += new EventHandler(clsComm_OnComm_1);
+            clsGlobal.Modbus_comm.clsComm.OnComm += new EventHandler(clsComm_OnComm_read_NCA);
             res_1++;
             clsGlobal.Modbus_comm.verReadWrite(clsGlobal.curSID, cur_prom_start, 64, 1, new byte[0]);
             time_out.Elapsed += new ElapsedEventHandler(time_out_Elapsed);
@@ -129,7 +129,7 @@ namespace Calveria
                     timeout_notify.Invoke();
             }
         }
-        private void clsComm_OnComm_1(Object sender, EventArgs e)
+        private void clsComm_OnComm_read_NCA(Object sender, EventArgs e)
         {
 
             time_out.Stop();
@@ -152,7 +152,7 @@ namespace Calveria
                 }
                 else
                 {
-                    clsGlobal.Modbus_comm.clsComm.OnComm -= new EventHandler(clsComm_OnComm_1);
+                    clsGlobal.Modbus_comm.clsComm.OnComm -= new EventHandler(clsComm_OnComm_read_NCA);
                     res_1--;
                     if (_type != 0)//_type=0±íÊ¾¶Á²Ù×÷£¬_type=1±íÊ¾¸´º¦²Ù×÷¡£
                     {
@@ -178,12 +178,12 @@ namespace Calveria
 
         private void Request_DO_CFG_CA()
         {
-            clsGlobal.Modbus_comm.clsComm.OnComm += new EventHandler(clsComm_OnComm_2);
+            clsGlobal.Modbus_comm.clsComm.OnComm += new EventHandler(clsComm_OnComm_read_CA);
             res_2++;
             clsGlobal.Modbus_comm.verReadWrite(clsGlobal.curSID, cur_crit_start, 64, 1, new byte[0]);
             time_out.Start();
         }
-        private void clsComm_OnComm_2(Object sender, EventArgs e)
+        private void clsComm_OnComm_read_CA(Object sender, EventArgs e)
         {
             time_out.Stop();
             System.Threading.Thread.Sleep(clsGlobal.delay_test);
@@ -204,7 +204,7 @@ namespace Calveria
                 }
                 else
                 {
-                    clsGlobal.Modbus_comm.clsComm.OnComm -= new EventHandler(clsComm_OnComm_2);
+                    clsGlobal.Modbus_comm.clsComm.OnComm -= new EventHandler(clsComm_OnComm_read_CA);
                     res_2--;
                     DO_F.Invoke();
                 }
@@ -406,12 +406,12 @@ namespace Calveria
             if(res_1>0)
             {
                 for (int i = 0; i < res_1;i++ )
-                    clsGlobal.Modbus_comm.clsComm.OnComm -= new EventHandler(clsComm_OnComm_1);
+                    clsGlobal.Modbus_comm.clsComm.OnComm -= new EventHandler(clsComm_OnComm_read_NCA);
             }
             if (res_2 > 0)
             {
                 for (int i = 0; i < res_2; i++ )
-                    clsGlobal.Modbus_comm.clsComm.OnComm -= new EventHandler(clsComm_OnComm_2);
+                    clsGlobal.Modbus_comm.clsComm.OnComm -= new EventHandler(clsComm_OnComm_read_CA);
             }
         }
         public void Dispose()
