@@ -297,8 +297,8 @@ namespace Calveria
 		
 		private void GetAIRes()
 		{
-			uint num  = clsModbus.curraddr("AI_Result_start");
-			clsGlobal.Modbus_comm.verReadWrite(clsGlobal.curSID, num, (byte)clsGlobal.AnalogByteLen, 1, new byte[0]);
+			uint addr  = clsModbus.curraddr("AI_Result_start");
+			clsGlobal.Modbus_comm.verReadWrite(clsGlobal.curSID, addr, (byte)clsGlobal.AnalogByteLen, 1, new byte[0]);
 			clsGlobal.Modbus_comm.clsComm.OnComm += new EventHandler(this.clsComm_AI_res);
 			res_count += 1;
 		}
@@ -328,8 +328,8 @@ namespace Calveria
 			if (this.ai_count_raw != 1)
 			{
 				this.ai_count_raw = this.ai_count_raw + 1;
-				uint num1 = clsModbus.curraddr("_Raw_A2D_Data_start") + 64;
-				clsGlobal.Modbus_comm.verReadWrite(clsGlobal.curSID, num1, 22, 1, new byte[0]);
+				uint addr = clsModbus.curraddr("_Raw_A2D_Data_start") + 64;
+				clsGlobal.Modbus_comm.verReadWrite(clsGlobal.curSID, addr, 22, 1, new byte[0]);
 			}
 			else
 			{
@@ -348,7 +348,7 @@ namespace Calveria
 		
 		private void update_res_raw()
 		{
-			int num1 = 32;
+			int first_page_count = 32;
 			Thread.Sleep(clsGlobal.delay_test);
 			byte[] input = (byte[])clsGlobal.Modbus_comm.clsComm.Input;
 			if (clsGlobal.Modbus_comm.IsValidResp(input, clsGlobal.curSID) == 0)
@@ -357,19 +357,19 @@ namespace Calveria
 				{
 					case 0:
 					{
-						for (int i = 0; i < num1; i++)
+						for (int i = 0; i < first_page_count; i++)
 						{
-							int num2 = i * 2 + 5;
-							this.AI_res_raw[i] = (short)clsTools.Bytes_to_Word16(input[num2], input[num2 + 1]);
+							int pos = i * 2 + 5;
+							this.AI_res_raw[i] = (short)clsTools.Bytes_to_Word16(input[pos], input[pos + 1]);
 						}
 						break;
 					}
 					case 1:
 					{
-						for (int j = num1; j < clsGlobal.AI_CHANNEL_MAX; j++)
+						for (int j = first_page_count; j < clsGlobal.AI_CHANNEL_MAX; j++)
 						{
-							int num3 = (j - num1) * 2 + 5;
-							this.AI_res_raw[j] = (short)clsTools.Bytes_to_Word16(input[num3], input[num3 + 1]);
+							int pos = (j - first_page_count) * 2 + 5;
+							this.AI_res_raw[j] = (short)clsTools.Bytes_to_Word16(input[pos], input[pos + 1]);
 						}
 						break;
 					}
@@ -379,15 +379,15 @@ namespace Calveria
 		
 		private void update_res()
 		{
-			int num1 = 4;
+			int result_size = 4;
 			Thread.Sleep(clsGlobal.delay_test);
 			byte[] input = (byte[])clsGlobal.Modbus_comm.clsComm.Input;
 			if (clsGlobal.Modbus_comm.IsValidResp(input, clsGlobal.curSID) == 0)
 			{
 				for (int i = 0; i < clsGlobal.AI_CHANNEL_MAX; i++)
 				{
-					int num2 = i * num1 + 3;
-					this.AI_res[i] = (int)clsTools.Bytes_to_Word32(input[num2], input[num2 + 1], input[num2 + 2], input[num2 + 3]);
+					int pos = i * result_size + 3;
+					this.AI_res[i] = (int)clsTools.Bytes_to_Word32(input[pos], input[pos + 1], input[pos + 2], input[pos + 3]);
 				}
 			}
 		}
@@ -475,8 +475,8 @@ namespace Calveria
 		private void GetAIRes_Raw()
 		{
 			this.ai_count_raw = 0;
-			uint num  = clsModbus.curraddr("_Raw_A2D_Data_start");
-			clsGlobal.Modbus_comm.verReadWrite(clsGlobal.curSID, num, 64, 1, new byte[0]);
+			uint addr  = clsModbus.curraddr("_Raw_A2D_Data_start");
+			clsGlobal.Modbus_comm.verReadWrite(clsGlobal.curSID, addr, 64, 1, new byte[0]);
 			clsGlobal.Modbus_comm.clsComm.OnComm += new EventHandler(this.clsComm_AI_Raw_res);
 			this.res_count_raw += 1;
 		}
@@ -559,8 +559,8 @@ namespace Calveria
 		
 		private void GetAIRes_Raw_H()
 		{
-			uint num = clsModbus.curraddr("_Raw_A2D_Data_start");
-			clsGlobal.Modbus_comm.verReadWrite(clsGlobal.curSID, num, 46, 1, new byte[0]);
+			uint addr = clsModbus.curraddr("_Raw_A2D_Data_start");
+			clsGlobal.Modbus_comm.verReadWrite(clsGlobal.curSID, addr, 46, 1, new byte[0]);
 			clsGlobal.Modbus_comm.clsComm.OnComm += new EventHandler(this.clsComm_AI_Raw_res_H);
 			this.res_count_raw_H += 1;
 		}
@@ -581,8 +581,8 @@ namespace Calveria
 			{
 				for (int i = 0; i < clsGlobal.AI_CHANNEL_MAX; i++)
 				{
-					int num2 = i * 2 + 5;
-					this.AI_res_raw[i] = (short)clsTools.Bytes_to_Word16(input[num2], input[num2 + 1]);
+					int pos = i * 2 + 5;
+					this.AI_res_raw[i] = (short)clsTools.Bytes_to_Word16(input[pos], input[pos + 1]);
 				}
 			}
 		}

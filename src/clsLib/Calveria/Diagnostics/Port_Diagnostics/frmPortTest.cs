@@ -189,8 +189,8 @@ namespace Calveria
 
 		private void Set_map(short map_value)
 		{
-			ushort num = (ushort) (((MainForm._current_sub_slave << 12) | ((int) (clsGlobal.vtag("_HID_Map") / 2))) & 0xffff);
-			clsGlobal.Modbus_comm.S_Set(clsGlobal.curSID, map_value, num);
+			ushort reg = (ushort) (((MainForm._current_sub_slave << 12) | ((int) (clsGlobal.vtag("_HID_Map") / 2))) & 0xffff);
+			clsGlobal.Modbus_comm.S_Set(clsGlobal.curSID, map_value, reg);
 			Thread.Sleep(400);
 			if (clsGlobal.Modbus_comm.clsComm.InBufferCount > 0)
 			{
@@ -332,8 +332,8 @@ namespace Calveria
 			this.set_abort = 1;
 			Thread.Sleep(200);
 			this.release_res();
-			ushort num = (ushort) (((MainForm._current_sub_slave << 12) | ((int) (clsGlobal.vtag("_HID_Button") / 2))) & 0xffff);
-			clsGlobal.Modbus_comm.S_Set(clsGlobal.curSID, 0xc00, num);
+			ushort reg = (ushort) (((MainForm._current_sub_slave << 12) | ((int) (clsGlobal.vtag("_HID_Button") / 2))) & 0xffff);
+			clsGlobal.Modbus_comm.S_Set(clsGlobal.curSID, 0xc00, reg);
 			Thread.Sleep(200);
 			if (clsGlobal.Modbus_comm.clsComm.InBufferCount > 0)
 			{
@@ -354,8 +354,8 @@ namespace Calveria
 				this.set_abort = 1;
 				Thread.Sleep(200);
 				this.release_res();
-				ushort num = (ushort) (((MainForm._current_sub_slave << 12) | ((int) (clsGlobal.vtag("_HID_Page") / 2))) & 0xffff);
-				clsGlobal.Modbus_comm.S_Set(clsGlobal.curSID, (short) this.num_port.Value, num);
+				ushort reg = (ushort) (((MainForm._current_sub_slave << 12) | ((int) (clsGlobal.vtag("_HID_Page") / 2))) & 0xffff);
+				clsGlobal.Modbus_comm.S_Set(clsGlobal.curSID, (short) this.num_port.Value, reg);
 				Thread.Sleep(200);
 				if (clsGlobal.Modbus_comm.clsComm.InBufferCount > 0)
 				{
@@ -383,8 +383,8 @@ namespace Calveria
 
 		private void clear_all_testing()
 		{
-			ushort num = (ushort) (((MainForm._current_sub_slave << 12) | ((int) (clsGlobal.vtag("_HID_Page") / 2))) & 0xffff);
-			clsGlobal.Modbus_comm.S_Set(clsGlobal.curSID, 4, num);
+			ushort reg = (ushort) (((MainForm._current_sub_slave << 12) | ((int) (clsGlobal.vtag("_HID_Page") / 2))) & 0xffff);
+			clsGlobal.Modbus_comm.S_Set(clsGlobal.curSID, 4, reg);
 			Thread.Sleep(200);
 			if (clsGlobal.Modbus_comm.clsComm.InBufferCount > 0)
 			{
