@@ -211,11 +211,10 @@ namespace Calveria
 
         public ushort Get_yes_no(string yes_no_str)
         {
-            ushort ret = 0;
             for (ushort i = 0; i < 2; i++)
                 if (yes_no_str == clsGlobal.YES_NO_str(i))
-                    return ret = i;
-            return ret;
+                    return i;
+            return 0;
         }
 
         public void setting_timer(byte ignor_flag)

@@ -288,7 +288,6 @@ namespace Calveria
 
         private ushort Get_preheat(string preheat)
         {
-            ushort num = 0;
             for (ushort i = 0; i < preheat_str.Length; i++)
             {
                 if (preheat_str[i] == preheat)
@@ -296,7 +295,7 @@ namespace Calveria
                     return i;
                 }
             }
-            return num;
+            return 0;
         }
 
         private void get_TSload_per()

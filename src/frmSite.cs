@@ -712,11 +712,7 @@ namespace Calveria
 
 		private int Get_numberof_Gen()
 		{
-			
-			int ret_value;
-			ret_value = clsGlobal.Modbus_comm.waitRS_S_Reg(clsGlobal.curSID,1u,2,1);
-			
-			return ret_value;
+			return clsGlobal.Modbus_comm.waitRS_S_Reg(clsGlobal.curSID,1u,2,1);
 		}
 
 		private void dataView2_ListChanged(object sender, System.ComponentModel.ListChangedEventArgs e)

@@ -610,8 +610,7 @@ namespace Calveria
         {
             // P-Panel doesn't have power_kp.
             // H-Panel does.
-            bool ret = clsGlobal.isHPanel();
-            return ret;
+            return clsGlobal.isHPanel();
         }
 	}
 }
