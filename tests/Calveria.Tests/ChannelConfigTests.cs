@@ -267,6 +267,7 @@ namespace Calveria.Tests
 				Ui.Run(() =>
 				{
 					Connect(panel, 1);
+					Ui.Call(clsGlobal.main_form, "Release_res");	// pauses the genset view as the channel menus do
 					AnalogCached a = new AnalogCached { EventSetpoint = 0x0102, Coefficients1 = 0x0304, Coefficients2 = 0x0506, Coefficients3 = 0x0708, Calibration = 0x090A,
 						Scaling = 0x0B0C, DelayTimeGT = 0x0D0E, DelayTimeLT = 0x0F10, SetptGT1 = 0x1112, SetptLT1 = 0x1314, SetptGT2 = 0x1516, SetptLT2 = 0x1718,
 						Hysteresis = 0x191A, SetptType = 0x1B, Function = 0x1C, AnalogAssign = 0x1D, OpetionModes = 0x1E, OpetionETLSCDS = 0x1F, Delay_spec = 0x20 };
