@@ -471,10 +471,7 @@ namespace Calveria
 			{
 				btnApply.Enabled = true;
 				int parsedNo;
-				if (!int.TryParse(txtChannelNo_Goto.Text, out parsedNo))
-				{
-					parsedNo = 0;
-				}
+				int.TryParse(txtChannelNo_Goto.Text, out parsedNo);	// 0 when not a number: out of range
 				byte ChannelNo = (byte)(parsedNo - 1);
 				if (ChannelNo < 32)
 				{

@@ -1445,12 +1445,8 @@ namespace Calveria
 							case 3:
 							case 4:
 							case 5:
-								MessageBox.Show("Panel type error", "ERROR",MessageBoxButtons.OK,MessageBoxIcon.Warning);
-								MainForm._current_sub_slave =0;
-								selected_gen =0;
-								set_abort(0);
-								break;
 							default :
+								MessageBox.Show("Panel type error", "ERROR",MessageBoxButtons.OK,MessageBoxIcon.Warning);
 								MainForm._current_sub_slave =0;
 								selected_gen =0;
 								set_abort(0);
