@@ -1184,6 +1184,12 @@ namespace Calveria
 						start_fast();
 					return;
 				}
+				float interval_set;
+				if (btnStart.Text == "Start" && (!float.TryParse(txt_inteval.Text, out interval_set) || interval_set <= 0 && get_timer_type(comb_time_unit.Text) > 0))
+				{
+					System.Windows.Forms.MessageBox.Show("Please enter the interval time.", "Interval Time", System.Windows.Forms.MessageBoxButtons.OK, System.Windows.Forms.MessageBoxIcon.Exclamation);
+					return;
+				}
 	
 				switch (file_realtime)
 				{  

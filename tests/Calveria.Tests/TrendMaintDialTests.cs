@@ -126,15 +126,25 @@ namespace Calveria.Tests
 				Ui.Connect(panel);
 				string csv = Path.Combine(Path.GetTempPath(), "calveria-remote-" + Guid.NewGuid() + ".csv");
 				Exception early = null;
-				Ui.On<frmRemote_Trending_View>(f =>
+				string state = null;
+				Ui.On<frmRemote_Trending_View>(f => f.BeginInvoke(new Action(() =>
 				{
 					Ui.Field<TextBox>(f, "txtFileName").Text = csv;
 					StartRemote(f, "rd_file", true, "5");	// fast File mode stopped before its first reply
 					early = Record.Exception(() => Ui.Field<Button>(f, "btnStart").PerformClick());
+					if (early == null)
+						early = Record.Exception(() => StartRemote(f, "rd_Realtime", false, "x"));	// not a number: asked again
+					Ui.Field<TextBox>(f, "txt_inteval").Text = "0";
+					Ui.Field<ComboBox>(f, "comb_time_unit").Text = "min";	// no minimum is set in minutes
+					if (early == null)
+						early = Record.Exception(() => Ui.Field<Button>(f, "btnStart").PerformClick());
+					state = Ui.Field<Button>(f, "btnStart").Text;
 					f.Close();
-				});
+				})));
 				Ui.Menu("menuRemoteTrending");
 				Assert.Null(early);
+				Assert.Equal("Start", state);
+				Assert.Equal(2, Ui.Messages.Count(m => m.Contains("Please enter the interval time")));
 				Ui.On<frmRemote_Trending_View>(f =>
 				{
 					SetAI(panel, 0, 150);
