@@ -53,8 +53,13 @@ namespace Calveria.Tests
 						Ctl<TextBox>(f, "txtKpUp").Text = "12";
 						Ctl<TextBox>(f, "txtStep").Text = "7";
 						Ctl<Button>(f, "btnApply").PerformClick();
+						Assert.Empty(Ui.Messages);
+						panel.SlaveID = 9;	// the panel falls silent: the Apply is not passed over quietly
+						Ctl<Button>(f, "btnApply").PerformClick();
+						panel.SlaveID = 1;
 					});
 					Assert.Equal("30", shown);
+					Assert.Contains(Ui.Messages, m => m.Contains("could not be written to the panel"));
 					Assert.Equal(new byte[] { 0, 1, 0x01, 0xF4, 0, 30, 0, 12, 0, 0, 0, 7 }, panel.Read(0, AIR_FUEL, 12));
 				}
 			});
@@ -78,7 +83,12 @@ namespace Calveria.Tests
 						Ctl<TextBox>(f, "txtRotor").Text = "120";
 						Ctl<RadioButton>(f, "rad520").Checked = true;
 						Ctl<Button>(f, "btnApply").PerformClick();
+						Assert.Empty(Ui.Messages);
+						panel.SlaveID = 9;
+						Ctl<Button>(f, "btnApply").PerformClick();
+						panel.SlaveID = 1;
 					});
+					Assert.Contains(Ui.Messages, m => m.Contains("could not be written to the panel"));
 					Assert.Equal("150", stator);
 					Assert.Contains("Stator Thermal Limit:  37%", info);
 					Assert.Contains("Bar Thermal Limit:  5%", info);
